@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Once a second, returns its Respawnable to the pool when the player is more than
+/// distanceToDespawn units to its right.
+/// </summary>
+public class FreeRespawnableAfterDistance : MonoBehaviour 
+{
+	protected Respawnable target;
+
+	public float distanceToDespawn = 30;
+
+	void OnEnable()
+	{
+		target = GetComponent<Respawnable>();
+
+		// Without a Respawnable on this object there is nothing to recycle, so no polling starts.
+		if(target == null)
+			return;
+		
+		StartCoroutine(DespawnAfterDistance());
+	}
+
+	protected IEnumerator DespawnAfterDistance()
+	{
+		while (true)
+		{
+			yield return new WaitForSeconds(1);
+
+			if (target == null)
+				yield break;
+
+			float px = IngameController.Instance.Player.transform.position.x;
+			float rel = px - transform.position.x;
+
+			// rel is the player's lead on x; e.g. with 30, player at 100 and object at 60 gives
+			// rel 40, so it is recycled.
+			if (rel > -distanceToDespawn)
+				continue;
+			
+			///This object will return to the pool.
+
+			if (target.IsSpawned)
+				target.ForceDespawn();
+
+			ObjectPool.Return(ref target, true, null);
+		}
+	}
+}
