@@ -16,9 +16,8 @@ public class BossSledBattleEntity : RocketBattleEntity {
 	public override void WakeUp ()
 	{
 		base.WakeUp ();
-		// No bomb run starts while the target is being carried; the sled despawns at once instead.
+		// No bomb run starts while the target is being carried; base.WakeUp has already despawned the sled.
 		if (this.target.CurrentState == OwnSideRunningBattleEntity.CharacterState.Carried) {
-			this.ForceDespawn ();
 			return;
 		}
 		// The bomb drops after travelling dropDistance in +x from where it woke up, e.g. waking at

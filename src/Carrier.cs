@@ -159,9 +159,11 @@ public class Carrier : MonoBehaviour {
 		}
 
 
-		// start flying
-		if (cha.VitalityStatus != BattleEntity.EntityVitalityStatus.Active && !AllowPlayerBeingDead)
+		// start flying; giving up here frees the reservation made above
+		if (cha.VitalityStatus != BattleEntity.EntityVitalityStatus.Active && !AllowPlayerBeingDead) {
+			cha.IsReservedForCarrying = false;
 			yield break;
+		}
 
 		// The player stays invincible from before pickup until the fly-away ends.
 		cha.Invincible = true;

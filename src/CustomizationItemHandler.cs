@@ -71,6 +71,8 @@ public class CustomizationItemHandler : MonoBehaviour
 		}
 
 		activeCustomizations.Add(item);
+		if (!equipment)
+			clothes[item.category] = item;
 	}
 
 	public void RemoveCustomizationItem(string prefabID)

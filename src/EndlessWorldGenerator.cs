@@ -180,8 +180,9 @@ public class EndlessWorldGenerator : WorldGenerator {
 
 		SceneSingletonRequireExisting<IngameController>.Instance.TransitionToTheme(GetCurrentTheme(), needSpeedUp);
 
-		// Sped-up changes do not count toward the difficulty step.
-		if (!needSpeedUp)
+		// Section changes of the normal, sped-up flow count toward the difficulty step; a skip
+		// ahead by UseNextRandomSection does not.
+		if (needSpeedUp)
 			++pastSectionsInThisDifficulty;
 		
 		if (pastSectionsInThisDifficulty > sectionsPerDifficulty) {

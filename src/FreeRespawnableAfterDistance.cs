@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Once a second, returns its Respawnable to the pool when the player is more than
-/// distanceToDespawn units to its right.
+/// Once a second, returns its Respawnable to the pool when the player has run at least
+/// distanceToDespawn units past it (toward -X, the way the run goes).
 /// </summary>
 public class FreeRespawnableAfterDistance : MonoBehaviour 
 {
@@ -34,8 +34,8 @@ public class FreeRespawnableAfterDistance : MonoBehaviour
 			float px = IngameController.Instance.Player.transform.position.x;
 			float rel = px - transform.position.x;
 
-			// rel is the player's lead on x; e.g. with 30, player at 100 and object at 60 gives
-			// rel 40, so it is recycled.
+			// rel is the player's x minus the object's; e.g. with 30, player at 20 and object at 60
+			// gives rel -40, so it is recycled, while rel 40 (not yet passed) keeps it.
 			if (rel > -distanceToDespawn)
 				continue;
 			

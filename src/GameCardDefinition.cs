@@ -332,8 +332,8 @@ public class GameCardDefinition : ScriptableObject {
 
     [Table(typeof(CardUIDefinition))] public CardUIDefinitionTable cardsUIDef; //卡牌对应UI创建数据
 
-	//常量,适用于所有卡
-	public int MaxCardLevel {get {return 0;} }
+	//常量,适用于所有卡: the tables hold levels 1-6 (base value plus 增量2级-增量6级, CalcAttributeArray)
+	public int MaxCardLevel {get {return 6;} }
 
     /// <summary>
     /// Upgrades must be indexed before cards, because SetupAttributes looks up each card's upgrade

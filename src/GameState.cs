@@ -657,6 +657,7 @@ public class GameState : Singleton<GameState>
 
         SceneSingleton<CustomizationItemList>.Instance.init();
         
+        this.ActivityHandle = new ActivityHandle();
         InitializeGameTickets();
         Consumables = new ConsumablesStorage();
         cardManage = new CardManage();
@@ -675,8 +676,6 @@ public class GameState : Singleton<GameState>
         ShoppingCart = new ShoppingHandler();
         ArenaOffice = new ArenaHandler();
 
-
-        this.ActivityHandle = new ActivityHandle();
 
         this.pveHandler = new PVEHandler();
         this.classicHandler = new ClassicHandler();

@@ -523,7 +523,7 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 			pausetime = 0.001f;
 		}
 
-		float from = Time.timeScale, to = pause ? 0.0f : 1.0f;
+		float from = Time.timeScale, to = target ? 0.0f : 1.0f;
 
 		// Time switches at once to 0 or 1. The duration argument does not produce a gradual change
 		// here.
@@ -778,7 +778,9 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 				SoundManager<GameSoundManager>.instance.PlayBGM(BGMType.HeartPound);
 				Pair<PurchaseType, NonIapPurchaseData> purchaseDef = GameDatas.purchases.GetCostForRevive (this.resurrectCount);
 				StartCoroutine (WaitForPauseAndContinue (delegate() {
-					ShowResurrectDialog (purchaseDef.Second, resurrectCount > 0);
+					// No revive pack for this count, or one sold only as an in-app purchase, has no
+					// gem cost to show.
+					ShowResurrectDialog (purchaseDef != null ? purchaseDef.Second : null, resurrectCount > 0);
 				}));
 			}
 		} else {
@@ -800,6 +802,11 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 		Wallet wallet = Singleton<GameState>.Instance.Wallet;
 
 		Pair<PurchaseType, NonIapPurchaseData> purchaseDef = GameDatas.purchases.GetCostForRevive (this.resurrectCount);
+		// Without a gem cost for this revive it cannot be bought with gems, so it is denied.
+		if (purchaseDef == null || purchaseDef.Second == null) {
+			ResurrectDenied ();
+			return;
+		}
 		// Gems are requested first. The cart then reports success or failure to UseGemResurrect.
 		wallet.TryPurchaseItem (Wallet.Currency.GEMS, purchaseDef.Second.cost, delegate(int coinCost, int gemCost) {
 			Singleton<GameState>.Instance.ShoppingCart.ReviveHandle (purchaseDef.First, purchaseDef.Second.cost, UseGemResurrect);
@@ -831,9 +838,10 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 			Player.freeResurrectCount--;
 		}
 
-		// The field is written directly, so the Paused setter and its run-timer toggle are not
-		// called here.
+		// The field is written directly so the longer revive pause sequence is used; the run timer
+		// is unpaused here as the Paused setter would.
 		this.paused = false;
+		runTimer.TogglePause (false);
 		StartCoroutine (PauseSequence (paused, false, onResurrectPauseSequenceDuration));
 
 		if (PlayerResurrectListeners!=null) {

@@ -10,13 +10,13 @@ public class MenuSoundManager : SoundManager<MenuSoundManager> {
     }
 
     /// <summary>
-    /// Order matters: SetMute(false) runs before muteCount is assigned, so its decrement is
-    /// overwritten. The count starts at 1 when music is disabled in settings.
+    /// The count starts at 1 when music is disabled in settings, and the music is muted to match it;
+    /// menu sounds are unmuted.
     /// </summary>
     private void OnEnable() {
         PlayBGM(BGMType.Mainmenu);
-        SetMute(false);
         muteCount = GameController.Instance.MusicEnable ? 0 : 1;
+        base.SetMute(isMute, false);
     }
 
     /// <summary>

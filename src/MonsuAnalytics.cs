@@ -33,6 +33,7 @@ class MonsuAnalytics : SceneSingleton<MonsuAnalytics> {
         base.Awake();
 
         DontDestroyOnLoad(gameObject);
+        Initialise();
     }
 
     public AnalyticsController analyticsController { private set; get; }

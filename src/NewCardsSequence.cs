@@ -154,7 +154,8 @@ public class NewCardsSequence : BasicInputReceiver
                 case CardDefinition.CardType.Common:
                 case CardDefinition. CardType.Rare:
                 case CardDefinition.CardType.Epic:
-                    unopenedCardPrototype = unopenedCardPrototypeUltimate;
+                    // Mended: these types took the Ultimate stone, leaving the CommonRareEpic one unused.
+                    unopenedCardPrototype = unopenedCardPrototypeCommonRareEpic;
                     break;
             }
 

@@ -55,7 +55,9 @@ public class RocketBattleEntity : ActiveBattleEntity {
 		isVisible = false;
 		hasBeenActivated = false;
 
-		// Unsubscribed in StartDyingSequence; waking again without dying adds a second handler.
+		// Unsubscribed in StartDyingSequence; removing before adding keeps a single handler when it
+		// wakes again without having died.
+		target.OnDeathListeners -= PlayerDied;
 		target.OnDeathListeners += PlayerDied;
 	}
 

@@ -141,8 +141,11 @@ public class RunningCarrier : RunningCompanion {
 
 		visualsParent.SetActive(true);
 
-		if(cha.VitalityStatus != ActiveVitalityStatus.Alive && !AllowPlayerBeingDead)
+		// Giving up here frees the reservation made above.
+		if(cha.VitalityStatus != ActiveVitalityStatus.Alive && !AllowPlayerBeingDead) {
+			cha.IsReservedForCarrying = false;
 			yield break;
+		}
 
 		// Invincible from approach until departTime after landing.
 		cha.Invincible = true;
@@ -248,7 +251,7 @@ public class RunningCarrier : RunningCompanion {
 			yield return null;
 		}
 		// Removes the total added while carrying.
-		playerTarget.SetTemporarySpeedModifier(-addSpeed);
+		playerTarget.AddTemporarySpeedModifier(-addSpeed);
 	}
 
 	protected float CalculateMoveX(PlayerTarget target) {

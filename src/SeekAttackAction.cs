@@ -112,12 +112,15 @@ public class SeekAttackAction : AttackAction
             }
             followAttckTarget = false;
         }
-        else if (!string.IsNullOrEmpty(BeforeAttackAnimation))
-        { // play beforeAttackAnim
-            owner.PlayAnimation(BeforeAttackAnimation, false, 0.3f, 1f, 0f, 1f);
-            while (owner.AnimationTarget.IsPlaying(BeforeAttackAnimation))
-            {
-                yield return null;
+        else
+        {
+            if (!string.IsNullOrEmpty(BeforeAttackAnimation))
+            { // play beforeAttackAnim
+                owner.PlayAnimation(BeforeAttackAnimation, false, 0.3f, 1f, 0f, 1f);
+                while (owner.AnimationTarget.IsPlaying(BeforeAttackAnimation))
+                {
+                    yield return null;
+                }
             }
             float dist = (attackTarget.transform.position - transform.position).magnitude;
             owner.PlayAnimation(ChargingAnimation, true, 0.3f, 1f, 0f);

@@ -38,12 +38,12 @@ public class SeekCatchAction : SeekAttackAction
             {
                 yield return null;
             }
-            float dist = (attackTarget.transform.position - transform.position).magnitude;
-            owner.PlayAnimation(ChargingAnimation, true, 0.3f, 1f, 0f);
-            yield return StartCoroutine(UtilityFunctions.MoveToPosition(transform, transform.position, attackTarget.transform, attackSpeed / dist, Vector3.zero));
-            // The throw runs alongside the retreat and is not awaited.
-            StartCoroutine(CatchTarget());
         }
+        float dist = (attackTarget.transform.position - transform.position).magnitude;
+        owner.PlayAnimation(ChargingAnimation, true, 0.3f, 1f, 0f);
+        yield return StartCoroutine(UtilityFunctions.MoveToPosition(transform, transform.position, attackTarget.transform, attackSpeed / dist, Vector3.zero));
+        // The throw runs alongside the retreat and is not awaited.
+        StartCoroutine(CatchTarget());
 
 
         if (AfterActionAnimationCleanupHandler != null) AfterActionAnimationCleanupHandler();

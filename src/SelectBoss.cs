@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using LevelDefinitions;
 using System.Collections;
-using CardDefinitions;
+using static CardDefinitions;
 
 /// <summary>
 /// Boss picker screen. It rebuilds one card per configured boss on every enable and drives the
@@ -224,7 +224,7 @@ public class SelectBoss : MonoBehaviour {
 
 			SoundManager<MenuSoundManager>.instance.PlaySoundOnce (upgradeAudioPath);
 			Singleton<GameState>.Instance.cardUpLvHandle.UpBossLevel (UpLevelCallback, bossId, coinCost,gemCost);
-			SceneSingleton<WeldarixAnalytics>.Instance.NonIAPPurchaseMade (upgrade.otherType, needCoins, "UpgradeBoss_" + bossId, 1);
+			SceneSingleton<MonsuAnalytics>.Instance.NonIAPPurchaseMade (upgrade.otherType, needCoins, "UpgradeBoss_" + bossId, 1);
 		});
     }
 

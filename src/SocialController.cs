@@ -219,7 +219,7 @@ public class SocialController {
 
 	/// <summary>
 	/// Google Play wins over Game Center. Game Center is asked only when Google Play gives no
-	/// entry.
+	/// entry, and the other logged-in networks (WeChat, Facebook) only when neither gives one.
 	/// </summary>
 	public ISocialEntry GetMe() {
 		ISocialEntry entry = null;
@@ -232,6 +232,12 @@ public class SocialController {
 		if(IsSocialProviderLoggedIn(SocialUserInformation.SocialNetworkIdentifier.GAMECENTER) && entry == null) {
 			Logger.Log("Getting local user from gamecenter handler");
 			entry = socialNetworkProviders[SocialUserInformation.SocialNetworkIdentifier.GAMECENTER].GetMe();
+		}
+
+		foreach(ISocialProvider provider in socialNetworkProviders.Values) {
+			if(entry == null && provider.IsLoggedIn()) {
+				entry = provider.GetMe();
+			}
 		}
 
 		if(entry == null) {

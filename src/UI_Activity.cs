@@ -61,6 +61,9 @@ public class UI_Activity : SceneSingletonRequireExisting<UI_Activity>
         if (activities.Count <= 0)
         {
             activityDescription.SetTranslate("UI.ActivityPanel.NoActivity");
+            // Mended: the goal rows of the page shown before stayed visible under the empty message.
+            foreach (var c in contents)
+                c.gameObject.SetActive(false);
             return;
         }
         VerticalLayoutGroup vlg = buttonList.GetComponent<VerticalLayoutGroup>();
@@ -117,7 +120,7 @@ public class UI_Activity : SceneSingletonRequireExisting<UI_Activity>
     public void OnCloseClicked()
     {
         SceneSingleton<UIManage>.Instance.HideActivity();
-        SceneSingleton<WeldarixAnalytics>.Instance.CommonEvent("activity_close");
+        SceneSingleton<MonsuAnalytics>.Instance.CommonEvent("activity_close");
     }
 }
 /// <summary>
@@ -235,7 +238,7 @@ public class UI_ActivityContent : MonoBehaviour
         if(currentActivity.CanCalim())
         {
             GameState.Instance.ActivityHandle.ClaimActivity(currentActivity.id, this.ClaimCallback);
-            SceneSingleton<WeldarixAnalytics>.Instance.CommonEvent("activity_claim_" + currentActivity.id);
+            SceneSingleton<MonsuAnalytics>.Instance.CommonEvent("activity_claim_" + currentActivity.id);
         }
         else
         {
@@ -251,7 +254,7 @@ public class UI_ActivityContent : MonoBehaviour
                     SceneSingleton<UIManage>.Instance.OpenLottery();
                     break;
             }
-            SceneSingleton<WeldarixAnalytics>.Instance.CommonEvent("activity_finish_" + currentActivity.id);
+            SceneSingleton<MonsuAnalytics>.Instance.CommonEvent("activity_finish_" + currentActivity.id);
         }
     }
 
@@ -286,7 +289,7 @@ public class UI_ActivityPageButton : MonoBehaviour
     public void OnButtonClicked()
     {
         UI_Activity.Instance.OnPageButtonClicked(activityType);
-        SceneSingleton<WeldarixAnalytics>.Instance.CommonEvent("activity_page_" + activityType.ToString());
+        SceneSingleton<MonsuAnalytics>.Instance.CommonEvent("activity_page_" + activityType.ToString());
     }
 
     public void SetButtonState(ActivityType type)
@@ -733,7 +736,8 @@ public class BagShowModelManage : MonoBehaviour
             {
                 petName = temp.PrefabName;
             }
-            else if (temp.Slot == CardDefinition.CardSlot.Equip)
+            // Mended: the weapon slot is Item (as in CreateModel and the card bag), not Equip.
+            else if (temp.Slot == CardDefinition.CardSlot.Item)
             {
                 currentEquipId = temp.ID;
             }
@@ -775,7 +779,8 @@ public class BagShowModelManage : MonoBehaviour
             {
                 petName = cardDef.PrefabName;
             }
-            else if (cardDef.Slot == CardDefinition.CardSlot.Equip)
+            // Mended: the weapon slot is Item, not Equip.
+            else if (cardDef.Slot == CardDefinition.CardSlot.Item)
             {
                 currentEquipId = cardDef.ID;
             }
@@ -823,6 +828,8 @@ public class BagShowModelManage : MonoBehaviour
         {
             case CardDefinition.CardSlot.Mount:
                 Destroy(mount);
+                // Mended: the removed mount's name was kept as built, so equipping it again skipped the rebuild.
+                lastmountName = string.Empty;
                 if (hero != null)
                 {
                     hero.SetActive(true);
@@ -833,10 +840,12 @@ public class BagShowModelManage : MonoBehaviour
                 }
                 break;
             case CardDefinition.CardSlot.Pet:
-                petName = cardDef.PrefabName;
+                // Mended: the removed pet's name was kept as built, so equipping it again skipped the rebuild.
+                petName = lastpetName = string.Empty;
                 Destroy(pet);
                 break;
-            case CardDefinition.CardSlot.Equip:
+            // Mended: the weapon slot is Item, not Equip.
+            case CardDefinition.CardSlot.Item:
                 DestroyEquip();
                 currentEquipId =string.Empty;
                 break;

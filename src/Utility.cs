@@ -258,7 +258,7 @@ public static class Utility
         rect.localScale = Vector3.one;
     }
 
-    public static void ResetLocalTransform(Transform obj)
+    public static void ResetLocalTransform(this Transform obj)
     {
         obj.localPosition = Vector3.zero;
         obj.localScale = Vector3.one;

@@ -155,8 +155,12 @@ public class Wallet
 				UIManage.Instance.promptBoxScript.LackCoins(delegate(int gems) {
 						// inGame is not passed on, so a gem shortage in the retry always shows the
 						// menu prompt.
+						// Only a retry the gems can pay is logged as a purchase.
+						bool paidInGems = CanAfford(Currency.GEMS, gems);
 						TryPurchaseItem(Currency.GEMS, gems, successCallback, coinCost, gemCost);
-						SceneSingleton<WeldarixAnalytics>.Instance.NonIAPPurchaseMade(Wallet.Currency.GEMS, gems, "BuyCoins", missingCoins);
+						if (paidInGems) {
+							SceneSingleton<MonsuAnalytics>.Instance.NonIAPPurchaseMade(Wallet.Currency.GEMS, gems, "BuyCoins", missingCoins);
+						}
 					}, missingCoins, totalGemsRequired);
 			}
 		}
@@ -192,8 +196,8 @@ public class Wallet
 		{
 			DebugUtil.Warn("invalid argument amount : " + amount);
 		}
-		int cost = amount/GameDatas.configs.coinsPerGem;
-		if (amount % GameDatas.configs.coinsPerGem != 0) {
+		int cost = amount/(int)GameDatas.configs.coinsPerGem;
+		if (amount % (int)GameDatas.configs.coinsPerGem != 0) {
 			cost++;
 		}
 		return cost;

@@ -129,12 +129,13 @@ public abstract class WorldGenerator : MonoBehaviour {
 				poolObjects.Add(obj);
             }
             
-			// poolObjects is not cleared per entry, so instances from earlier entries are returned
-			// again on each later pass.
+			// This entry's instances are returned once all exist, then the list is emptied so the
+			// next entry does not return them again.
 			foreach (Respawnable pooled in poolObjects) {
 				Respawnable toReturn = pooled;
 				ObjectPool.Return<Respawnable>(ref toReturn, true);
 			}
+			poolObjects.Clear();
 		}
 	}
 

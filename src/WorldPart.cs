@@ -45,6 +45,13 @@ public class WorldPart : MonoBehaviour
     private bool allInstancedObjectsSpawned;
     private bool canBeDespawned;
 
+    /// <summary>
+    /// How many of spawnedObjects (the first ones) are already despawned and back in the pool. Kept
+    /// when the loops are started again on a part brought back after fever, so the loops go on
+    /// where they stopped and nothing is spawned or returned twice.
+    /// </summary>
+    private int despawnedObjectsCount;
+
     [Serializable]
     public class RespawnsInfo
     {
@@ -124,30 +131,30 @@ public class WorldPart : MonoBehaviour
             persistentObject.ForceDespawn();
         }
 
-        for (int i = 0; i < spawnedObjects.Count; ++i) {
+        for (int i = despawnedObjectsCount; i < spawnedObjects.Count; ++i) {
             Respawnable current = spawnedObjects[i];
             current.ForceDespawn();
             ObjectPool.Return<Respawnable>(ref current, true);
         }
 
         spawnedObjects.Clear();
+        despawnedObjectsCount = 0;
 
         WorldPart self = this;
         ObjectPool.Return<WorldPart>(ref self, true, this.transform);
     }
 
     IEnumerator DespawnInstancedLoop() {
-        int spawnedObjectsIndex = 0;
         // Runs until every instanced object was spawned and then despawned, in spawn order,
         // waiting when the despawn loop catches up with spawning.
-        while (!allInstancedObjectsSpawned || spawnedObjectsIndex < spawnedObjects.Count) {
-            if (spawnedObjectsIndex >= spawnedObjects.Count)
+        while (!allInstancedObjectsSpawned || despawnedObjectsCount < spawnedObjects.Count) {
+            if (despawnedObjectsCount >= spawnedObjects.Count)
             {
                 yield return new WaitForSeconds (TimeBetweenSpawnChecks);
                 continue;
             }
 
-            Respawnable nextObjectToDespawn = spawnedObjects[spawnedObjectsIndex];
+            Respawnable nextObjectToDespawn = spawnedObjects[despawnedObjectsCount];
             float posXToDespawn = nextObjectToDespawn.transform.position.x - DestroyDistance;
             // Waits while the target is more than DestroyDistance to the +X side of the object;
             // since the world moves toward -X, this means until it is passed.
@@ -159,7 +166,7 @@ public class WorldPart : MonoBehaviour
 
             ObjectPool.Return<Respawnable>(ref nextObjectToDespawn, true);
 
-            ++spawnedObjectsIndex;
+            ++despawnedObjectsCount;
         }
 
         // The part returns itself to the pool only after the generator called Despawn and
@@ -169,6 +176,7 @@ public class WorldPart : MonoBehaviour
         }
 
         spawnedObjects.Clear();
+        despawnedObjectsCount = 0;
         
         WorldPart self = this;
         ObjectPool.Return<WorldPart>(ref self, true, transform);
@@ -178,7 +186,8 @@ public class WorldPart : MonoBehaviour
         allInstancedObjectsSpawned = false;
         
         Vector3 partPos = this.transform.position;
-        int idx = 0;
+        // Objects already spawned (a part brought back after fever) are not spawned again.
+        int idx = spawnedObjects.Count;
         // respawnsInfoList is sorted by descending X, so objects spawn in the order the target
         // reaches them.
         int objectCount = respawnsInfoList.Count;

@@ -1,0 +1,65 @@
+// The start: the engine's part and no more. It points the stand-ins at the Resources, data and
+// server folders, boots the game as its first scene would (the data tables through GameDatas, the
+// persistent GameController and GameState, the player's profile through the game's own loading
+// code), steps the frame loop and prints what the game holds.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using ServerStandIn;
+using UnityEngine;
+
+static class Program
+{
+    const string Usage = "usage: host [--data DIR] [--server DIR] [--resources DIR]";
+
+    static int Main(string[] args)
+    {
+        string data = null, server = null, resources = null;
+        for (int i = 0; i < args.Length; i += 2)
+        {
+            string value = i + 1 < args.Length ? args[i + 1] : null;
+            switch (value == null ? null : args[i])
+            {
+                case "--data": data = value; break;
+                case "--server": server = value; break;
+                case "--resources": resources = value; break;
+                default: Console.Error.WriteLine(Usage); return 2;
+            }
+        }
+
+        // A new empty data folder is a new player's.
+        Application.persistentDataPath = data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
+        if (resources != null)
+        {
+            Resources.RootFolder = resources;
+        }
+        GameServer.ResponseFolder = server;
+        Console.WriteLine("data folder: " + Application.persistentDataPath);
+        Console.WriteLine("server folder: " + (server ?? "none"));
+
+        // The tables, built from Resources on first touch, with setting.json applied on top.
+        Console.WriteLine("settings version: " + ConfigSetting.CurrentVersion);
+        foreach (PropertyInfo table in typeof(GameDatas).GetProperties(BindingFlags.Public | BindingFlags.Static))
+        {
+            Console.WriteLine("table " + table.Name + ": " + Describe(table.GetValue(null)));
+        }
+        EngineLoop.Step();
+        return 0;
+    }
+
+    /// <summary>What a table holds: the size of each of its collections.</summary>
+    static string Describe(object table)
+    {
+        if (table == null)
+        {
+            return "not loaded";
+        }
+        var sizes = table.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Select(f => new { Name = f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name, Value = f.GetValue(table) })
+            .Where(f => f.Value is ICollection || f.Value is IEnumerable && !(f.Value is string))
+            .Select(f => f.Name + " " + (f.Value is ICollection c ? c.Count : ((IEnumerable)f.Value).Cast<object>().Count()));
+        return string.Join(", ", sizes);
+    }
+}

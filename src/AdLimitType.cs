@@ -1,0 +1,7 @@
+/// <summary>
+/// How an advertisement's showings are limited.
+/// </summary>
+public enum AdLimitType
+{
+    Count,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of advertisement.
+/// </summary>
+public enum AdType
+{
+    splash,
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// The boss of a boss run. Weapons are aimed at its hit position. Its skills (the actions serving
+/// it) can be paused, pauses nesting; its attacks are told when it runs into the hero.
+/// </summary>
+public class BossEntity : ActiveBattleEntity
+{
+    public Transform hitPositionNode;
+
+    protected int skillPauses;
+
+    public Vector3 HitPosition
+    {
+        get { return hitPositionNode != null ? hitPositionNode.position : transform.position; }
+    }
+
+    /// <summary>
+    /// Pauses every skill serving the boss except the one given.
+    /// </summary>
+    public void PauseSkills(CompanionAction except)
+    {
+        skillPauses++;
+        CompanionAction.SetPausedFor(this, true, except);
+    }
+
+    public void ResumeSkills()
+    {
+        if (skillPauses > 0)
+        {
+            skillPauses--;
+        }
+        if (skillPauses == 0)
+        {
+            CompanionAction.SetPausedFor(this, false, null);
+        }
+    }
+
+    public override void EnemyEntityEncountered(BattleEntity entity)
+    {
+        base.EnemyEntityEncountered(entity);
+        if (entity is PlayerCharacter)
+        {
+            foreach (AttackAction attack in GetComponentsInChildren<AttackAction>())
+            {
+                attack.HitPlayer();
+            }
+        }
+    }
+}

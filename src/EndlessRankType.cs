@@ -1,0 +1,9 @@
+/// <summary>
+/// Settlement period of the endless-mode ranking.
+/// </summary>
+public enum EndlessRankType
+{
+    daily,
+    weekly,
+    monthly,
+}

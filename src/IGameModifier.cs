@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that changes how a run plays (a booster level change, a start bonus), kept by the
+/// ModifierController under its kind's tag.
+/// </summary>
+public interface IGameModifier
+{
+}

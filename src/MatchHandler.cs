@@ -1,0 +1,72 @@
+/// <summary>
+/// The matches' rankings. The profile keeps one per player.
+/// </summary>
+public class MatchHandler
+{
+    /// <summary>
+    /// The player's place in the current match's ranking; 0 while unranked.
+    /// </summary>
+    public int myRank;
+
+    public RankingInfo userRankEntry = new RankingInfo();
+
+    /// <summary>
+    /// The first three of the ranking, best first.
+    /// </summary>
+    public RankingInfo[] RankTopThree = new RankingInfo[0];
+
+    /// <summary>
+    /// Fetches the match ranking: {myRank, me, tops[]}, each entry {rank, userId, name, avatar,
+    /// country}. On success it is loaded before the callback gets true; on failure the callback
+    /// gets false and the ranking stays as it was.
+    /// </summary>
+    public void GetMatchTops(System.Action<bool> callback)
+    {
+        GenericRequest request = new GenericRequest("match/tops");
+        Singleton<GameController>.Instance.ServerHandler.DoRequest(request, (JSONObject json) =>
+        {
+            bool success = NetworkRequestHandler.CheckResponse(json);
+            if (success)
+            {
+                this.myRank = (int)json.GetNumber("myRank");
+                this.userRankEntry = ReadEntry(json.GetObject("me"));
+                this.RankTopThree = ReadEntries(json.GetArray("tops"), 3);
+            }
+            callback(success);
+        });
+    }
+
+    /// <summary>
+    /// A missing entry reads as a blank one.
+    /// </summary>
+    private static RankingInfo ReadEntry(JSONObject entry)
+    {
+        if (entry == null)
+        {
+            return new RankingInfo();
+        }
+        return new RankingInfo(entry.GetString("name"), (int)entry.GetNumber("userId"), (int)entry.GetNumber("rank"),
+            entry.GetString("avatar"), entry.GetString("country"));
+    }
+
+    /// <summary>
+    /// At most max entries, sorted by rank.
+    /// </summary>
+    private static RankingInfo[] ReadEntries(JSONArray entries, int max)
+    {
+        System.Collections.Generic.List<RankingInfo> list = new System.Collections.Generic.List<RankingInfo>();
+        if (entries != null)
+        {
+            foreach (JSONValue entry in entries)
+            {
+                list.Add(ReadEntry(entry.Obj));
+            }
+        }
+        list.Sort();
+        if (list.Count > max)
+        {
+            list.RemoveRange(max, list.Count - max);
+        }
+        return list.ToArray();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of tournament.
+/// </summary>
+public enum MatchType
+{
+    COIN,
+}

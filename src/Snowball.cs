@@ -1,0 +1,6 @@
+/// <summary>
+/// A snowball thrown at the boss; the boss arms it for the one hit it lands there.
+/// </summary>
+public class Snowball : DirectHitWeapon
+{
+}
