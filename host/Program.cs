@@ -45,8 +45,44 @@ static class Program
         {
             Console.WriteLine("table " + table.Name + ": " + Describe(table.GetValue(null)));
         }
+
+        // The persistent hub and the profile: a new player's, then the server's answer if there is one.
+        GameController controller = GameController.Instance;
+        GameState state = Singleton<GameState>.Instance;
+        if (server != null)
+        {
+            bool answered = false;
+            controller.ServerHandler.DoRequest(new GenericRequest(ProfilePath), json =>
+            {
+                answered = true;
+                Console.WriteLine("profile from the server: " + (NetworkRequestHandler.CheckResponseThenLoadGameState(json) ? "loaded" : "not loaded"));
+            });
+            while (!answered)
+            {
+                EngineLoop.Step();
+            }
+        }
         EngineLoop.Step();
+        PrintProfile(state);
         return 0;
+    }
+
+    /// <summary>The request that answers with the player's whole profile.</summary>
+    const string ProfilePath = "user/profile";
+
+    static void PrintProfile(GameState state)
+    {
+        Console.WriteLine("wallet: " + string.Join(", ", Enum.GetValues<Wallet.Currency>().Select(c => c + " " + state.Wallet.GetBalanceForCurrency(c))));
+        Console.WriteLine("hearts: " + state.GameTickets.GetCurrentAmountInStorage() + " (regenerating up to " + GameDatas.configs.maxHeartsGenerated + ")");
+        Console.WriteLine("cards: " + string.Join(", ", state.cardManage.GetAllCard().Select(c => c.cardId + " lv" + c.cardLv + " frags " + c.frags)));
+        Console.WriteLine("selected cards: " + string.Join(", ", state.CurrentCards) + "; boss cards: " + string.Join(", ", state.CurrentBossCards));
+        Console.WriteLine("bosses: " + string.Join(", ", state.bossManage.GetAllBoss().Select(b => b.bossId + " lv" + b.bossLv + " frags " + b.frags)) + "; equipped " + state.bossManage.equipBossId);
+        Console.WriteLine("characters: " + string.Join(", ", CharacterDefinitions.CharacterDefinitionsList
+            .Where(d => state.OwnedCharacters.GetCharacterLevel(d.id) > 0)
+            .Select(d => d.id + " lv" + state.OwnedCharacters.GetCharacterLevel(d.id) + " grade " + state.OwnedCharacters.GetCharacterGrade(d.id)))
+            + "; selected " + state.CurrentCharacter);
+        Console.WriteLine("main tasks: " + string.Join(", ", GameDatas.tasks.GetAllMainTasks().Select(t => t.taskId)) + "; unclaimed " + string.Join(", ", state.UnclaimMainTaskIds));
+        Console.WriteLine("achievements: " + string.Join(", ", AchievementManager.Instance.GetAchievements().Select(a => a.Id + " " + a.CurrentCount + (a.IsAchievementCompleted ? " done" : ""))));
     }
 
     /// <summary>What a table holds: the size of each of its collections.</summary>

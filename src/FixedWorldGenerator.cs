@@ -52,6 +52,10 @@ public class FixedWorldGenerator : WorldGenerator {
 		
 		if (currentPartIndex >= 0) {
 			int partIndexInCycle = currentPartIndex - levelData.fixedSegments.Length;
+			// Cycle segments are optional: a level without them ends after its fixed segments.
+			if (partIndexInCycle >= 0 && levelData.cycleSegments.Length == 0) {
+				return null;
+			}
 			// E.g. 3 fixed and 2 cycle segments: index 5 gives cycle (5-3)%2 = 0.
 			WorldPart part = partIndexInCycle < 0 ? levelData.fixedSegments[currentPartIndex] : levelData.cycleSegments[partIndexInCycle % levelData.cycleSegments.Length];
 			

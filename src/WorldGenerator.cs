@@ -213,6 +213,10 @@ public abstract class WorldGenerator : MonoBehaviour {
         while (worldEndX > requiredX)
         {
 			WorldPart newPart = GetNextPart();
+			// No next part: the world ends here.
+			if (newPart == null) {
+				break;
+			}
 			AddNextPart(newPart);
 			worldEndX = GetCurrentWorldEndX();
 		}

@@ -194,7 +194,7 @@ namespace UnityEngine
             return GetComponentInChildren<T>(false);
         }
 
-        /// <summary>Depth first, this object first; inactive objects are skipped unless asked for.</summary>
+        /// <summary>Depth first, this object first; inactive objects below it are skipped unless asked for.</summary>
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
@@ -232,9 +232,13 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        internal void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+        /// <summary>
+        /// The object searched from is always searched, active or not; below it, inactive objects
+        /// are skipped unless asked for.
+        /// </summary>
+        internal void CollectInChildren(Type type, bool includeInactive, List<Component> found, bool searchedFrom = true)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!includeInactive && !searchedFrom && !activeSelf)
             {
                 return;
             }
@@ -247,7 +251,7 @@ namespace UnityEngine
             }
             foreach (Transform child in transformComponent.children)
             {
-                child.gameObject.CollectInChildren(type, includeInactive, found);
+                child.gameObject.CollectInChildren(type, includeInactive, found, false);
             }
         }
 
