@@ -50,12 +50,12 @@ public class FadingCanvas : SceneSingletonRequireExisting<FadingCanvas>
     {
         switch (style)
         {
-        case FadeStyle.EaseIn:
-            return t * t;
-        case FadeStyle.EaseOut:
-            return 1.0f - (1.0f - t) * (1.0f - t);
-        default:
-            return t;
+            case FadeStyle.EaseIn:
+                return t * t;
+            case FadeStyle.EaseOut:
+                return 1.0f - (1.0f - t) * (1.0f - t);
+            default:
+                return t;
         }
     }
 }

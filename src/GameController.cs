@@ -229,8 +229,8 @@ public class GameController : Singleton<GameController>
 
     /// <summary>
     /// The run's end with its figures: the time is kept, the profile's best distance and score are
-    /// raised, an arena match is reported to the server, and the game goes back to the main menu
-    /// to show the result.
+    /// raised, an arena match is reported to the server, the run is announced over (RunEnded), and
+    /// the game goes back to the main menu to show the result.
     /// </summary>
     public void RunningDone(int destruction, int diamonds, int distance, int lolipops, float runTime, int score)
     {
@@ -251,13 +251,14 @@ public class GameController : Singleton<GameController>
             state.ArenaOffice.RequestEnd(distance, destruction, diamonds, lolipops, scoreExtra, coinExtra, score);
         }
 
+        Singleton<EventController>.Instance.EventOccurred(GameEvent.RunEnded, null);
         CurrentShotcut = MainMenuShotcut.Go2Balance;
         SceneToLoad = MainMenuSceneName;
     }
 
     /// <summary>
-    /// The player quit the run: an arena match counts as given up; the game goes back to the main
-    /// menu.
+    /// The player quit the run: an arena match counts as given up, the run is announced over
+    /// (RunEnded), and the game goes back to the main menu.
     /// </summary>
     public void RunningAborted()
     {
@@ -266,6 +267,7 @@ public class GameController : Singleton<GameController>
             Singleton<GameState>.Instance.ArenaOffice.RequestEnd(0, 0, 0, 0, scoreExtra, coinExtra, 0, true);
         }
 
+        Singleton<EventController>.Instance.EventOccurred(GameEvent.RunEnded, null);
         CurrentShotcut = MainMenuShotcut.None;
         SceneToLoad = MainMenuSceneName;
     }
@@ -284,18 +286,18 @@ public class GameController : Singleton<GameController>
     {
         switch (mode)
         {
-        case GameMode.Classic:
-            return WorldType.Classic;
-        case GameMode.Match:
-            return WorldType.Match;
-        case GameMode.Compete:
-        case GameMode.Practice:
-            return WorldType.Endless;
-        case GameMode.Exercise:
-        case GameMode.Tutorial:
-            return WorldType.Tutorial;
-        default:
-            return WorldType.Fixed;
+            case GameMode.Classic:
+                return WorldType.Classic;
+            case GameMode.Match:
+                return WorldType.Match;
+            case GameMode.Compete:
+            case GameMode.Practice:
+                return WorldType.Endless;
+            case GameMode.Exercise:
+            case GameMode.Tutorial:
+                return WorldType.Tutorial;
+            default:
+                return WorldType.Fixed;
         }
     }
 
