@@ -40,9 +40,9 @@ public class ClassicHandler
     }
 
     /// <summary>
-    /// A missing entry reads as a blank one.
+    /// A ranking entry of the server's answer; a missing entry reads as a blank one.
     /// </summary>
-    private static RankingInfo ReadEntry(JSONObject entry)
+    internal static RankingInfo ReadEntry(JSONObject entry)
     {
         if (entry == null)
         {
@@ -55,7 +55,7 @@ public class ClassicHandler
     /// <summary>
     /// At most max entries, sorted by rank.
     /// </summary>
-    private static RankingInfo[] ReadEntries(JSONArray entries, int max)
+    internal static RankingInfo[] ReadEntries(JSONArray entries, int max)
     {
         System.Collections.Generic.List<RankingInfo> list = new System.Collections.Generic.List<RankingInfo>();
         if (entries != null)

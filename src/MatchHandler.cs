@@ -29,44 +29,10 @@ public class MatchHandler
             if (success)
             {
                 this.myRank = (int)json.GetNumber("myRank");
-                this.userRankEntry = ReadEntry(json.GetObject("me"));
-                this.RankTopThree = ReadEntries(json.GetArray("tops"), 3);
+                this.userRankEntry = ClassicHandler.ReadEntry(json.GetObject("me"));
+                this.RankTopThree = ClassicHandler.ReadEntries(json.GetArray("tops"), 3);
             }
             callback(success);
         });
-    }
-
-    /// <summary>
-    /// A missing entry reads as a blank one.
-    /// </summary>
-    private static RankingInfo ReadEntry(JSONObject entry)
-    {
-        if (entry == null)
-        {
-            return new RankingInfo();
-        }
-        return new RankingInfo(entry.GetString("name"), (int)entry.GetNumber("userId"), (int)entry.GetNumber("rank"),
-            entry.GetString("avatar"), entry.GetString("country"));
-    }
-
-    /// <summary>
-    /// At most max entries, sorted by rank.
-    /// </summary>
-    private static RankingInfo[] ReadEntries(JSONArray entries, int max)
-    {
-        System.Collections.Generic.List<RankingInfo> list = new System.Collections.Generic.List<RankingInfo>();
-        if (entries != null)
-        {
-            foreach (JSONValue entry in entries)
-            {
-                list.Add(ReadEntry(entry.Obj));
-            }
-        }
-        list.Sort();
-        if (list.Count > max)
-        {
-            list.RemoveRange(max, list.Count - max);
-        }
-        return list.ToArray();
     }
 }

@@ -9,6 +9,10 @@ public class SceneSingletonRequireExisting<T> : MonoBehaviour where T : MonoBeha
 {
     private static T instance;
 
+    /// <summary>
+    /// True while a live (not destroyed) instance is registered or active in the scene; never
+    /// creates one.
+    /// </summary>
     public static bool DoesInstanceExist
     {
         get { return Find() != null; }
@@ -27,7 +31,7 @@ public class SceneSingletonRequireExisting<T> : MonoBehaviour where T : MonoBeha
         }
     }
 
-    private static T Find()
+    protected static T Find()
     {
         if (instance == null)
         {
