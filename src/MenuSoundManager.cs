@@ -20,13 +20,16 @@ public class MenuSoundManager : SoundManager<MenuSoundManager> {
     }
 
     /// <summary>
-    /// An unmute takes effect only once every earlier mute has been matched by one.
+    /// An unmute takes effect only once every earlier mute has been matched by one; the music stays
+    /// muted while the setting disables it.
     /// </summary>
     public override void SetMute(bool muteAll) {
         if(!muteAll) {
             muteCount--;
         }
         if(isMute && !muteAll) {
+            // Back down to the mute of the music setting, the menu sounds are heard again.
+            base.SetMute(true, muteCount > (GameController.Instance.MusicEnable ? 0 : 1));
             return;
         }
         
