@@ -36,6 +36,20 @@ public class BossEntity : ActiveBattleEntity
         }
     }
 
+    /// <summary>
+    /// The run hears of the boss's dying as it starts (IngameController.bossDie and its dying
+    /// sequence), so a revive offer or the hero's death no longer ends the run a second time.
+    /// </summary>
+    public override void StartDyingSequence(DamageSourceType reason, BattleEntity from)
+    {
+        if (SceneSingletonRequireExisting<IngameController>.DoesInstanceExist && SceneSingletonRequireExisting<IngameController>.Instance.BossInstance == this)
+        {
+            SceneSingletonRequireExisting<IngameController>.Instance.bossDie = true;
+            SceneSingletonRequireExisting<IngameController>.Instance.OnBossStartDyingSequence();
+        }
+        base.StartDyingSequence(reason, from);
+    }
+
     public override void EnemyEntityEncountered(BattleEntity entity)
     {
         base.EnemyEntityEncountered(entity);
