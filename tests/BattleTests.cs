@@ -1,0 +1,636 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issue 7: enemies, bosses, carriers and companions, each built in code on a small run scene (the
+/// IngameController with its player target, gap filler and a hero that follows the target) and
+/// driven by stepping the engine loop.
+/// </summary>
+public class BattleTests : IDisposable
+{
+    private IngameController ic;
+    private BoostablePlayerCharacter player;
+    private readonly List<KeyValuePair<GameEvent, object>> events = new List<KeyValuePair<GameEvent, object>>();
+
+    public void Dispose()
+    {
+        Singleton<EventController>.Instance.EventListeners -= OnEvent;
+        CharacterChanger.Instance = null;
+        EngineLoop.Reset();
+    }
+
+    // ---- contact combat ----
+
+    [Fact]
+    public void EnemyTouchingPlayerTradesDamageBothWays()
+    {
+        StartScene();
+        player.health = 3;
+        player.damage = 1;
+        int playerDamage = 0;
+        player.OnDamageListeners += (e, dmg, from, type) => playerDamage += dmg;
+        int died = 0;
+        ic.ActiveBattleEntityDiedListeners += (e, reason, from) => died++;
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(50, 0, 0));
+        enemy.damage = 1;
+        enemy.Respawn();
+        EngineLoop.Step();
+
+        enemy.transform.position = player.transform.position + new Vector3(0.5f, 0, 0);
+        EngineLoop.Step();
+
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Alive, player.VitalityStatus);
+        Assert.Equal(1, playerDamage);
+        Assert.Equal(1, died);
+    }
+
+    [Theory]
+    [InlineData(BattleEntity.DamageSourceType.Normal, 10, true)]
+    [InlineData(BattleEntity.DamageSourceType.OutOfScreen, 0, false)]
+    public void EnemyDeathScoresAndDispatchesEventsUnlessItLeftTheScreen(BattleEntity.DamageSourceType reason, int score, bool dispatched)
+    {
+        StartScene();
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(50, 0, 0));
+        enemy.scoreFromDestroying = 10;
+        enemy.scoreType = IngameCollectables.Enemy;
+        enemy.eventsToDispatchOnDeath = new[] { GameEvent.StompableKilled };
+        enemy.Respawn();
+
+        enemy.StartDyingSequence(reason, player);
+
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
+        Assert.Equal(score, ic.GetCollectedResourceCount(IngameCollectables.Enemy));
+        Assert.Equal(dispatched, events.Any(p => p.Key == GameEvent.StompableKilled));
+    }
+
+    // ---- rockets and the boss sled ----
+
+    [Fact]
+    public void RocketMeetsPlayerAtItsPlacedPointAndDiesWithHim()
+    {
+        StartScene();
+        MakeCamera();
+        RocketBattleEntity rocket = MakeRocket<RocketBattleEntity>(new Vector3(-100, 0, 0));
+        rocket.activationDistance = 1000f;
+        rocket.Respawn();
+        Assert.Equal(-200f, rocket.transform.position.x, 1);
+
+        float meetX = float.NaN;
+        for (int i = 0; i < 60 * 12 && float.IsNaN(meetX); i++)
+        {
+            EngineLoop.Step();
+            if (ic.playerTarget.transform.position.x <= -100f)
+            {
+                meetX = rocket.transform.position.x;
+            }
+        }
+        Assert.InRange(meetX, -101.5f, -98.5f);
+
+        player.Die(BattleEntity.DamageSourceType.Normal);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, rocket.VitalityStatus);
+    }
+
+    [Fact]
+    public void RecycledRocketKeepsOnePlayerDeathHandler()
+    {
+        StartScene();
+        RocketBattleEntity rocket = MakeRocket<RocketBattleEntity>(new Vector3(-100, 0, 0));
+        rocket.Respawn();
+        rocket.ForceDespawn();
+        rocket.transform.localPosition = new Vector3(-100, 0, 0);
+        rocket.Respawn();
+
+        Delegate handlers = (Delegate)typeof(BattleEntity).GetField("OnDeathListeners", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
+        Assert.Single(handlers.GetInvocationList());
+    }
+
+    [Fact]
+    public void BossSledDropsBombAfterItsDropDistance()
+    {
+        StartScene();
+        MakeCamera();
+        BossSledBattleEntity sled = MakeRocket<BossSledBattleEntity>(new Vector3(-100, 0, 0));
+        AddChild<SkeletonAnimation>("skel", sled.transform);
+        sled.dropAnimation = "drop";
+        sled.dropDistance = 20f;
+        sled.activationDistance = 1000f;
+        GameObject boomGo = new GameObject("boom");
+        boomGo.AddComponent<ActiveBattleEntity>();
+        boomGo.SetActive(false);
+        sled.boomPrototype = boomGo.GetComponent<ActiveBattleEntity>();
+        sled.Respawn();
+        float wokeX = sled.transform.position.x;
+
+        EngineLoop.Run(6f);
+
+        ActiveBattleEntity boom = UnityEngine.Object.FindObjectsOfType<ActiveBattleEntity>()
+            .SingleOrDefault(a => a.name.StartsWith("boom(") && a.gameObject.activeInHierarchy);
+        Assert.NotNull(boom);
+        Assert.True(boom.transform.position.x >= wokeX + 20f, "bomb dropped at " + boom.transform.position.x);
+    }
+
+    [Fact]
+    public void BossSledWokenWhileThePlayerIsCarriedDespawnsOnce()
+    {
+        StartScene();
+        BossSledBattleEntity sled = MakeRocket<BossSledBattleEntity>(Vector3.zero);
+        int despawns = 0;
+        sled.DespawnListeners += o => despawns++;
+        player.MakeCharacterCarried(true);
+
+        sled.Respawn();
+
+        Assert.Equal(1, despawns);
+    }
+
+    // ---- running enemy ----
+
+    [Fact]
+    public void RunningEnemyReachesItsPlacedPointWithThePlayer()
+    {
+        StartScene();
+        Camera cam = MakeCamera();
+        GameObject ground = new GameObject("ground");
+        ground.layer = LayerMask.NameToLayer("GroundLayer");
+        ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 10);
+        ground.transform.position = new Vector3(-100, -0.5f, 0);
+        GameObject go = new GameObject("runner");
+        go.transform.parent = new GameObject("part").transform;
+        go.transform.position = new Vector3(-100, 1, 0);
+        RunningBattleEntity runner = go.AddComponent<RunningBattleEntity>();
+        runner.frontDelegateTrigger = AddChild<DelegateTriggerEvents>("front", go.transform);
+        runner.underDelegateTrigger = AddChild<DelegateTriggerEvents>("under", go.transform);
+        runner.XOffSet = 20f;
+        runner.StartRunOffSet = 15f;
+        runner.gravity = 50f;
+        runner.jumpforce = 10f;
+        runner.walkAnimationName = "walk";
+        AddChild<SkeletonAnimation>("skel", go.transform);
+        runner.Respawn();
+        Assert.Equal(-120f, runner.transform.position.x, 1);
+
+        float meetX = float.NaN;
+        for (int i = 0; i < 60 * 11; i++)
+        {
+            Vector3 camPos = cam.transform.position;
+            camPos.x = ic.playerTarget.transform.position.x;
+            cam.transform.position = camPos;
+            EngineLoop.Step();
+            if (ic.playerTarget.transform.position.x <= -100f && float.IsNaN(meetX))
+            {
+                meetX = runner.transform.position.x;
+            }
+        }
+
+        Assert.InRange(meetX, -101.5f, -98.5f);
+        Assert.True(runner.GetComponent<my_characterController>().isGrounded, "runner off the ground at y " + runner.transform.position.y);
+    }
+
+    // ---- boss dash ----
+
+    [Fact]
+    public void BossDashesAtThePlayerAndStopsWhenItHitsHim()
+    {
+        StartScene();
+        ic.playerTarget.Paused = true;
+        player.health = 10;
+        player.damage = 0;
+        player.transform.position = Vector3.zero;
+        player.GetComponent<BoxCollider>().size = new Vector3(6, 6, 6);
+        GameObject go = new GameObject("boss");
+        go.transform.position = new Vector3(-30, 0, 0);
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        BossEntity boss = go.AddComponent<BossEntity>();
+        boss.health = 100;
+        BossSeekAttackAction dash = go.AddComponent<BossSeekAttackAction>();
+        dash.attackSpeed = 30f;
+        dash.attributes = new[] { 1f, 0f, 0f };
+        boss.WakeUp();
+        EngineLoop.Step();
+        dash.Activate(boss);
+
+        bool dashed = false;
+        float closest = float.NaN;
+        for (int i = 0; i < 60 * 3; i++)
+        {
+            EngineLoop.Step();
+            if (dash.IsActionOverridingMovement)
+            {
+                dashed = true;
+                closest = Math.Abs(boss.transform.position.x);
+            }
+            else if (dashed)
+            {
+                break;
+            }
+        }
+
+        Assert.True(dashed);
+        Assert.InRange(closest, 2f, 4f);
+        Assert.False(dash.IsActionOverridingMovement);
+    }
+
+    // ---- carriers ----
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CarrierLiftsCarriesAtCarrySpeedAndDropsThePlayerWithTheSpeedRestored(bool running)
+    {
+        StartScene();
+        var (node, activate, deactivate) = MakeCarrier(running);
+        Transform oldParent = player.transform.parent;
+        EngineLoop.Step();
+
+        activate();
+        EngineLoop.Run(1f);
+        Assert.Same(node.transform, player.transform.parent);
+        Assert.Equal(OwnSideRunningBattleEntity.CharacterState.Carried, player.CurrentState);
+        Assert.True(player.Invincible && player.IsReservedForCarrying);
+        Assert.Equal(40f, ic.playerTarget.CurrentActualMoveSpeedInSeconds, 2);
+
+        deactivate();
+        EngineLoop.Run(3f);
+        Assert.Same(oldParent, player.transform.parent);
+        Assert.Equal(OwnSideRunningBattleEntity.CharacterState.Running, player.CurrentState);
+        Assert.False(player.Invincible || player.IsReservedForCarrying);
+        Assert.Equal(0f, ic.playerTarget.GetTemporarySpeedModifier(), 2);
+        Assert.Equal(10f, ic.playerTarget.CurrentActualMoveSpeedInSeconds, 2);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CarrierThatGivesUpOnADyingPlayerFreesHisReservation(bool running)
+    {
+        StartScene();
+        var (node, activate, deactivate) = MakeCarrier(running);
+        EngineLoop.Step();
+        player.IsReservedForCarrying = true;
+        activate();
+        EngineLoop.Step();
+        player.StartDyingSequence(BattleEntity.DamageSourceType.Normal, null);
+        player.IsReservedForCarrying = false;
+
+        EngineLoop.Run(0.5f);
+
+        Assert.False(player.IsReservedForCarrying);
+        Assert.NotSame(node.transform, player.transform.parent);
+    }
+
+    // ---- gap saver ----
+
+    [Fact]
+    public void GapSaverCatchesOneFallPerCooldown()
+    {
+        StartScene();
+        GameObject go = new GameObject("saver");
+        go.transform.position = new Vector3(5, 5, 0);
+        GapSaver saver = go.AddComponent<GapSaver>();
+        saver.sidedWith = BattleEntity.Side.Player;
+        saver.saverAnimation = "save";
+        saver.flyingAnimation = "fly";
+        AddChild<SkeletonAnimation>("skel", go.transform);
+        SaverLogic logic = go.AddComponent<SaverLogic>();
+        logic.playerPosition = new GameObject("hold").transform;
+        logic.playerPosition.parent = go.transform;
+        GapSaveAction action = go.AddComponent<GapSaveAction>();
+        action.saverLogic = logic;
+        action.flightExtendTime = 0.5f;
+        action.flyBackTime = 2f;
+        action.attributes = new[] { 6f, 0f, 0f };
+        player.health = 5;
+        EngineLoop.Step();
+        saver.StartRunning();
+
+        Assert.False(player.TakeDamage(1, null, BattleEntity.DamageSourceType.Gap));
+        Assert.True(player.hasSaved);
+        EngineLoop.Run(4f);
+        Assert.NotSame(logic.playerPosition, player.transform.parent);
+        Assert.False(player.IsReservedForCarrying);
+
+        Assert.True(player.TakeDamage(1, null, BattleEntity.DamageSourceType.Gap));
+        EngineLoop.Run(10f);
+        Assert.False(player.TakeDamage(1, null, BattleEntity.DamageSourceType.Gap));
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Alive, player.VitalityStatus);
+    }
+
+    // ---- companions ----
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AttractCompanionPullsOnlyItsKind(bool powerups)
+    {
+        StartScene();
+        GameObject go = new GameObject("magnet");
+        go.transform.position = new Vector3(0, 5, 0);
+        AttractCollectablesCompanion companion;
+        if (powerups)
+        {
+            companion = go.AddComponent<AttractPowerupsCompanion>();
+        }
+        else
+        {
+            AttractResourcesCompanion resources = go.AddComponent<AttractResourcesCompanion>();
+            resources.collectableTypeToAttract = IngameCollectables.Diamond;
+            companion = resources;
+        }
+        companion.sidedWith = BattleEntity.Side.Player;
+        companion.attractor = go.AddComponent<AttractCollectable>();
+        PowerupCollectable powerup = MakeCollectable<PowerupCollectable>("powerup", new Vector3(-8, 3, 0));
+        CollectableResource diamond = MakeCollectable<CollectableResource>("diamond", new Vector3(-8, -3, 0));
+        CollectableResource gem = MakeCollectable<CollectableResource>("gem", new Vector3(8, 3, 0));
+        gem.ingameCollectables = IngameCollectables.Gem;
+        EngineLoop.Step();
+
+        companion.StartRunning();
+        EngineLoop.Run(1f);
+
+        Assert.Equal(!powerups, powerup.gameObject.activeSelf);
+        Assert.Equal(powerups, diamond.gameObject.activeSelf);
+        Assert.True(gem.gameObject.activeSelf);
+        Assert.Equal(powerups ? 0 : 1, ic.GetCollectedResourceCount(IngameCollectables.Diamond));
+        Assert.False(companion.TakeDamage(5, null, BattleEntity.DamageSourceType.Normal));
+    }
+
+    [Fact]
+    public void HornetWithoutWindUpClipKillsAnEnemyInRangeAndFliesBack()
+    {
+        StartScene();
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
+        enemy.Respawn();
+        FlyingCompanion hornet = MakeCompanion("hornet", null);
+        SeekAttackAction seek = hornet.gameObject.AddComponent<SeekAttackAction>();
+        seek.attackRadius = 30f;
+        seek.attributes = new[] { 1f, 0f, 0f };
+        EngineLoop.Step();
+
+        hornet.StartRunning();
+        EngineLoop.Run(2f);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
+        Assert.Contains(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.HornetAttack));
+
+        EngineLoop.Run(4f);
+        Assert.False(seek.IsActionOverridingMovement);
+    }
+
+    [Fact]
+    public void CatchAndThrowKillsTheEnemyAndFlingsItsCopyAsAPlayerWeapon()
+    {
+        StartScene();
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
+        enemy.health = 3;
+        enemy.Respawn();
+        FlyingCompanion catcher = MakeCompanion("catcher", null);
+        SeekCatchAction act = catcher.gameObject.AddComponent<SeekCatchAction>();
+        act.attackRadius = 30f;
+        act.flySpeed = 20f;
+        act.flyDistance = 30f;
+        act.flyDir = new Vector3(-1, 0, 0);
+        act.attributes = new[] { 1f, 0f, 3f };
+        EngineLoop.Step();
+
+        catcher.StartRunning();
+        EngineLoop.Run(2f);
+
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
+        DirectHitWeapon weapon = Assert.Single(UnityEngine.Object.FindObjectsOfType<DirectHitWeapon>());
+        Assert.Equal(BattleEntity.Side.Player, weapon.sidedWith);
+        Assert.Equal(300, weapon.damage);
+        Assert.Equal(LayerMask.NameToLayer("PlayerWeapon"), weapon.gameObject.layer);
+        Assert.Null(weapon.GetComponent<ActiveBattleEntity>());
+        Assert.True(weapon.GetComponent<Rigidbody>().velocity.x < 0f);
+    }
+
+    [Fact]
+    public void WitchTurnsAnEnemyIntoASheepOnHerSpineEvent()
+    {
+        StartScene();
+        CharacterChanger changer = AddChild<CharacterChanger>("changer", null);
+        changer.enemyAnimalList.Add(AddChild<SkeletonAnimation>("sheep", null));
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
+        SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
+        enemy.Respawn();
+        FlyingCompanion witch = MakeCompanion("witch", Asset("attack", "sheep"));
+        ChangeEnemyAttack act = witch.gameObject.AddComponent<ChangeEnemyAttack>();
+        act.attackRadius = 30f;
+        act.attackAnimation = "attack";
+        act.attributes = new[] { 1f, 2f, 0f };
+        EngineLoop.Step();
+
+        witch.StartRunning();
+        EngineLoop.Run(1.5f);
+
+        Assert.NotSame(own, enemy.AnimationTarget);
+        Assert.True(enemy.IsDisarmed);
+        Assert.Contains(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.WitchSheep));
+    }
+
+    [Fact]
+    public void CatFillsTheGapsOnHerThrowEvent()
+    {
+        StartScene();
+        ic.gapFillController.gapFiller = new GameObject("filler");
+        ic.gapFillController.gapFiller.SetActive(false);
+        FlyingCompanion cat = MakeCompanion("cat", Asset("throwAnim", "throw"));
+        FillGap act = cat.gameObject.AddComponent<FillGap>();
+        act.attackAnimation = "throwAnim";
+        act.attributes = new[] { 1f, 0f, 0f };
+        EngineLoop.Step();
+
+        cat.StartRunning();
+        EngineLoop.Run(1.5f);
+
+        Assert.True(ic.gapFillController.gapFiller.activeSelf);
+        Assert.Single(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.CatFillGap));
+    }
+
+    [Fact]
+    public void EntityTurnedIntoAnAnimalIsHarmlessThenGetsItsOwnLookBack()
+    {
+        StartScene();
+        CharacterChanger changer = AddChild<CharacterChanger>("changer", null);
+        SkeletonAnimation sheep = AddChild<SkeletonAnimation>("sheep", null);
+        sheep.gameObject.SetActive(false);
+        changer.enemyAnimalList.Add(sheep);
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(30, 0, 0));
+        SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
+        enemy.Respawn();
+        EngineLoop.Step();
+
+        enemy.ChangeToAnimal(1f);
+        SkeletonAnimation animal = enemy.AnimationTarget;
+        Assert.NotSame(own, animal);
+        Assert.Same(enemy.transform, animal.transform.parent);
+        Assert.False(own.gameObject.activeSelf);
+        Assert.Equal(0, enemy.ActualDamage);
+
+        EngineLoop.Run(0.5f);
+        enemy.ChangeToAnimal(1f);
+        Assert.Same(animal, enemy.AnimationTarget);
+
+        EngineLoop.Run(1.2f);
+        Assert.Same(own, enemy.AnimationTarget);
+        Assert.True(own.gameObject.activeSelf);
+        Assert.Same(enemy.transform, own.transform.parent);
+        Assert.False(enemy.IsDisarmed);
+        Assert.True(animal == null, "the animal copy is destroyed");
+    }
+
+    // ---- the scene ----
+
+    /// <summary>
+    /// A clear scene with the run's controller, a target running toward -x at 10 per second and a
+    /// hero following it; score tracking on and game events recorded.
+    /// </summary>
+    private void StartScene()
+    {
+        EngineLoop.Reset();
+        AddChild<GameSoundManager>("sound", null);
+        ic = AddChild<IngameController>("ingame", null);
+        ic.playerSpawnNode = new GameObject("spawn").transform;
+        ic.playerTarget = AddChild<PlayerTarget>("target", null);
+        ic.gapFillController = AddChild<GapFillController>("gapfill", null);
+        ic.speedPerLevel = new[] { 10f };
+        GameObject hero = new GameObject("hero");
+        hero.AddComponent<BoxCollider>();
+        player = hero.AddComponent<BoostablePlayerCharacter>();
+        player.sidedWith = BattleEntity.Side.Player;
+        player.heroVisuals = new GameObject("heroVisuals");
+        player.heroVisuals.transform.parent = hero.transform;
+        hero.AddComponent<PlayerController>();
+        ic.SetPlayerHero(player);
+        player.StartRunning();
+        ic.playerTarget.CurrentRunSpeed = 10f;
+        ic.playerTarget.Paused = false;
+        typeof(IngameController).GetField("tracking", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ic, true);
+        Singleton<EventController>.Instance.EventListeners -= OnEvent;
+        Singleton<EventController>.Instance.EventListeners += OnEvent;
+        EngineLoop.Step();
+    }
+
+    private void OnEvent(GameEvent e, object data)
+    {
+        events.Add(new KeyValuePair<GameEvent, object>(e, data));
+    }
+
+    private static T AddChild<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent;
+        }
+        return go.AddComponent<T>();
+    }
+
+    private static Camera MakeCamera()
+    {
+        Camera cam = AddChild<Camera>("camera", null);
+        cam.gameObject.tag = "MainCamera";
+        cam.orthographicSize = 10f;
+        return cam;
+    }
+
+    private static ActiveBattleEntity MakeEnemy(string name, Vector3 position)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.layer = LayerMask.NameToLayer("EnemyLayer");
+        ActiveBattleEntity enemy = go.AddComponent<ActiveBattleEntity>();
+        enemy.sidedWith = BattleEntity.Side.Enemy;
+        return enemy;
+    }
+
+    /// <summary>A rocket placed at localPosition in a world part.</summary>
+    private static T MakeRocket<T>(Vector3 localPosition) where T : RocketBattleEntity
+    {
+        GameObject go = new GameObject("rocket");
+        go.transform.parent = new GameObject("part").transform;
+        go.transform.localPosition = localPosition;
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>A Carrier or a RunningCarrier under the controller: its carrier node, Activate and Deactivate.</summary>
+    private (GameObject node, Action activate, Action deactivate) MakeCarrier(bool running)
+    {
+        GameObject go = new GameObject("carrier");
+        go.transform.parent = ic.transform;
+        AddChild<SkeletonAnimation>("skeleton", go.transform);
+        GameObject node = new GameObject("node");
+        node.transform.parent = go.transform;
+        GameObject visuals = new GameObject("visuals");
+        visuals.transform.parent = go.transform;
+        if (running)
+        {
+            RunningCarrier c = go.AddComponent<RunningCarrier>();
+            c.carrierNode = node;
+            c.visualsParent = visuals;
+            c.RunAnimationName = "run";
+            c.RunAnimationName2 = "run2";
+            c.walkAnimation = "run";
+            c.carrySpeed = 40f;
+            c.flightAcceleration = 200f;
+            c.arrivalTime = 0.2f;
+            c.departTime = 0.2f;
+            c.sidedWith = BattleEntity.Side.Player;
+            return (node, () => c.Activate(), () => c.Deactivate());
+        }
+        Carrier carrier = go.AddComponent<Carrier>();
+        carrier.carrierNode = node;
+        carrier.visualsParent = visuals;
+        carrier.flyAnimationName = "fly";
+        carrier.carryAnimationName = "carry";
+        carrier.carrySpeed = 40f;
+        carrier.flightAcceleration = 200f;
+        carrier.arrivalTime = 0.2f;
+        carrier.departTime = 0.2f;
+        return (node, () => carrier.Activate(), () => carrier.Deactivate());
+    }
+
+    private static T MakeCollectable<T>(string name, Vector3 position) where T : Collectable
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        T collectable = go.AddComponent<T>();
+        collectable.Respawn();
+        return collectable;
+    }
+
+    /// <summary>A player-side flying companion above the hero, with a skeleton of the given data.</summary>
+    private static FlyingCompanion MakeCompanion(string name, SkeletonDataAsset asset)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = new Vector3(0, 5, 0);
+        FlyingCompanion companion = go.AddComponent<FlyingCompanion>();
+        companion.sidedWith = BattleEntity.Side.Player;
+        companion.damage = 1;
+        AddChild<SkeletonAnimation>("skel", go.transform).skeletonDataAsset = asset;
+        return companion;
+    }
+
+    /// <summary>Skeleton data with one half-second animation that fires a Spine event at 0.2 s.</summary>
+    private static SkeletonDataAsset Asset(string animation, string spineEvent)
+    {
+        var asset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+        asset.animations = new[]
+        {
+            new SkeletonDataAsset.AnimationDefinition
+            {
+                name = animation,
+                duration = 0.5f,
+                events = new[] { new SkeletonDataAsset.EventKey { name = spineEvent, time = 0.2f } },
+            },
+        };
+        return asset;
+    }
+}
