@@ -65,11 +65,6 @@ public class PlayerTarget : MonoBehaviour
         temporarySpeedModifier += speed;
     }
 
-    public void SetTemporarySpeedModifier(float speed)
-    {
-        temporarySpeedModifier = speed;
-    }
-
     public Vector3 GetTargetPosition()
     {
         return (targetTransform != null ? targetTransform : transform).position;

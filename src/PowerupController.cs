@@ -29,12 +29,6 @@ public class PowerupController : SceneSingleton<PowerupController>
         return timeLeft.ContainsKey(type);
     }
 
-    public float GetTimeLeft(Powerup.powerType type)
-    {
-        float left;
-        return timeLeft.TryGetValue(type, out left) ? left : 0.0f;
-    }
-
     public void SpawnPowerup(Powerup.powerType type)
     {
         if (!SceneSingletonRequireExisting<IngameController>.DoesInstanceExist)

@@ -18,13 +18,6 @@ public class SpeedupTransitionController : SceneSingleton<SpeedupTransitionContr
 
     public Theme CurrentTheme { get; private set; }
 
-    public bool IsInTransition
-    {
-        get { return runningTransitions > 0; }
-    }
-
-    private int runningTransitions;
-
     /// <summary>
     /// onTransitionDone may be null (a change without speed-up).
     /// </summary>
@@ -42,9 +35,7 @@ public class SpeedupTransitionController : SceneSingleton<SpeedupTransitionContr
 
     private IEnumerator Transition(System.Action onTransitionDone, Theme theme, int request)
     {
-        ++runningTransitions;
         yield return new WaitForSeconds(transitionTime);
-        --runningTransitions;
 
         if (request == requestCount)
         {

@@ -122,12 +122,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getPitch(out float pitch)
-        {
-            pitch = this.pitch;
-            return valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setVolume(float volume)
         {
             if (!valid)

@@ -64,7 +64,6 @@ namespace UnityEngine
                 float m10 = 2f * (x * y + w * z);
                 float m11 = 1f - 2f * (x * x + z * z);
                 float m00 = 1f - 2f * (y * y + z * z);
-                float m01 = 2f * (x * y - w * z);
                 float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f));
                 float ey;
                 float ez;

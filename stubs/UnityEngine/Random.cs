@@ -1,15 +1,10 @@
 // Stand-in for Unity's engine (UnityEngine.Random), not rebuilt: a plain version that lets the game's scripts run on .NET.
 namespace UnityEngine
 {
-    /// <summary>The engine's random numbers; InitState makes a run repeatable.</summary>
+    /// <summary>The engine's random numbers.</summary>
     public static class Random
     {
-        private static System.Random generator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
+        private static readonly System.Random generator = new System.Random();
 
         /// <summary>An int from min (included) to max (excluded); min when max is not above it.</summary>
         public static int Range(int min, int max)

@@ -29,15 +29,6 @@ namespace UnityEngine
             get { return heightValue; }
         }
 
-        /// <summary>Sets one pixel; (0, 0) is the lower left corner, as in the engine.</summary>
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < widthValue && y < heightValue)
-            {
-                pixels[y * widthValue + x] = color;
-            }
-        }
-
 
         /// <summary>The pixels as a PNG file (8-bit RGBA, top row first).</summary>
         public byte[] EncodeToPNG()

@@ -31,7 +31,6 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
     }
 
     [RequireComponent(typeof(RectTransform))]

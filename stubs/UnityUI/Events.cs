@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();

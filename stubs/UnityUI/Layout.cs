@@ -58,6 +58,5 @@ namespace UnityEngine.UI
     {
         /// <summary>-1 means not set.</summary>
         public float preferredHeight = -1f;
-        public float preferredWidth = -1f;
     }
 }
