@@ -45,7 +45,7 @@ public class BasicCardInfo: MonoBehaviour
         Definition = def;
 
         if (nameText != null)
-        nameText.text = Translatable.GetTranslation(def.Name); // Mended: Name is a translation key (as the other screens read it), shown untranslated.
+        nameText.text = Translatable.GetTranslation(def.Name); // Name is a translation key, as the other screens read it.
 
         SetupDescription(level);
 

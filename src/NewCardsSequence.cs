@@ -154,7 +154,6 @@ public class NewCardsSequence : BasicInputReceiver
                 case CardDefinition.CardType.Common:
                 case CardDefinition. CardType.Rare:
                 case CardDefinition.CardType.Epic:
-                    // Mended: these types took the Ultimate stone, leaving the CommonRareEpic one unused.
                     unopenedCardPrototype = unopenedCardPrototypeCommonRareEpic;
                     break;
             }

@@ -61,7 +61,7 @@ public class UI_Activity : SceneSingletonRequireExisting<UI_Activity>
         if (activities.Count <= 0)
         {
             activityDescription.SetTranslate("UI.ActivityPanel.NoActivity");
-            // Mended: the goal rows of the page shown before stayed visible under the empty message.
+            // The goal rows of the page shown before are hidden under the empty message.
             foreach (var c in contents)
                 c.gameObject.SetActive(false);
             return;
@@ -736,7 +736,7 @@ public class BagShowModelManage : MonoBehaviour
             {
                 petName = temp.PrefabName;
             }
-            // Mended: the weapon slot is Item (as in CreateModel and the card bag), not Equip.
+            // The weapon slot is Item, as in CreateModel and the card bag.
             else if (temp.Slot == CardDefinition.CardSlot.Item)
             {
                 currentEquipId = temp.ID;
@@ -779,7 +779,7 @@ public class BagShowModelManage : MonoBehaviour
             {
                 petName = cardDef.PrefabName;
             }
-            // Mended: the weapon slot is Item, not Equip.
+            // The weapon slot is Item.
             else if (cardDef.Slot == CardDefinition.CardSlot.Item)
             {
                 currentEquipId = cardDef.ID;
@@ -828,7 +828,7 @@ public class BagShowModelManage : MonoBehaviour
         {
             case CardDefinition.CardSlot.Mount:
                 Destroy(mount);
-                // Mended: the removed mount's name was kept as built, so equipping it again skipped the rebuild.
+                // The removed mount is forgotten, so equipping it again rebuilds it.
                 lastmountName = string.Empty;
                 if (hero != null)
                 {
@@ -840,11 +840,11 @@ public class BagShowModelManage : MonoBehaviour
                 }
                 break;
             case CardDefinition.CardSlot.Pet:
-                // Mended: the removed pet's name was kept as built, so equipping it again skipped the rebuild.
+                // The removed pet is forgotten, so equipping it again rebuilds it.
                 petName = lastpetName = string.Empty;
                 Destroy(pet);
                 break;
-            // Mended: the weapon slot is Item, not Equip.
+            // The weapon slot is Item.
             case CardDefinition.CardSlot.Item:
                 DestroyEquip();
                 currentEquipId =string.Empty;
