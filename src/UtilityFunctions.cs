@@ -194,10 +194,7 @@ public static class UtilityFunctions
     {
         for (int i = list.Count - 1; i > 0; --i)
         {
-            int j = UnityEngine.Random.Range(0, i + 1);
-            T swap = list[i];
-            list[i] = list[j];
-            list[j] = swap;
+            list.Swap(i, UnityEngine.Random.Range(0, i + 1));
         }
     }
 
