@@ -324,4 +324,28 @@ public abstract class BattleEntity : Respawnable
     protected virtual void OnDrawGizmos()
     {
     }
+
+    private int skillPauses;
+
+    /// <summary>
+    /// Pauses every skill serving this entity (the actions it is served by) except the one given;
+    /// pauses nest, and skills resume when the last one is released.
+    /// </summary>
+    public void PauseSkills(CompanionAction except)
+    {
+        skillPauses++;
+        CompanionAction.SetPausedFor(this, true, except);
+    }
+
+    public void ResumeSkills()
+    {
+        if (skillPauses > 0)
+        {
+            skillPauses--;
+        }
+        if (skillPauses == 0)
+        {
+            CompanionAction.SetPausedFor(this, false, null);
+        }
+    }
 }

@@ -18,8 +18,6 @@ public class BoostablePlayerCharacter : PlayerCharacter
     /// </summary>
     public bool hasSaved = false;
 
-    protected int skillPauses;
-
     /// <summary>
     /// Free revives the hero's skills have granted; one is used before any paid revive is offered.
     /// </summary>
@@ -59,26 +57,5 @@ public class BoostablePlayerCharacter : PlayerCharacter
     public void ReleasePlayerBySpiderNet()
     {
         isTrappedBySpiderNet = false;
-    }
-
-    /// <summary>
-    /// Pauses every skill serving the hero except the one given.
-    /// </summary>
-    public void PauseSkills(CompanionAction except)
-    {
-        skillPauses++;
-        CompanionAction.SetPausedFor(this, true, except);
-    }
-
-    public void ResumeSkills()
-    {
-        if (skillPauses > 0)
-        {
-            skillPauses--;
-        }
-        if (skillPauses == 0)
-        {
-            CompanionAction.SetPausedFor(this, false, null);
-        }
     }
 }

@@ -8,32 +8,9 @@ public class BossEntity : ActiveBattleEntity
 {
     public Transform hitPositionNode;
 
-    protected int skillPauses;
-
     public Vector3 HitPosition
     {
         get { return hitPositionNode != null ? hitPositionNode.position : transform.position; }
-    }
-
-    /// <summary>
-    /// Pauses every skill serving the boss except the one given.
-    /// </summary>
-    public void PauseSkills(CompanionAction except)
-    {
-        skillPauses++;
-        CompanionAction.SetPausedFor(this, true, except);
-    }
-
-    public void ResumeSkills()
-    {
-        if (skillPauses > 0)
-        {
-            skillPauses--;
-        }
-        if (skillPauses == 0)
-        {
-            CompanionAction.SetPausedFor(this, false, null);
-        }
     }
 
     /// <summary>
