@@ -268,6 +268,11 @@ public class GameState : Singleton<GameState>
     /// </summary>
     public void LoadDataFromJson(JSONObject response) {
 
+        // The player's id (the profile answer's), set before anything else is loaded.
+        if (response.ContainsKey("userId")) {
+            GameController.Instance.UserID = (int)response.GetNumber("userId");
+        }
+
         LoadCardDealData(response);
 
         if (response.ContainsKey("ownedConsumables")) {

@@ -159,13 +159,13 @@ public class SoundSocialTests
     // ---- analytics ----
 
     [Fact]
-    public void CurrencyReportFromGameStateReachesAnalyticsWithThePlayerId()
+    public void CurrencyReportFromGameStateReachesAnalyticsWithThePlayerIdOfTheProfile()
     {
         EngineLoop.Reset();
         int savedId = GameController.Instance.UserID;
-        GameController.Instance.UserID = 4242;
         try
         {
+            Assert.True(NetworkRequestHandler.CheckResponseThenLoadGameState(Monsu.JSON.JSONObject.Parse("{\"userId\":4242}")));
             GameState state = Singleton<GameState>.Instance;
             state.SendMiscDataAnalyticDatas();
 
