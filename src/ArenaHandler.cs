@@ -302,8 +302,8 @@ public class ArenaHandler
         pairs.Add(Pair.Of<string, JSONValue>("diamonds", new JSONValue((double)eventCollectorInGame.GetDiamondsCollectCount())));
         pairs.Add(Pair.Of<string, JSONValue>("buildingBroken", new JSONValue((double)eventCollectorInGame.GetBuildingDestroyedCount())));
         GenericRequest genericRequest = new GenericRequest("pvp/level/end", pairs);
-        // The analytics event exists only after a successful RequestStart, so ending a LocalStart
-        // match fails here.
+        // The analytics event exists only after a successful RequestStart; a LocalStart match ends
+        // through LocalEnd instead.
         this.currentPVPEvent.SetInfo(finalScore, distance, lastRunTime);
         this.currentPVPEvent.SetResultAndSend(result);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {

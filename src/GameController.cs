@@ -215,10 +215,16 @@ public class GameController : Singleton<GameController>
 
     /// <summary>
     /// Starts the run chosen on the checkpoint screen: the selected level (pveHandler.SelectLevel:
-    /// [0] difficulty, [1] map, [2] level) and the world of the current game mode.
+    /// [0] difficulty, [1] map, [2] level) and the world of the current game mode. An arena match
+    /// starts through the arena, which starts the run once the server accepts it.
     /// </summary>
     public void BeginGame()
     {
+        if (CurrentGameMode == GameMode.Compete)
+        {
+            Singleton<GameState>.Instance.ArenaOffice.RequestStart();
+            return;
+        }
         int[] selected = Singleton<GameState>.Instance.pveHandler.SelectLevel;
         GameInitializer.currentDiffIndex = selected[0];
         GameInitializer.currentRegionIndex = selected[1];
@@ -229,8 +235,8 @@ public class GameController : Singleton<GameController>
 
     /// <summary>
     /// The run's end with its figures: the time is kept, the profile's best distance and score are
-    /// raised, an arena match is reported to the server, the run is announced over (RunEnded), and
-    /// the game goes back to the main menu to show the result.
+    /// raised, an arena match is reported to the server (a practice one ends locally), the run is
+    /// announced over (RunEnded), and the game goes back to the main menu to show the result.
     /// </summary>
     public void RunningDone(int destruction, int diamonds, int distance, int lolipops, float runTime, int score)
     {
@@ -250,6 +256,10 @@ public class GameController : Singleton<GameController>
         {
             state.ArenaOffice.RequestEnd(distance, destruction, diamonds, lolipops, scoreExtra, coinExtra, score);
         }
+        else if (CurrentGameMode == GameMode.Practice)
+        {
+            state.ArenaOffice.LocalEnd();
+        }
 
         Singleton<EventController>.Instance.EventOccurred(GameEvent.RunEnded, null);
         CurrentShotcut = MainMenuShotcut.Go2Balance;
@@ -257,14 +267,19 @@ public class GameController : Singleton<GameController>
     }
 
     /// <summary>
-    /// The player quit the run: an arena match counts as given up, the run is announced over
-    /// (RunEnded), and the game goes back to the main menu.
+    /// The player quit the run: its time is kept, an arena match counts as given up (a practice one
+    /// ends locally), the run is announced over (RunEnded), and the game goes back to the main menu.
     /// </summary>
     public void RunningAborted()
     {
+        LastRunTime = SceneSingletonRequireExisting<IngameController>.Instance.runTimer.RunTime;
         if (CurrentGameMode == GameMode.Compete)
         {
             Singleton<GameState>.Instance.ArenaOffice.RequestEnd(0, 0, 0, 0, scoreExtra, coinExtra, 0, true);
+        }
+        else if (CurrentGameMode == GameMode.Practice)
+        {
+            Singleton<GameState>.Instance.ArenaOffice.LocalEnd();
         }
 
         Singleton<EventController>.Instance.EventOccurred(GameEvent.RunEnded, null);

@@ -450,17 +450,17 @@ public class ProfileTests : IDisposable
     [InlineData(true, 1300f, false, 0)]   // killed after twenty minutes
     [InlineData(false, 600f, false, 0)]
     [InlineData(true, 600f, true, -1)]    // given up
-    public void ArenaMatchRunsThroughTheServerAndIsWonOnlyByABossKillInsideTwentyMinutes(bool bossKilled, float runSeconds, bool quit, int result)
+    public void ArenaMatchFromTheReadyScreenRunsThroughTheServerAndIsWonOnlyByABossKillInsideTwentyMinutes(bool bossKilled, float runSeconds, bool quit, int result)
     {
         Serve(("pvp/match", MatchAnswer), ("pvp/level/start", "{'timeStamp':'T42'}"),
             ("pvp/level/end", "{'coinDelta':100,'rankDelta':2,'gameState':{'COINS':100}}"));
         Loading loading = InScene<Loading>();
         ArenaHandler arena = MatchedArena();
         Assert.Equal(new[] { 1, 3, 5 }, arena.NearbyPlayers.Select(p => p.rankInfo.rank));
-        Assert.Equal("me", arena.CurrentPlayerRank.name);
+        Assert.Equal("me", arena.CurrentPlayerRank.name);   // user 7, the profile's id
         Assert.Equal(("anubis", 2, 3), (arena.CurrentOpponent.bossId, arena.CurrentOpponent.bossLevel, arena.CurrentOpponent.bossCards["cat"]));
 
-        arena.RequestStart();
+        ReadyScreen().BeginGame();
         Frame();
         JSONObject start = LastSent("pvp/level/start");
         Assert.Equal(new[] { 3.0, 5.0, 9.0 }, new[] { "srcRank", "dstRank", "opponentId" }.Select(key => start.GetNumber(key)));
@@ -470,17 +470,41 @@ public class ProfileTests : IDisposable
         {
             Raise(GameEvent.BossKilled);
         }
-        typeof(GameController).GetProperty("LastRunTime").SetValue(Singleton<GameController>.Instance, runSeconds);
-        arena.RequestEnd(1500, 20, 30, 2, 1f, 1f, 4000, quit);
+        if (quit)
+        {
+            RemoveMadeDuringTest("RunTimer");
+            IngameController run = InScene<IngameController>();
+            typeof(RunTimer).GetProperty("RunTime").SetValue(run.runTimer, runSeconds);
+            Singleton<GameController>.Instance.RunningAborted();
+        }
+        else
+        {
+            Singleton<GameController>.Instance.RunningDone(20, 30, 1500, 2, runSeconds, 4000);
+        }
         Frame();
 
         JSONObject end = LastSent("pvp/level/end");
         Assert.Equal(result, (int)end.GetNumber("result"));
-        Assert.Equal(("T42", 9.0, 1500.0), (end.GetString("timeStamp"), end.GetNumber("opponentId"), end.GetNumber("distance")));
+        Assert.Equal(("T42", 9.0, quit ? 0 : 1500.0), (end.GetString("timeStamp"), end.GetNumber("opponentId"), end.GetNumber("distance")));
         Assert.Equal(result == 1, arena.LastPVPResult.win);
+        Assert.Equal(runSeconds, arena.LastPVPResult.usedTime.TotalSeconds);   // this run's time, given up or not
         Assert.Equal((100, 2, "nine"), (arena.LastPVPResult.coinDelta, arena.LastPVPResult.rankDelta, arena.LastPVPResult.opponentName));
         Assert.Equal(100, Singleton<GameState>.Instance.Wallet.GetBalanceForCurrency(Wallet.Currency.COINS));
         Assert.True(loading.IsReadyToLoadScene);
+    }
+
+    [Fact]
+    public void PracticeEndsItsBossKillListenerWithTheRun()
+    {
+        Serve(("pvp/match", MatchAnswer));
+        ArenaHandler arena = MatchedArena();
+
+        ReadyScreen().Try();
+        Assert.Equal("Running", Singleton<GameController>.Instance.SceneToLoad);
+        Singleton<GameController>.Instance.RunningDone(0, 0, 100, 0, 30f, 50);
+        Raise(GameEvent.BossKilled);
+
+        Assert.False(arena.PvPBossKilled);
     }
 
     [Fact]
@@ -669,7 +693,8 @@ public class ProfileTests : IDisposable
 
     /// <summary>
     /// A fresh profile for the shared one, matched through pvp/match against user 9 (rank 5) as
-    /// user 7 (rank 3), in the arena mode; the controller's run state is put back after.
+    /// user 7 (rank 3, the id of its profile answer), in the arena mode; the controller's run state
+    /// is put back after.
     /// </summary>
     private ArenaHandler MatchedArena()
     {
@@ -691,7 +716,7 @@ public class ProfileTests : IDisposable
         });
         RemoveMadeDuringTest("MonsuAnalytics");
         QuietSharedListeners();
-        controller.UserID = 7;
+        Assert.True(NetworkRequestHandler.CheckResponseThenLoadGameState(JSONObject.Parse(Json("{'userId':7}"))));
         scene.SetValue(controller, null);
         GameController.CurrentGameMode = GameController.GameMode.Compete;
 
@@ -700,6 +725,16 @@ public class ProfileTests : IDisposable
         Frame();
         Assert.True(matched);
         return state.ArenaOffice;
+    }
+
+    /// <summary>The arena's ready screen, asleep as the menu holds it until it opens.</summary>
+    private UI_CheckpointsReady ReadyScreen()
+    {
+        GameObject screen = InScene<Transform>().gameObject;
+        screen.SetActive(false);
+        UI_CheckpointsReady ready = screen.AddComponent<UI_CheckpointsReady>();
+        ready.selectCardObj = InScene<Transform>().gameObject;
+        return ready;
     }
 
     /// <summary>A scene object with the component, destroyed when the test ends.</summary>
