@@ -1,7 +1,7 @@
 // The start: the engine's part and no more. It points the stand-ins at the Resources, data and
 // server folders, boots the game as its first scene would (the data tables through GameDatas, the
-// persistent GameController and GameState, the player's profile through the game's own loading
-// code), steps the frame loop and prints what the game holds.
+// persistent MonsuAnalytics, GameController and GameState, the player's profile through the game's
+// own loading code), steps the frame loop and prints what the game holds.
 using System;
 using System.Collections;
 using System.IO;
@@ -39,12 +39,17 @@ static class Program
         Console.WriteLine("data folder: " + Application.persistentDataPath);
         Console.WriteLine("server folder: " + (server ?? "none"));
 
-        // The tables, built from Resources on first touch, with setting.json applied on top.
-        Console.WriteLine("settings version: " + ConfigSetting.CurrentVersion);
+        // The tables, built from Resources on first touch, with setting.json applied on top; then the
+        // version of the settings they were built with.
         foreach (PropertyInfo table in typeof(GameDatas).GetProperties(BindingFlags.Public | BindingFlags.Static))
         {
             Console.WriteLine("table " + table.Name + ": " + Describe(table.GetValue(null)));
         }
+        Console.WriteLine("settings version: " + ConfigSetting.CurrentVersion);
+
+        // The first scene's persistent analytics object (its Awake initialises it), made before the
+        // profile loads.
+        new GameObject("MonsuAnalytics").AddComponent(typeof(GameController).Assembly.GetType("MonsuAnalytics"));
 
         // The persistent hub and the profile: a new player's, then the server's answer if there is one.
         GameController controller = GameController.Instance;
@@ -72,6 +77,7 @@ static class Program
 
     static void PrintProfile(GameState state)
     {
+        Console.WriteLine("player id: " + GameController.Instance.UserID);
         Console.WriteLine("wallet: " + string.Join(", ", Enum.GetValues<Wallet.Currency>().Select(c => c + " " + state.Wallet.GetBalanceForCurrency(c))));
         Console.WriteLine("hearts: " + state.GameTickets.GetCurrentAmountInStorage() + " (regenerating up to " + GameDatas.configs.maxHeartsGenerated + ")");
         Console.WriteLine("cards: " + string.Join(", ", state.cardManage.GetAllCard().Select(c => c.cardId + " lv" + c.cardLv + " frags " + c.frags)));

@@ -473,14 +473,18 @@ public class DataTablesTests
         Assert.Equal("COINS::1", Contents(goal.rewards));
     }
 
-    /// <summary>The start as a fresh process: the tables it prints carry the setting.json of the data folder.</summary>
+    /// <summary>
+    /// The start as a fresh process: the tables it prints carry the setting.json of the data folder
+    /// (settings version 7, in a file of versionCode 8), and the profile the player's id.
+    /// </summary>
     [Fact]
     public void StartPrintsTheTablesWithSettingJsonAppliedAtBoot()
     {
         string data = TestSetup.NewFolder();
-        File.WriteAllText(Path.Combine(data, "setting.json"), "{\"versionCode\":7,\"settings\":{\"version\":7,\"config\":{\"initialCards\":[\"spider\"]}}}");
+        File.WriteAllText(Path.Combine(data, "setting.json"), "{\"versionCode\":8,\"settings\":{\"version\":7,\"config\":{\"initialCards\":[\"spider\"]}}}");
+        string server = TestSetup.ServerFolder(("user/profile", "{\"userId\":42}"));
         var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-        foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data })
+        foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data, "--server", server })
         {
             start.ArgumentList.Add(argument);
         }
@@ -497,6 +501,7 @@ public class DataTablesTests
 
             string[] lines = output.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
             Assert.Contains("settings version: 7", lines);
+            Assert.Contains("player id: 42", lines);
             foreach (PropertyInfo table in typeof(GameDatas).GetProperties(BindingFlags.Public | BindingFlags.Static))
             {
                 string line = Assert.Single(lines, l => l.StartsWith("table " + table.Name + ": "));
