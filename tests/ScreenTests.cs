@@ -212,6 +212,35 @@ public class ScreenTests : IDisposable
     }
 
     [Fact]
+    public void LevelMapPutsOneButtonPerLevelOpenWhenTheOneBeforeHasAStar()
+    {
+        UIManage hub = Hub();
+        Load("{\"stageData\":[{\"stageId\":\"1-1-1\",\"stars\":2,\"dailyTimes\":0,\"runDate\":\"\",\"firstRewardsStatus\":\"1\"}]}");
+        UI_CheckpointsReady ready = BuildReady(hub);
+        UI_ChooseLevel map = BuildMap(hub, ready);
+        EngineLoop.Run(0.5f);
+        SelectLevelBtn[] buttons = map.levelList.GetComponentsInChildren<SelectLevelBtn>();
+        Assert.Equal("starOn starOn starOff", Names(buttons[0].star));
+        Assert.False(buttons[1].star[0].transform.parent.gameObject.activeSelf);
+        Assert.Equal(new[] { 0f, 10f, 0f }, buttons.Select(b => b.levelNumber.transform.localPosition.y));
+        Assert.Equal("bgNormal anubis_0", Names(new[] { buttons[1].generalImg, buttons[2].bossImg }));
+
+        buttons[1].nowUseBtn.onClick.Invoke();
+        Assert.Equal(new[] { 0, 0, 1 }, state.pveHandler.SelectLevel);
+        Assert.True(ready.gameObject.activeSelf);
+
+        // The next scene's map: its second level is locked and tells what unlocks it.
+        hub.OpenChooseLevel(0, 1, 0, null);
+        EngineLoop.Step();
+        buttons = map.levelList.GetComponentsInChildren<SelectLevelBtn>();
+        Assert.Equal(2, buttons.Length);
+        buttons[1].nowUseBtn.onClick.Invoke();
+        Assert.Equal("UI.Unlock.MachuPicchu", hub.hintText.text);
+        Assert.False(ready.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void ReadyScreenForPvpAndEndlessSetsModeCostAndTheEndlessRanking()
     {
         UIManage hub = Hub();
@@ -770,17 +799,23 @@ public class ScreenTests : IDisposable
         return (string)typeof(BagShowModelManage).GetField("lastEquipId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(show);
     }
 
+    /// <summary>The level map, shown at once (normal, first scene).</summary>
     private static UI_ChooseLevel BuildMap(UIManage hub, UI_CheckpointsReady ready)
     {
-        UI_ChooseLevel map = Add<UI_ChooseLevel>(null);
+        UI_ChooseLevel map = UI("map", null, false).AddComponent<UI_ChooseLevel>();
         map.checkpointsReady = ready;
+        map.levelList = UI("levels", map.transform).transform;
+        map.levelBtnPrefab = BuildLevelButton(map, UI("templates", null, false).transform).transform.parent.gameObject;
+        map.levelBgs = new[] { Art("bgNormal"), Art("bgHard") };
+        map.levelNumbers = new[] { Art("1"), Art("2"), Art("3") };
         hub.chooseLevelScript = map;
+        map.gameObject.SetActive(true);
         return map;
     }
 
-    private static SelectLevelBtn BuildLevelButton(UI_ChooseLevel map)
+    private static SelectLevelBtn BuildLevelButton(UI_ChooseLevel map, Transform parent = null)
     {
-        SelectLevelBtn button = Add<SelectLevelBtn>(UI("holder", map.transform).transform);
+        SelectLevelBtn button = Add<SelectLevelBtn>(UI("holder", parent ?? map.transform).transform);
         Transform b = button.transform;
         button.generalImg = Add<Image>(b);
         button.bossImg = Add<Image>(b);
@@ -797,6 +832,7 @@ public class ScreenTests : IDisposable
         button.allowGetFirstRewardPraticle = UI("sparkle", b);
         button.chooseScript = map;
         button.animator = button.gameObject.AddComponent<Animator>();
+        button.animationControllers = new RuntimeAnimatorController[2];
         button.nowUseBtn = Add<Button>(b);
         return button;
     }
