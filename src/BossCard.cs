@@ -3,8 +3,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// One boss of the boss picker: its name, its level as lit stars, its fragments, a lock while the
-/// player does not own it and a sign while it is the equipped boss. A tap on an owned boss opens the
-/// picker's upgrade panel on it.
+/// player does not own it and a sign while it is the equipped boss. A tap on an owned boss chooses it
+/// (the equipped boss, marked in the picker and shown on the ready screen) and opens the picker's
+/// upgrade panel on it.
 /// </summary>
 public class BossCard : MonoBehaviour
 {
@@ -56,6 +57,9 @@ public class BossCard : MonoBehaviour
         SelectBoss picker = GetComponentInParent<SelectBoss>();
         if (boss != null && picker != null)
         {
+            Singleton<GameState>.Instance.bossManage.EquipBoss(bossId);
+            picker.Equip(bossId);
+            SceneSingletonRequireExisting<UI_CheckpointsReady>.Instance.ResetBossModel();
             picker.SetUpLvView(bossId, boss.bossLv);
         }
     }

@@ -463,19 +463,23 @@ public class ScreenTests : IDisposable
     // ---- the boss picker ----
 
     [Fact]
-    public void BossPickerListsEveryBossAndUpgradesOneThroughTheServer()
+    public void BossPickerChoosesTheTappedBossAndUpgradesItThroughTheServer()
     {
         UIManage hub = Hub();
-        Load("{\"ownedBosses\":[{\"bossId\":\"anubis\",\"level\":1,\"frags\":7}],\"gameState\":{\"GEMS\":100,\"COINS\":2000,\"pvpBoss\":\"anubis\"}}");
-        SelectBoss picker = BuildBossPicker(hub);
-        hub.ShowSelectBossView();
+        Load("{\"ownedBosses\":[{\"bossId\":\"anubis\",\"level\":1,\"frags\":7},{\"bossId\":\"anubis1\",\"level\":1,\"frags\":0}],"
+            + "\"gameState\":{\"GEMS\":100,\"COINS\":2000,\"pvpBoss\":\"anubis1\"}}");
+        SelectBoss picker = OpenBossPicker(hub, out UI_CheckpointsReady_ShowHero show);
         BossCard[] cards = picker.bossList.GetComponentsInChildren<BossCard>();
         Assert.Equal(new[] { "Boss.Name.anubis", "Boss.Name.anubis1", "Boss.Name.anubis2" }, cards.Select(c => c.bossName.text));
-        Assert.Equal(new[] { false, true, true }, cards.Select(c => c.lockObject.activeSelf));
-        Assert.Equal(new[] { true, false, false }, cards.Select(c => c.equipSign.activeSelf));
+        Assert.Equal(new[] { false, false, true }, cards.Select(c => c.lockObject.activeSelf));
+        Assert.Equal(new[] { false, true, false }, cards.Select(c => c.equipSign.activeSelf));
         Assert.Equal("on off off off off", Names(cards[0].stars));
 
         cards[0].button.onClick.Invoke();
+        EngineLoop.Step();
+        Assert.Equal("anubis", state.bossManage.equipBossId);
+        Assert.Equal(new[] { true, false, false }, cards.Select(c => c.equipSign.activeSelf));
+        Assert.Equal("anubis(Clone)", Assert.Single(show.bossModelHolder.Cast<Transform>()).name);
         Assert.True(picker.lvUpView.activeSelf);
         Assert.Equal(new[] { "7/5", "500" }, picker.priceAmounts.Select(p => p.text));
         Assert.Equal("COINS", picker.prices[1].sprite.name);
@@ -500,8 +504,7 @@ public class ScreenTests : IDisposable
         UIManage hub = Hub();
         UI_promptBox box = BuildPrompt(hub);
         Load("{\"ownedBosses\":[{\"bossId\":\"anubis\",\"level\":1,\"frags\":" + frags + "}],\"gameState\":{\"GEMS\":0,\"COINS\":" + coins + "}}");
-        SelectBoss picker = BuildBossPicker(hub);
-        hub.ShowSelectBossView();
+        SelectBoss picker = OpenBossPicker(hub, out _);
         picker.bossList.GetComponentsInChildren<BossCard>()[0].OnClick();
 
         picker.upLvBtn.onClick.Invoke();
@@ -723,6 +726,8 @@ public class ScreenTests : IDisposable
         show.heroShow.mountModel = UI("mountModel", show.heroRoot.transform);
         show.heroShow.petModel = UI("petModel", show.heroRoot.transform);
         show.bossRoot = UI("boss", show.transform);
+        show.bossModelHolder = UI("bossModel", show.bossRoot.transform).transform;
+        show.bossCardImages = Many<Image>(show.bossRoot.transform, 3);
         show.bossCardsRoot = UI("bossCards", show.transform);
         SetField(ready, "showHero", show);
         SetField(ready, "consumablesGroup", UI("consumables", t).transform);
@@ -885,6 +890,19 @@ public class ScreenTests : IDisposable
         picker.prices = Many<Image>(up, 2);
         picker.priceAmounts = Many<Text>(up, 2);
         picker.upLvBtn = Add<Button>(up);
+        return picker;
+    }
+
+    /// <summary>The boss picker opened with "change boss" from the ready screen in boss-card mode.</summary>
+    private static SelectBoss OpenBossPicker(UIManage hub, out UI_CheckpointsReady_ShowHero show)
+    {
+        UI_CheckpointsReady ready = BuildReady(hub);
+        ready.SetEquipCard();
+        ready.gameObject.SetActive(true);
+        SelectBoss picker = BuildBossPicker(hub);
+        ready.ChangeBoss();
+        GameServer.ClearReceivedRequests();
+        show = ready.GetComponentInChildren<UI_CheckpointsReady_ShowHero>();
         return picker;
     }
 
