@@ -171,6 +171,7 @@ public class UIManage : SceneSingleton<UIManage>
     /// </summary>
     public void ShowCardMsgView(string cardId, bool playerCard, CardUI.InScene fromScene)
     {
+        cardMsgView.GetComponent<UI_CardMsg>().SetView(cardId, playerCard);
         Show(cardMsgView);
     }
 

@@ -412,6 +412,36 @@ public class ScreenTests : IDisposable
         Assert.Contains("\"cards\":[\"hornet\"]", GameServer.ReceivedRequests.Last().Body);
     }
 
+    [Theory]
+    [InlineData(true, "cat", "Cat 3 2 0 0 0")]
+    [InlineData(false, "witch", "Witch 2 2.5 0 0")]
+    public void CardDetailShowsTheCardsNameLevelAndAttributesAtThatLevel(bool playerCard, string id, string shown)
+    {
+        UIManage hub = Hub();
+        hub.cardMsgView = UI("cardMsg", null, false);
+        UI_CardMsg view = hub.cardMsgView.AddComponent<UI_CardMsg>();
+        view.cardName = Add<Text>(view.transform);
+        view.cardLevel = Add<Text>(view.transform);
+        view.attributes = Many<Text>(view.transform, 4);
+        Load(BagProfile);
+        UI_CheckpointsReady ready = BuildReady(hub);
+        if (playerCard)
+        {
+            ready.SetPVPInfo();
+        }
+        else
+        {
+            ready.SetEquipCard();
+        }
+        ready.gameObject.SetActive(true);
+
+        ready.GetCardByCardId(id).OnClick();
+        ready.ShowCardMsg();
+
+        Assert.True(hub.cardMsgView.activeSelf);
+        Assert.Equal(shown, string.Join(" ", new[] { view.cardName, view.cardLevel }.Concat(view.attributes.Where(a => a.gameObject.activeSelf)).Select(t => t.text)));
+    }
+
     // ---- the prompt box ----
 
     [Fact]
