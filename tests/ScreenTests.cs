@@ -212,6 +212,35 @@ public class ScreenTests : IDisposable
     }
 
     [Fact]
+    public void LevelMapPutsOneButtonPerLevelOpenWhenTheOneBeforeHasAStar()
+    {
+        UIManage hub = Hub();
+        Load("{\"stageData\":[{\"stageId\":\"1-1-1\",\"stars\":2,\"dailyTimes\":0,\"runDate\":\"\",\"firstRewardsStatus\":\"1\"}]}");
+        UI_CheckpointsReady ready = BuildReady(hub);
+        UI_ChooseLevel map = BuildMap(hub, ready);
+        EngineLoop.Run(0.5f);
+        SelectLevelBtn[] buttons = map.levelList.GetComponentsInChildren<SelectLevelBtn>();
+        Assert.Equal("starOn starOn starOff", Names(buttons[0].star));
+        Assert.False(buttons[1].star[0].transform.parent.gameObject.activeSelf);
+        Assert.Equal(new[] { 0f, 10f, 0f }, buttons.Select(b => b.levelNumber.transform.localPosition.y));
+        Assert.Equal("bgNormal anubis_0", Names(new[] { buttons[1].generalImg, buttons[2].bossImg }));
+
+        buttons[1].nowUseBtn.onClick.Invoke();
+        Assert.Equal(new[] { 0, 0, 1 }, state.pveHandler.SelectLevel);
+        Assert.True(ready.gameObject.activeSelf);
+
+        // The next scene's map: its second level is locked and tells what unlocks it.
+        hub.OpenChooseLevel(0, 1, 0, null);
+        EngineLoop.Step();
+        buttons = map.levelList.GetComponentsInChildren<SelectLevelBtn>();
+        Assert.Equal(2, buttons.Length);
+        buttons[1].nowUseBtn.onClick.Invoke();
+        Assert.Equal("UI.Unlock.MachuPicchu", hub.hintText.text);
+        Assert.False(ready.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void ReadyScreenForPvpAndEndlessSetsModeCostAndTheEndlessRanking()
     {
         UIManage hub = Hub();
@@ -383,6 +412,36 @@ public class ScreenTests : IDisposable
         Assert.Contains("\"cards\":[\"hornet\"]", GameServer.ReceivedRequests.Last().Body);
     }
 
+    [Theory]
+    [InlineData(true, "cat", "Cat 3 2 0 0 0")]
+    [InlineData(false, "witch", "Witch 2 2.5 0 0")]
+    public void CardDetailShowsTheCardsNameLevelAndAttributesAtThatLevel(bool playerCard, string id, string shown)
+    {
+        UIManage hub = Hub();
+        hub.cardMsgView = UI("cardMsg", null, false);
+        UI_CardMsg view = hub.cardMsgView.AddComponent<UI_CardMsg>();
+        view.cardName = Add<Text>(view.transform);
+        view.cardLevel = Add<Text>(view.transform);
+        view.attributes = Many<Text>(view.transform, 4);
+        Load(BagProfile);
+        UI_CheckpointsReady ready = BuildReady(hub);
+        if (playerCard)
+        {
+            ready.SetPVPInfo();
+        }
+        else
+        {
+            ready.SetEquipCard();
+        }
+        ready.gameObject.SetActive(true);
+
+        ready.GetCardByCardId(id).OnClick();
+        ready.ShowCardMsg();
+
+        Assert.True(hub.cardMsgView.activeSelf);
+        Assert.Equal(shown, string.Join(" ", new[] { view.cardName, view.cardLevel }.Concat(view.attributes.Where(a => a.gameObject.activeSelf)).Select(t => t.text)));
+    }
+
     // ---- the prompt box ----
 
     [Fact]
@@ -434,19 +493,23 @@ public class ScreenTests : IDisposable
     // ---- the boss picker ----
 
     [Fact]
-    public void BossPickerListsEveryBossAndUpgradesOneThroughTheServer()
+    public void BossPickerChoosesTheTappedBossAndUpgradesItThroughTheServer()
     {
         UIManage hub = Hub();
-        Load("{\"ownedBosses\":[{\"bossId\":\"anubis\",\"level\":1,\"frags\":7}],\"gameState\":{\"GEMS\":100,\"COINS\":2000,\"pvpBoss\":\"anubis\"}}");
-        SelectBoss picker = BuildBossPicker(hub);
-        hub.ShowSelectBossView();
+        Load("{\"ownedBosses\":[{\"bossId\":\"anubis\",\"level\":1,\"frags\":7},{\"bossId\":\"anubis1\",\"level\":1,\"frags\":0}],"
+            + "\"gameState\":{\"GEMS\":100,\"COINS\":2000,\"pvpBoss\":\"anubis1\"}}");
+        SelectBoss picker = OpenBossPicker(hub, out UI_CheckpointsReady_ShowHero show);
         BossCard[] cards = picker.bossList.GetComponentsInChildren<BossCard>();
         Assert.Equal(new[] { "Boss.Name.anubis", "Boss.Name.anubis1", "Boss.Name.anubis2" }, cards.Select(c => c.bossName.text));
-        Assert.Equal(new[] { false, true, true }, cards.Select(c => c.lockObject.activeSelf));
-        Assert.Equal(new[] { true, false, false }, cards.Select(c => c.equipSign.activeSelf));
+        Assert.Equal(new[] { false, false, true }, cards.Select(c => c.lockObject.activeSelf));
+        Assert.Equal(new[] { false, true, false }, cards.Select(c => c.equipSign.activeSelf));
         Assert.Equal("on off off off off", Names(cards[0].stars));
 
         cards[0].button.onClick.Invoke();
+        EngineLoop.Step();
+        Assert.Equal("anubis", state.bossManage.equipBossId);
+        Assert.Equal(new[] { true, false, false }, cards.Select(c => c.equipSign.activeSelf));
+        Assert.Equal("anubis(Clone)", Assert.Single(show.bossModelHolder.Cast<Transform>()).name);
         Assert.True(picker.lvUpView.activeSelf);
         Assert.Equal(new[] { "7/5", "500" }, picker.priceAmounts.Select(p => p.text));
         Assert.Equal("COINS", picker.prices[1].sprite.name);
@@ -471,8 +534,7 @@ public class ScreenTests : IDisposable
         UIManage hub = Hub();
         UI_promptBox box = BuildPrompt(hub);
         Load("{\"ownedBosses\":[{\"bossId\":\"anubis\",\"level\":1,\"frags\":" + frags + "}],\"gameState\":{\"GEMS\":0,\"COINS\":" + coins + "}}");
-        SelectBoss picker = BuildBossPicker(hub);
-        hub.ShowSelectBossView();
+        SelectBoss picker = OpenBossPicker(hub, out _);
         picker.bossList.GetComponentsInChildren<BossCard>()[0].OnClick();
 
         picker.upLvBtn.onClick.Invoke();
@@ -694,6 +756,8 @@ public class ScreenTests : IDisposable
         show.heroShow.mountModel = UI("mountModel", show.heroRoot.transform);
         show.heroShow.petModel = UI("petModel", show.heroRoot.transform);
         show.bossRoot = UI("boss", show.transform);
+        show.bossModelHolder = UI("bossModel", show.bossRoot.transform).transform;
+        show.bossCardImages = Many<Image>(show.bossRoot.transform, 3);
         show.bossCardsRoot = UI("bossCards", show.transform);
         SetField(ready, "showHero", show);
         SetField(ready, "consumablesGroup", UI("consumables", t).transform);
@@ -770,17 +834,23 @@ public class ScreenTests : IDisposable
         return (string)typeof(BagShowModelManage).GetField("lastEquipId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(show);
     }
 
+    /// <summary>The level map, shown at once (normal, first scene).</summary>
     private static UI_ChooseLevel BuildMap(UIManage hub, UI_CheckpointsReady ready)
     {
-        UI_ChooseLevel map = Add<UI_ChooseLevel>(null);
+        UI_ChooseLevel map = UI("map", null, false).AddComponent<UI_ChooseLevel>();
         map.checkpointsReady = ready;
+        map.levelList = UI("levels", map.transform).transform;
+        map.levelBtnPrefab = BuildLevelButton(map, UI("templates", null, false).transform).transform.parent.gameObject;
+        map.levelBgs = new[] { Art("bgNormal"), Art("bgHard") };
+        map.levelNumbers = new[] { Art("1"), Art("2"), Art("3") };
         hub.chooseLevelScript = map;
+        map.gameObject.SetActive(true);
         return map;
     }
 
-    private static SelectLevelBtn BuildLevelButton(UI_ChooseLevel map)
+    private static SelectLevelBtn BuildLevelButton(UI_ChooseLevel map, Transform parent = null)
     {
-        SelectLevelBtn button = Add<SelectLevelBtn>(UI("holder", map.transform).transform);
+        SelectLevelBtn button = Add<SelectLevelBtn>(UI("holder", parent ?? map.transform).transform);
         Transform b = button.transform;
         button.generalImg = Add<Image>(b);
         button.bossImg = Add<Image>(b);
@@ -797,6 +867,7 @@ public class ScreenTests : IDisposable
         button.allowGetFirstRewardPraticle = UI("sparkle", b);
         button.chooseScript = map;
         button.animator = button.gameObject.AddComponent<Animator>();
+        button.animationControllers = new RuntimeAnimatorController[2];
         button.nowUseBtn = Add<Button>(b);
         return button;
     }
@@ -849,6 +920,19 @@ public class ScreenTests : IDisposable
         picker.prices = Many<Image>(up, 2);
         picker.priceAmounts = Many<Text>(up, 2);
         picker.upLvBtn = Add<Button>(up);
+        return picker;
+    }
+
+    /// <summary>The boss picker opened with "change boss" from the ready screen in boss-card mode.</summary>
+    private static SelectBoss OpenBossPicker(UIManage hub, out UI_CheckpointsReady_ShowHero show)
+    {
+        UI_CheckpointsReady ready = BuildReady(hub);
+        ready.SetEquipCard();
+        ready.gameObject.SetActive(true);
+        SelectBoss picker = BuildBossPicker(hub);
+        ready.ChangeBoss();
+        GameServer.ClearReceivedRequests();
+        show = ready.GetComponentInChildren<UI_CheckpointsReady_ShowHero>();
         return picker;
     }
 
