@@ -16,6 +16,11 @@ public class ClassicHandler
     public RankingInfo[] endlessRankTop = new RankingInfo[0];
 
     /// <summary>
+    /// Every row of the ranking, best first.
+    /// </summary>
+    public RankingInfo[] endlessRankList = new RankingInfo[0];
+
+    /// <summary>
     /// Fetches the endless ranking of one map (counted from 1): {myRank, me, tops[]}, each entry
     /// {rank, userId, name, avatar, country}. The callback runs once the answer is loaded, and only
     /// on success.
@@ -35,6 +40,7 @@ public class ClassicHandler
             this.myRank = (int)json.GetNumber("myRank");
             this.userRankEntry = ReadEntry(json.GetObject("me"));
             this.endlessRankTop = ReadEntries(json.GetArray("tops"), 3);
+            this.endlessRankList = ReadEntries(json.GetArray("tops"), int.MaxValue);
             callback();
         });
     }

@@ -16,6 +16,11 @@ public class MatchHandler
     public RankingInfo[] RankTopThree = new RankingInfo[0];
 
     /// <summary>
+    /// Every row of the ranking, best first.
+    /// </summary>
+    public RankingInfo[] RankList = new RankingInfo[0];
+
+    /// <summary>
     /// Fetches the match ranking: {myRank, me, tops[]}, each entry {rank, userId, name, avatar,
     /// country}. On success it is loaded before the callback gets true; on failure the callback
     /// gets false and the ranking stays as it was.
@@ -31,6 +36,7 @@ public class MatchHandler
                 this.myRank = (int)json.GetNumber("myRank");
                 this.userRankEntry = ClassicHandler.ReadEntry(json.GetObject("me"));
                 this.RankTopThree = ClassicHandler.ReadEntries(json.GetArray("tops"), 3);
+                this.RankList = ClassicHandler.ReadEntries(json.GetArray("tops"), int.MaxValue);
             }
             callback(success);
         });

@@ -179,6 +179,10 @@ public class UIManage : SceneSingleton<UIManage>
     /// </summary>
     public void OpenEndlessRankView(bool classic)
     {
+        if (endlessRankView != null)
+        {
+            endlessRankView.GetComponent<UI_EndlessRankView>().SetView(classic);
+        }
         Show(endlessRankView);
     }
 

@@ -216,7 +216,7 @@ public class ScreenTests : IDisposable
     {
         UIManage hub = Hub();
         UI_CheckpointsReady ready = BuildReady(hub);
-        hub.endlessRankView = UI("fullRanking", null, false);
+        UI_EndlessRankView view = BuildRankView(hub);
         ready.SetPVPInfo();
         ready.gameObject.SetActive(true);
         Assert.Equal(GameController.GameMode.Compete, GameController.CurrentGameMode);
@@ -231,6 +231,14 @@ public class ScreenTests : IDisposable
         EngineLoop.Step();
         Assert.Contains("\"map\":2", OnlyRequest("classic/tops").Body);
         Assert.True(hub.endlessRankView.activeSelf);
+        UI_EndlessRankItem[] all = view.rankList.GetComponentsInChildren<UI_EndlessRankItem>();
+        Assert.Equal(new[] { "ann", "me", "bo", "cy" }, all.Select(r => r.nameText.text));
+        Assert.Equal(new[] { "1", "2", "3", "4" }, all.Select(r => r.rankText.text));
+        Assert.Equal(new[] { true, true, true, false }, all.Select(r => r.medalImage.gameObject.activeSelf));
+        Assert.Equal(new[] { false, true, false, false }, all.Select(r => r.highlightObject.activeSelf));
+        hub.OpenEndlessRankView(false);
+        EngineLoop.Step();
+        Assert.Empty(view.rankList.GetComponentsInChildren<UI_EndlessRankItem>());
 
         ready.SetEndlessInfo();
         ready.SetEndlessInfo();
@@ -249,11 +257,12 @@ public class ScreenTests : IDisposable
     {
         UIManage hub = Hub();
         UI_CheckpointsReady ready = BuildReady(hub);
-        hub.endlessRankView = UI("fullRanking", null, false);
+        UI_EndlessRankView view = BuildRankView(hub);
         Answers("match/tops", "{\"myRank\":0,\"tops\":[{\"rank\":1,\"userId\":3,\"name\":\"ann\"}]}");
         ready.OnShowMatchTopsClicked();
         EngineLoop.Step();
         Assert.True(hub.endlessRankView.activeSelf);
+        Assert.Equal("ann", Assert.Single(view.rankList.GetComponentsInChildren<UI_EndlessRankItem>()).nameText.text);
 
         ready.SetMatchInfo(MatchType.COIN);
         ready.gameObject.SetActive(true);
@@ -751,6 +760,17 @@ public class ScreenTests : IDisposable
         row.nameText = Add<Text>(row.transform);
         row.medalImage = Add<Image>(row.transform);
         return row;
+    }
+
+    private static UI_EndlessRankView BuildRankView(UIManage hub)
+    {
+        hub.endlessRankView = UI("fullRanking", null, false);
+        UI_EndlessRankView view = hub.endlessRankView.AddComponent<UI_EndlessRankView>();
+        view.rankList = UI("rows", view.transform).transform;
+        view.rankItemPrefab = RankRow();
+        view.rankItemPrefab.highlightObject = UI("mine", view.rankItemPrefab.transform);
+        view.topRankSprite = new[] { Art("gold"), Art("silver"), Art("bronze") };
+        return view;
     }
 
     /// <summary>The ready screen opened (as for PvP) on a bag of two pets, a weapon and a mount.</summary>
