@@ -51,6 +51,7 @@ public class CustomizationItemHandler : MonoBehaviour
 		// One clothing item per category; the old one's slots are cleared first.
 		if (clothes.ContainsKey(item.category))
 		{
+			activeCustomizations.Remove(clothes[item.category]);
 			RemoveCustomizationItem(clothes[item.category]);
 		}
 
@@ -85,10 +86,12 @@ public class CustomizationItemHandler : MonoBehaviour
 		}
 
 
+		// Only an item still worn clears its slots; a replaced one no longer holds them.
 		if (activeCustomizations.Contains(item))
+		{
 			activeCustomizations.Remove(item);
-		// Slots are cleared even when the item was not active.
-		RemoveCustomizationItem(item);
+			RemoveCustomizationItem(item);
+		}
 	}
 
 	private void RemoveCustomizationItem(CustomizationItem item)

@@ -643,6 +643,19 @@ public class ScreenTests : IDisposable
         Assert.Equal(0, ran);
     }
 
+    // ---- the showcase's weapon ----
+
+    [Fact]
+    public void TakingOffAReplacedWeaponLeavesTheNewOneOnTheShowModel()
+    {
+        GameObject model = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/UIShowModel/Bao"));
+        CustomizationItemHandler handler = model.GetComponent<CustomizationItemHandler>();
+        handler.SetCustomizationItem("witch");
+        handler.SetCustomizationItem("spider");
+        handler.RemoveCustomizationItem("witch");
+        Assert.Equal("spider", handler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment.Name);
+    }
+
     // ---- building the screens ----
 
     /// <summary>The menu's hub with the loading screen, the menu sounds, the award and the hint.</summary>
@@ -783,11 +796,11 @@ public class ScreenTests : IDisposable
         return ready;
     }
 
-    /// <summary>The weapon put on the hero model (the showcase keeps it in a private field).</summary>
+    /// <summary>The weapon the hero model's skeleton shows ("" for none).</summary>
     private static string WeaponOnModel(UI_CheckpointsReady ready)
     {
-        BagShowModelManage show = ready.GetComponentInChildren<BagShowModelManage>();
-        return (string)typeof(BagShowModelManage).GetField("lastEquipId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(show);
+        Spine.Attachment weapon = ready.GetComponentInChildren<BagShowModelManage>().itemHandler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment;
+        return weapon == null ? "" : weapon.Name;
     }
 
     private static UI_ChooseLevel BuildMap(UIManage hub, UI_CheckpointsReady ready)
