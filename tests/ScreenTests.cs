@@ -245,7 +245,7 @@ public class ScreenTests : IDisposable
     {
         UIManage hub = Hub();
         UI_CheckpointsReady ready = BuildReady(hub);
-        hub.endlessRankView = UI("fullRanking", null, false);
+        UI_EndlessRankView view = BuildRankView(hub);
         ready.SetPVPInfo();
         ready.gameObject.SetActive(true);
         Assert.Equal(GameController.GameMode.Compete, GameController.CurrentGameMode);
@@ -260,6 +260,14 @@ public class ScreenTests : IDisposable
         EngineLoop.Step();
         Assert.Contains("\"map\":2", OnlyRequest("classic/tops").Body);
         Assert.True(hub.endlessRankView.activeSelf);
+        UI_EndlessRankItem[] all = view.rankList.GetComponentsInChildren<UI_EndlessRankItem>();
+        Assert.Equal(new[] { "ann", "me", "bo", "cy" }, all.Select(r => r.nameText.text));
+        Assert.Equal(new[] { "1", "2", "3", "4" }, all.Select(r => r.rankText.text));
+        Assert.Equal(new[] { true, true, true, false }, all.Select(r => r.medalImage.gameObject.activeSelf));
+        Assert.Equal(new[] { false, true, false, false }, all.Select(r => r.highlightObject.activeSelf));
+        hub.OpenEndlessRankView(false);
+        EngineLoop.Step();
+        Assert.Empty(view.rankList.GetComponentsInChildren<UI_EndlessRankItem>());
 
         ready.SetEndlessInfo();
         ready.SetEndlessInfo();
@@ -278,11 +286,12 @@ public class ScreenTests : IDisposable
     {
         UIManage hub = Hub();
         UI_CheckpointsReady ready = BuildReady(hub);
-        hub.endlessRankView = UI("fullRanking", null, false);
+        UI_EndlessRankView view = BuildRankView(hub);
         Answers("match/tops", "{\"myRank\":0,\"tops\":[{\"rank\":1,\"userId\":3,\"name\":\"ann\"}]}");
         ready.OnShowMatchTopsClicked();
         EngineLoop.Step();
         Assert.True(hub.endlessRankView.activeSelf);
+        Assert.Equal("ann", Assert.Single(view.rankList.GetComponentsInChildren<UI_EndlessRankItem>()).nameText.text);
 
         ready.SetMatchInfo(MatchType.COIN);
         ready.gameObject.SetActive(true);
@@ -696,6 +705,19 @@ public class ScreenTests : IDisposable
         Assert.Equal(0, ran);
     }
 
+    // ---- the showcase's weapon ----
+
+    [Fact]
+    public void TakingOffAReplacedWeaponLeavesTheNewOneOnTheShowModel()
+    {
+        GameObject model = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/UIShowModel/Bao"));
+        CustomizationItemHandler handler = model.GetComponent<CustomizationItemHandler>();
+        handler.SetCustomizationItem("witch");
+        handler.SetCustomizationItem("spider");
+        handler.RemoveCustomizationItem("witch");
+        Assert.Equal("spider", handler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment.Name);
+    }
+
     // ---- building the screens ----
 
     /// <summary>The menu's hub with the loading screen, the menu sounds, the award and the hint.</summary>
@@ -817,6 +839,17 @@ public class ScreenTests : IDisposable
         return row;
     }
 
+    private static UI_EndlessRankView BuildRankView(UIManage hub)
+    {
+        hub.endlessRankView = UI("fullRanking", null, false);
+        UI_EndlessRankView view = hub.endlessRankView.AddComponent<UI_EndlessRankView>();
+        view.rankList = UI("rows", view.transform).transform;
+        view.rankItemPrefab = RankRow();
+        view.rankItemPrefab.highlightObject = UI("mine", view.rankItemPrefab.transform);
+        view.topRankSprite = new[] { Art("gold"), Art("silver"), Art("bronze") };
+        return view;
+    }
+
     /// <summary>The ready screen opened (as for PvP) on a bag of two pets, a weapon and a mount.</summary>
     private UI_CheckpointsReady OpenBag(UIManage hub)
     {
@@ -827,11 +860,11 @@ public class ScreenTests : IDisposable
         return ready;
     }
 
-    /// <summary>The weapon put on the hero model (the showcase keeps it in a private field).</summary>
+    /// <summary>The weapon the hero model's skeleton shows ("" for none).</summary>
     private static string WeaponOnModel(UI_CheckpointsReady ready)
     {
-        BagShowModelManage show = ready.GetComponentInChildren<BagShowModelManage>();
-        return (string)typeof(BagShowModelManage).GetField("lastEquipId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(show);
+        Spine.Attachment weapon = ready.GetComponentInChildren<BagShowModelManage>().itemHandler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment;
+        return weapon == null ? "" : weapon.Name;
     }
 
     /// <summary>The level map, shown at once (normal, first scene).</summary>
