@@ -14,6 +14,24 @@ public class BossEntity : ActiveBattleEntity
     }
 
     /// <summary>
+    /// Waking the boss starts what it carries: its mover follows the run and its own actions (its
+    /// dash) start in its service.
+    /// </summary>
+    public override void WakeUp()
+    {
+        base.WakeUp();
+        BossMover mover = GetComponent<BossMover>();
+        if (mover != null)
+        {
+            mover.StartMoving();
+        }
+        foreach (CompanionAction action in GetComponents<CompanionAction>())
+        {
+            action.Activate(this);
+        }
+    }
+
+    /// <summary>
     /// The run hears of the boss's dying as it starts (IngameController.bossDie and its dying
     /// sequence), so a revive offer or the hero's death no longer ends the run a second time.
     /// </summary>

@@ -17,11 +17,33 @@ public class BattleTests : IDisposable
     private BoostablePlayerCharacter player;
     private readonly List<KeyValuePair<GameEvent, object>> events = new List<KeyValuePair<GameEvent, object>>();
 
+    // What the runs change in the shared statics and the profile, put back by Dispose.
+    private readonly GameObject savedBoss = GameInitializer.BossPrefab;
+    private readonly WorldType savedWorldType = GameInitializer.currentWorldType;
+    private readonly GameController.GameMode savedMode = GameController.CurrentGameMode;
+    private readonly GameController.MainMenuShotcut savedShotcut = GameController.CurrentShotcut;
+    private readonly string savedScene = Singleton<GameController>.Instance.SceneToLoad;
+    private readonly float savedRunTime = Singleton<GameController>.Instance.LastRunTime;
+    private readonly List<CardManage.Card> savedCards = Singleton<GameState>.Instance.cardManage.GetAllCard();
+    private readonly List<string> savedSelected = new List<string>(Singleton<GameState>.Instance.CurrentCards);
+
     public void Dispose()
     {
         Singleton<EventController>.Instance.EventListeners -= OnEvent;
         CharacterChanger.Instance = null;
         EngineLoop.Reset();
+        GameState state = Singleton<GameState>.Instance;
+        state.ArenaOffice.LocalEnd();
+        GameInitializer.BossPrefab = savedBoss;
+        GameInitializer.currentWorldType = savedWorldType;
+        GameController.CurrentGameMode = savedMode;
+        GameController.CurrentShotcut = savedShotcut;
+        typeof(GameController).GetProperty("SceneToLoad").SetValue(Singleton<GameController>.Instance, savedScene);
+        typeof(GameController).GetProperty("LastRunTime").SetValue(Singleton<GameController>.Instance, savedRunTime);
+        state.cardManage.InitCard();
+        savedCards.ForEach(c => state.cardManage.AddCard(c.cardId, c.cardLv, c.frags, c.slot_open));
+        state.CurrentCards.Clear();
+        state.CurrentCards.AddRange(savedSelected);
     }
 
     // ---- contact combat ----
@@ -192,48 +214,45 @@ public class BattleTests : IDisposable
         Assert.True(runner.GetComponent<my_characterController>().isGrounded, "runner off the ground at y " + runner.transform.position.y);
     }
 
-    // ---- boss dash ----
+    // ---- the boss ----
 
     [Fact]
-    public void BossDashesAtThePlayerAndStopsWhenItHitsHim()
+    public void BossFromItsAssetFollowsTheRunAndDashesItselfAtThePlayer()
     {
         StartScene();
-        ic.playerTarget.Paused = true;
         player.health = 10;
-        player.damage = 0;
-        player.transform.position = Vector3.zero;
-        player.GetComponent<BoxCollider>().size = new Vector3(6, 6, 6);
-        GameObject go = new GameObject("boss");
-        go.transform.position = new Vector3(-30, 0, 0);
-        go.AddComponent<BoxCollider>().isTrigger = true;
-        BossEntity boss = go.AddComponent<BossEntity>();
-        boss.health = 100;
-        BossSeekAttackAction dash = go.AddComponent<BossSeekAttackAction>();
-        dash.attackSpeed = 30f;
-        dash.attributes = new[] { 1f, 0f, 0f };
-        boss.WakeUp();
-        EngineLoop.Step();
-        dash.Activate(boss);
+        int hits = 0;
+        player.OnDamageListeners += (e, dmg, from, type) => hits += dmg;
+        BossEntity boss = StartRun("anubis");
+        EngineLoop.Run(2.5f);
+        Assert.InRange(boss.transform.position.x - ic.playerTarget.transform.position.x, -20f, -17f);
 
-        bool dashed = false;
-        float closest = float.NaN;
-        for (int i = 0; i < 60 * 3; i++)
+        float closest = float.MinValue;
+        for (int i = 0; i < 60; i++)
         {
             EngineLoop.Step();
-            if (dash.IsActionOverridingMovement)
-            {
-                dashed = true;
-                closest = Math.Abs(boss.transform.position.x);
-            }
-            else if (dashed)
-            {
-                break;
-            }
+            closest = Math.Max(closest, boss.transform.position.x - player.transform.position.x);
         }
+        Assert.InRange(closest, -2.5f, 2.5f);
+        Assert.Equal(1, hits);
+        EngineLoop.Run(1.5f);
+        Assert.InRange(boss.transform.position.x - ic.playerTarget.transform.position.x, -20f, -17f);
+    }
 
-        Assert.True(dashed);
-        Assert.InRange(closest, 2f, 4f);
-        Assert.False(dash.IsActionOverridingMovement);
+    [Fact]
+    public void KillingThePracticeBossEndsTheRunOnce()
+    {
+        StartScene();
+        GameController.CurrentGameMode = GameController.GameMode.Practice;
+        Singleton<GameState>.Instance.ArenaOffice.LocalStart();
+        BossEntity boss = StartRun("anubis");
+
+        boss.TakeDamage(boss.health, player, BattleEntity.DamageSourceType.Normal);
+        EngineLoop.Run(2f);
+
+        Assert.Single(events, p => p.Key == GameEvent.BossKilled);
+        Assert.Single(events, p => p.Key == GameEvent.RunDone);
+        Assert.Equal("MainMenu", Singleton<GameController>.Instance.SceneToLoad);
     }
 
     // ---- carriers ----
@@ -514,6 +533,30 @@ public class BattleTests : IDisposable
         Singleton<EventController>.Instance.EventListeners -= OnEvent;
         Singleton<EventController>.Instance.EventListeners += OnEvent;
         EngineLoop.Step();
+    }
+
+    /// <summary>
+    /// The run started as GameInitializer starts it, with the boss of the given id (or none) 20
+    /// ahead of the hero and the given cards owned at level 1 and selected; returns the boss.
+    /// </summary>
+    private BossEntity StartRun(string boss, params string[] cards)
+    {
+        GameState state = Singleton<GameState>.Instance;
+        foreach (string id in cards)
+        {
+            state.cardManage.AddCard(id, 1, 0, false);
+            state.SelectCard(id);
+        }
+        GameInitializer.BossPrefab = boss == null ? null : GameDatas.bosses.GetBossEntity(boss).gameObject;
+        ic.boosters = AddChild<BoosterController>("boosters", null);
+        ic.bossBoosters = AddChild<BoosterController>("bossBoosters", null);
+        ic.comboController = AddChild<ComboController>("combo", null);
+        AddChild<FadingCanvas>("fade", null);
+        ic.BossSpawnNode = new GameObject("bossSpawn").transform;
+        ic.BossSpawnNode.position = new Vector3(-20, 0, 0);
+        ic.PreInitialize();
+        ic.StartGame();
+        return ic.BossInstance;
     }
 
     private void OnEvent(GameEvent e, object data)
