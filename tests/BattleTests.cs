@@ -380,24 +380,56 @@ public class BattleTests : IDisposable
     }
 
     [Fact]
-    public void HornetWithoutWindUpClipKillsAnEnemyInRangeAndFliesBack()
+    public void HornetAndCatCardsKillAnEnemyAndFillTheGapsInTheRun()
     {
         StartScene();
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
+        ic.gapFillController.gapFiller = new GameObject("filler");
+        ic.gapFillController.gapFiller.SetActive(false);
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-35, 4, 0));
         enemy.Respawn();
-        FlyingCompanion hornet = MakeCompanion("hornet", null);
-        SeekAttackAction seek = hornet.gameObject.AddComponent<SeekAttackAction>();
-        seek.attackRadius = 30f;
-        seek.attributes = new[] { 1f, 0f, 0f };
-        EngineLoop.Step();
 
-        hornet.StartRunning();
-        EngineLoop.Run(2f);
+        StartRun(null, "hornet", "cat");
+        EngineLoop.Run(5f);
+
         Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
         Assert.Contains(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.HornetAttack));
+        Assert.True(ic.gapFillController.gapFiller.activeSelf);
+        Assert.Contains(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.CatFillGap));
+    }
 
-        EngineLoop.Run(4f);
-        Assert.False(seek.IsActionOverridingMovement);
+    [Fact]
+    public void WitchCardTurnsAnEnemyIntoASheepForThreeSeconds()
+    {
+        StartScene();
+        CharacterChanger changer = AddChild<CharacterChanger>("changer", null);
+        changer.enemyAnimalList.Add(AddChild<SkeletonAnimation>("sheep", null));
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-40, 4, 0));
+        SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
+        enemy.Respawn();
+
+        StartRun(null, "witch");
+        int sheepFrames = 0;
+        for (int i = 0; i < 60 * 9; i++)
+        {
+            EngineLoop.Step();
+            sheepFrames += enemy.AnimationTarget != own ? 1 : 0;
+        }
+
+        Assert.InRange(sheepFrames / 60f, 2.9f, 3.1f);
+        Assert.Contains(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.WitchSheep));
+    }
+
+    [Fact]
+    public void GorillaCardDressesTheCarrierOfADash()
+    {
+        StartScene();
+        var (node, activate, deactivate) = MakeCarrier(false);
+        ic.carrierController = ic.gameObject.AddComponent<CarrierController>();
+        StartRun(null, "gorilla");
+
+        SceneSingleton<PowerupController>.Instance.SpawnPowerup(Powerup.powerType.dash);
+
+        Assert.Contains(node.transform.parent.Cast<Transform>(), t => t.name.StartsWith("Gorilla"));
     }
 
     [Fact]
@@ -407,7 +439,7 @@ public class BattleTests : IDisposable
         ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
         enemy.health = 3;
         enemy.Respawn();
-        FlyingCompanion catcher = MakeCompanion("catcher", null);
+        FlyingCompanion catcher = MakeCompanion("catcher");
         SeekCatchAction act = catcher.gameObject.AddComponent<SeekCatchAction>();
         act.attackRadius = 30f;
         act.flySpeed = 20f;
@@ -426,49 +458,6 @@ public class BattleTests : IDisposable
         Assert.Equal(LayerMask.NameToLayer("PlayerWeapon"), weapon.gameObject.layer);
         Assert.Null(weapon.GetComponent<ActiveBattleEntity>());
         Assert.True(weapon.GetComponent<Rigidbody>().velocity.x < 0f);
-    }
-
-    [Fact]
-    public void WitchTurnsAnEnemyIntoASheepOnHerSpineEvent()
-    {
-        StartScene();
-        CharacterChanger changer = AddChild<CharacterChanger>("changer", null);
-        changer.enemyAnimalList.Add(AddChild<SkeletonAnimation>("sheep", null));
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
-        SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
-        enemy.Respawn();
-        FlyingCompanion witch = MakeCompanion("witch", Asset("attack", "sheep"));
-        ChangeEnemyAttack act = witch.gameObject.AddComponent<ChangeEnemyAttack>();
-        act.attackRadius = 30f;
-        act.attackAnimation = "attack";
-        act.attributes = new[] { 1f, 2f, 0f };
-        EngineLoop.Step();
-
-        witch.StartRunning();
-        EngineLoop.Run(1.5f);
-
-        Assert.NotSame(own, enemy.AnimationTarget);
-        Assert.True(enemy.IsDisarmed);
-        Assert.Contains(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.WitchSheep));
-    }
-
-    [Fact]
-    public void CatFillsTheGapsOnHerThrowEvent()
-    {
-        StartScene();
-        ic.gapFillController.gapFiller = new GameObject("filler");
-        ic.gapFillController.gapFiller.SetActive(false);
-        FlyingCompanion cat = MakeCompanion("cat", Asset("throwAnim", "throw"));
-        FillGap act = cat.gameObject.AddComponent<FillGap>();
-        act.attackAnimation = "throwAnim";
-        act.attributes = new[] { 1f, 0f, 0f };
-        EngineLoop.Step();
-
-        cat.StartRunning();
-        EngineLoop.Run(1.5f);
-
-        Assert.True(ic.gapFillController.gapFiller.activeSelf);
-        Assert.Single(events, p => p.Key == GameEvent.CardEffect && Equals(p.Value, GameEventString.CatFillGap));
     }
 
     [Fact]
@@ -649,31 +638,15 @@ public class BattleTests : IDisposable
         return collectable;
     }
 
-    /// <summary>A player-side flying companion above the hero, with a skeleton of the given data.</summary>
-    private static FlyingCompanion MakeCompanion(string name, SkeletonDataAsset asset)
+    /// <summary>A player-side flying companion above the hero, with a skeleton.</summary>
+    private static FlyingCompanion MakeCompanion(string name)
     {
         GameObject go = new GameObject(name);
         go.transform.position = new Vector3(0, 5, 0);
         FlyingCompanion companion = go.AddComponent<FlyingCompanion>();
         companion.sidedWith = BattleEntity.Side.Player;
         companion.damage = 1;
-        AddChild<SkeletonAnimation>("skel", go.transform).skeletonDataAsset = asset;
+        AddChild<SkeletonAnimation>("skel", go.transform);
         return companion;
-    }
-
-    /// <summary>Skeleton data with one half-second animation that fires a Spine event at 0.2 s.</summary>
-    private static SkeletonDataAsset Asset(string animation, string spineEvent)
-    {
-        var asset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-        asset.animations = new[]
-        {
-            new SkeletonDataAsset.AnimationDefinition
-            {
-                name = animation,
-                duration = 0.5f,
-                events = new[] { new SkeletonDataAsset.EventKey { name = spineEvent, time = 0.2f } },
-            },
-        };
-        return asset;
     }
 }
