@@ -423,7 +423,7 @@ public class BattleTests : IDisposable
     public void GorillaCardDressesTheCarrierOfADash()
     {
         StartScene();
-        var (node, activate, deactivate) = MakeCarrier(false);
+        var (node, _, _) = MakeCarrier(false);
         ic.carrierController = ic.gameObject.AddComponent<CarrierController>();
         StartRun(null, "gorilla");
 
