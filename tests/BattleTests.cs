@@ -133,6 +133,7 @@ public class BattleTests : IDisposable
             .SingleOrDefault(a => a.name.StartsWith("boom(") && a.gameObject.activeInHierarchy);
         Assert.NotNull(boom);
         Assert.True(boom.transform.position.x >= wokeX + 20f, "bomb dropped at " + boom.transform.position.x);
+        Assert.True(boom.transform.position.y < sled.transform.position.y - 10f, "bomb fell to " + boom.transform.position.y);
     }
 
     [Fact]
@@ -406,7 +407,11 @@ public class BattleTests : IDisposable
         Assert.Equal(300, weapon.damage);
         Assert.Equal(LayerMask.NameToLayer("PlayerWeapon"), weapon.gameObject.layer);
         Assert.Null(weapon.GetComponent<ActiveBattleEntity>());
-        Assert.True(weapon.GetComponent<Rigidbody>().velocity.x < 0f);
+        Assert.True(weapon.IsSpawned);
+
+        EngineLoop.Run(2f);
+        Assert.False(weapon.IsSpawned);
+        Assert.True(weapon.transform.position.x < -60f, "thrown copy at " + weapon.transform.position);
     }
 
     [Fact]
@@ -550,13 +555,14 @@ public class BattleTests : IDisposable
         return enemy;
     }
 
-    /// <summary>A rocket placed at localPosition in a world part.</summary>
+    /// <summary>A rocket placed at localPosition in a world part, its body kinematic (it flies by MovePosition).</summary>
     private static T MakeRocket<T>(Vector3 localPosition) where T : RocketBattleEntity
     {
         GameObject go = new GameObject("rocket");
         go.transform.parent = new GameObject("part").transform;
         go.transform.localPosition = localPosition;
-        return go.AddComponent<T>();
+        go.AddComponent<T>().rb.isKinematic = true;
+        return go.GetComponent<T>();
     }
 
     /// <summary>A Carrier or a RunningCarrier under the controller: its carrier node, Activate and Deactivate.</summary>

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// The frame loop that the host and the tests step. One frame: Start for new behaviours,
-    /// FixedUpdate steps (each followed by trigger checks and WaitForFixedUpdate coroutines), Update,
+    /// FixedUpdate steps (each followed by moving the bodies, trigger checks and WaitForFixedUpdate coroutines), Update,
     /// coroutines, OnFrame, LateUpdate, WaitForEndOfFrame coroutines, then the destroys due.
     /// </summary>
     public static class EngineLoop
@@ -60,6 +60,7 @@ namespace UnityEngine
                     Time.deltaTime = Time.fixedDeltaTime;
                     CurrentPhase = Phase.FixedUpdate;
                     Broadcast("FixedUpdate");
+                    Rigidbody.MoveBodies(Time.fixedDeltaTime);
                     Physics.CheckTriggers();
                     FixedStepCount++;
                     CurrentPhase = Phase.AfterFixedUpdate;

@@ -34,7 +34,7 @@ namespace UnityEngine
             {
                 behaviours.Add(mb);
             }
-            else if (c is Collider || c is ITicking || c is Camera)
+            else if (c is Collider || c is ITicking || c is Camera || c is Rigidbody)
             {
                 engineComponents.Add(c);
             }

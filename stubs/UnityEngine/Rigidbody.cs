@@ -19,8 +19,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A physics body's state. Nothing is simulated: forces change the velocities it keeps (an impulse
-    /// at once, a force over one fixed step), and MovePosition moves the object straight away.
+    /// A physics body's state. Forces change the velocities it keeps (an impulse at once, a force over
+    /// one fixed step), MovePosition moves the object straight away, and each fixed step moves a
+    /// non-kinematic body by its velocity, with gravity where it uses gravity. Nothing else is simulated.
     /// </summary>
     public sealed class Rigidbody : Component
     {
@@ -51,6 +52,24 @@ namespace UnityEngine
         public void MovePosition(Vector3 position)
         {
             transform.position = position;
+        }
+
+        private static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
+
+        /// <summary>After the fixed step's scripts, the bodies of active objects move.</summary>
+        internal static void MoveBodies(float deltaTime)
+        {
+            foreach (Component c in EngineScene.engineComponents.ToArray())
+            {
+                if (c is Rigidbody body && !body.isKinematic && !c.isDestroyed && c.owner.activeInHierarchy)
+                {
+                    if (body.useGravity)
+                    {
+                        body.velocity += Gravity * deltaTime;
+                    }
+                    body.transform.position += body.velocity * deltaTime;
+                }
+            }
         }
     }
 }
