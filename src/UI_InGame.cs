@@ -15,6 +15,19 @@ public class UI_InGame : SceneSingleton<UI_InGame>
         }
     }
 
+    /// <summary>
+    /// The not-enough-gems view's close button: back to the revive offer it came from (revive or
+    /// give up).
+    /// </summary>
+    public void CloseNotEnoughGems()
+    {
+        if (notEnoughGemsView != null)
+        {
+            notEnoughGemsView.SetActive(false);
+        }
+        ShowResurrectDialog(resurrectAccepted, resurrectDenied, ResurrectCost, ResurrectCount);
+    }
+
     public GameObject pauseView;
     public GameObject resurrectView;
 
@@ -122,10 +135,11 @@ public class UI_InGame : SceneSingleton<UI_InGame>
         }
     }
 
+    /// <summary>
+    /// The offer's answers are kept, for the not-enough-gems view to lead back to it.
+    /// </summary>
     private void CloseResurrectDialog()
     {
-        resurrectAccepted = null;
-        resurrectDenied = null;
         IsResurrectDialogVisible = false;
         if (resurrectView != null)
         {

@@ -535,6 +535,34 @@ public class RunTests : IDisposable
     }
 
     [Fact]
+    public void TooFewGemsForAReviveLeadBackToTheOffer()
+    {
+        StartMiniRun();
+        UI_InGame ui = SceneSingleton<UI_InGame>.Instance;
+        ui.notEnoughGemsView = new GameObject("notEnoughGems");
+        ui.notEnoughGemsView.SetActive(false);
+        Singleton<GameState>.Instance.Wallet.SetBalanceForCurrency(Wallet.Currency.GEMS, 5);
+        hero.Die(BattleEntity.DamageSourceType.Gap);
+        EngineLoop.Run(0.1f);
+
+        ui.AcceptResurrect(false);
+        EngineLoop.Step();
+        Assert.True(ui.notEnoughGemsView.activeSelf);
+        Assert.False(ui.IsResurrectDialogVisible);
+
+        ui.CloseNotEnoughGems();
+        Assert.False(ui.notEnoughGemsView.activeSelf);
+        Assert.True(ui.IsResurrectDialogVisible);
+        Assert.Equal((10, 0), (ui.ResurrectCost.cost, ui.ResurrectCount));
+        ui.DenyResurrect();
+        EngineLoop.Run(1f);
+
+        Assert.Equal(5, Singleton<GameState>.Instance.Wallet.GetBalanceForCurrency(Wallet.Currency.GEMS));
+        Assert.Equal(1, Count(GameEvent.RunDone));
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void MissingReviveCostOffersNoGemPriceAndPayingEndsTheRun()
     {
         var shop = new GameDataPurchase();
