@@ -110,17 +110,31 @@ public class RunTests : IDisposable
     }
 
     [Fact]
-    public void FixedLevelLaysItsFixedSegmentsThenRepeatsItsCycleSegments()
+    public void EveryListedLevelLaysItsFixedSegmentsThenRepeatsItsCycleSegments()
     {
-        // Level 1-1-2 (Resources/Levels/1-1-2): fixed forest_part2, cycle forest_part1, forest_part2.
-        GameInitializer.currentDiffIndex = 0;
-        GameInitializer.currentRegionIndex = 0;
-        GameInitializer.currentSubLvIndex = 1;
-        var added = new List<string>();
-        BuildRun(WorldType.Fixed, () => world.GetComponent<FixedWorldGenerator>().WorldPartAddedListeners += p => added.Add(p.name));
-        EngineLoop.Run(7f);
+        int levels = 0;
+        for (int d = 0; GameDatas.levels.GetLevelData(0, 0, d) != null; d++)
+        {
+            for (int r = 0; GameDatas.levels.GetRegionLevelCount(r) > 0; r++)
+            {
+                for (int l = 0; l < GameDatas.levels.GetRegionLevelCount(r); l++, levels++)
+                {
+                    GameInitializer.currentDiffIndex = d;
+                    GameInitializer.currentRegionIndex = r;
+                    GameInitializer.currentSubLvIndex = l;
+                    var added = new List<string>();
+                    BuildRun(WorldType.Fixed, () => world.GetComponent<FixedWorldGenerator>().WorldPartAddedListeners += p => added.Add(p.name));
+                    EngineLoop.Run(2f);
 
-        Assert.Equal(new[] { "forest_part2", "forest_part1", "forest_part2", "forest_part1" }, added.Take(4));
+                    WorldDataProvider.LevelDefinition data = provider.GetLevelData();
+                    var expected = data.fixedSegments.Concat(Enumerable.Repeat(data.cycleSegments, 4).SelectMany(c => c)).Select(p => p.name);
+                    Assert.True(added.Count >= 3, "level " + (d + 1) + "-" + (r + 1) + "-" + (l + 1));
+                    Assert.Equal(expected.Take(added.Count), added);
+                    Assert.Empty(EngineLoop.Exceptions);
+                }
+            }
+        }
+        Assert.Equal(10, levels);
     }
 
     [Fact]
