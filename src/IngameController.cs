@@ -440,6 +440,11 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 
 
 	void Update() {
+		// Missions are judged until the results are worked out, also once a dying boss has stopped
+		// tracking: its kill is counted when it has died.
+		if (Player != null && !isCalculateFinalScored) {
+			this.UpdateSystems ();
+		}
 		if (!tracking || Player == null) {
 			return;
 		}
@@ -451,13 +456,15 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 		if( this.Player.transform.position.x < this.maxX ) {
 			this.maxX = this.Player.transform.position.x;
 		}
-
-		this.UpdateSystems ();
 	}
 
 	void UpdateSystems() {
 		// Update Missions
 		Singleton<GameState>.Instance.MissionStatus.Update ();
+		// A level's mission whose goal is met ends the run.
+		if (GameController.CurrentGameMode == GameController.GameMode.Mission && Singleton<GameState>.Instance.MissionStatus.CurrentActiveMission != null && Singleton<GameState>.Instance.MissionStatus.CurrentActiveMission.IsTotallyCompleted) {
+			MissionCompletedEnd ();
+		}
 	}
 
 	public void ActiveBattleEntityDied(ActiveBattleEntity enemy, BattleEntity.DamageSourceType reason, BattleEntity from) {
@@ -855,7 +862,8 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 
 	public void ResurrectDenied() {
 		tracking = false;
-		// When the boss has died, scoring is left to BossKilled, and only tracking stops here.
+		// When the boss has died, scoring is left to its kill (BossKilled, or the boss level's
+		// mission), and only tracking stops here.
 		if (bossDie) {
 			return;
 		}

@@ -61,6 +61,8 @@ public class RunTests : IDisposable
         state.BestRunningDistance = savedBestDistance;
         state.BestScore = savedBestScore;
         state.Wallet.SetBalanceForCurrency(Wallet.Currency.GEMS, savedGems);
+        state.MissionStatus.Reset();
+        state.ArenaOffice.LocalEnd();
     }
 
     private void OnEvent(GameEvent e, object data)
@@ -633,9 +635,10 @@ public class RunTests : IDisposable
     // ---- end of the run ----
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void MissionCompleteOrBossKilledEndsInRunningDoneWithTheRunsFigures(bool bossKilled)
+    [InlineData(1, false)]
+    [InlineData(2, false)]
+    [InlineData(2, true)]
+    public void MetMissionGoalOrBossKillEndsTheRunOnceInRunningDoneWithTheRunsFigures(int level, bool arenaListens)
     {
         StartMiniRun();
         ic.distanceScoreMultiplier = 1f;
@@ -643,28 +646,45 @@ public class RunTests : IDisposable
         GameState state = Singleton<GameState>.Instance;
         state.BestRunningDistance = 0;
         state.BestScore = 0;
+        // Level 1-1-2 counts BuildingKilled events up to 20; 1-1-3 is a boss level.
+        state.MissionStatus.InstantiateActiveMission(0, level, LevelDifficulty.Normal);
+        if (arenaListens)
+        {
+            typeof(ArenaHandler).GetMethod("SetupEventListener", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(state.ArenaOffice, null);
+        }
         EngineLoop.Run(0.5f);
         MoveTo(-400f);
         EngineLoop.Step();
         ic.ResourceCollected(IngameCollectables.Diamond, 12);
         ic.ResourceCollected(IngameCollectables.Enemy, 3);
 
-        if (bossKilled)
+        if (level == 2)
         {
-            ic.BossKilled();
+            SpawnBoss();
+            ic.BossInstance.StartDyingSequence(BattleEntity.DamageSourceType.Gap, hero);
+            // Raised as the boss raises it on its death, unless the boss already did.
+            if (Count(GameEvent.BossKilled) == 0)
+            {
+                Singleton<EventController>.Instance.EventOccurred(GameEvent.BossKilled, null);
+            }
         }
         else
         {
-            ic.MissionCompletedEnd();
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.Equal(0, Count(GameEvent.MissionCompleted));
+                Singleton<EventController>.Instance.EventOccurred(GameEvent.BuildingKilled, null);
+                EngineLoop.Step();
+            }
         }
         EngineLoop.Run(1f);
 
         var done = (Dictionary<string, int>)events.Single(p => p.Key == GameEvent.RunDone).Value;
         Assert.Equal(200, done["runningDistance"]);
-        Assert.Equal(bossKilled ? 0 : 1, Count(GameEvent.MissionCompleted));
+        Assert.Equal(arenaListens ? 0 : 1, Count(GameEvent.MissionCompleted));
         GameController gc = Singleton<GameController>.Instance;
         Assert.Equal(("MainMenu", GameController.MainMenuShotcut.Go2Balance), (gc.SceneToLoad, GameController.CurrentShotcut));
-        Assert.InRange(gc.LastRunTime, 0.5f, 1f);
+        Assert.InRange(gc.LastRunTime, 0.5f, 1.5f);
         Assert.Equal((200, 223), (state.BestRunningDistance, state.BestScore));
     }
 
@@ -673,14 +693,7 @@ public class RunTests : IDisposable
     {
         StartMiniRun();
         GameController.CurrentGameMode = GameController.GameMode.Practice;
-        GameObject bossPrefab = new GameObject("boss");
-        bossPrefab.SetActive(false);
-        bossPrefab.AddComponent<Spine.Unity.SkeletonAnimation>();
-        bossPrefab.AddComponent<BossEntity>();
-        GameInitializer.BossPrefab = bossPrefab;
-        ic.BossSpawnNode = new GameObject("bossSpawn").transform;
-        ic.bossBoosters = new GameObject("bossBoosters").AddComponent<BoosterController>();
-        ic.SetBoss();
+        SpawnBoss();
         ic.BossInstance.StartDyingSequence(BattleEntity.DamageSourceType.Gap, hero);
         ic.BossKilled();
         EngineLoop.Step();
@@ -866,6 +879,18 @@ public class RunTests : IDisposable
         ic.StartGame();
         target.Paused = true;
         EngineLoop.Step();
+    }
+
+    private void SpawnBoss()
+    {
+        GameObject bossPrefab = new GameObject("boss");
+        bossPrefab.SetActive(false);
+        bossPrefab.AddComponent<Spine.Unity.SkeletonAnimation>();
+        bossPrefab.AddComponent<BossEntity>();
+        GameInitializer.BossPrefab = bossPrefab;
+        ic.BossSpawnNode = new GameObject("bossSpawn").transform;
+        ic.bossBoosters = new GameObject("bossBoosters").AddComponent<BoosterController>();
+        ic.SetBoss();
     }
 
     private void AddHelpers(float speedUpTime)
