@@ -7,8 +7,9 @@ namespace UnityEngine
 {
     /// <summary>
     /// The frame loop that the host and the tests step. One frame: Start for new behaviours,
-    /// FixedUpdate steps (each followed by moving the bodies, trigger checks and WaitForFixedUpdate coroutines), Update,
-    /// coroutines, OnFrame, LateUpdate, WaitForEndOfFrame coroutines, then the destroys due.
+    /// FixedUpdate steps (each followed by moving the bodies, trigger checks and WaitForFixedUpdate
+    /// coroutines), Update, coroutines, OnFrame, LateUpdate, WaitForEndOfFrame coroutines, then the
+    /// destroys due.
     /// </summary>
     public static class EngineLoop
     {
