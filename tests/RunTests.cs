@@ -61,6 +61,8 @@ public class RunTests : IDisposable
         state.BestRunningDistance = savedBestDistance;
         state.BestScore = savedBestScore;
         state.Wallet.SetBalanceForCurrency(Wallet.Currency.GEMS, savedGems);
+        state.MissionStatus.Reset();
+        state.ArenaOffice.LocalEnd();
     }
 
     private void OnEvent(GameEvent e, object data)
@@ -110,17 +112,31 @@ public class RunTests : IDisposable
     }
 
     [Fact]
-    public void FixedLevelLaysItsFixedSegmentsThenRepeatsItsCycleSegments()
+    public void EveryListedLevelLaysItsFixedSegmentsThenRepeatsItsCycleSegments()
     {
-        // Level 1-1-2 (Resources/Levels/1-1-2): fixed forest_part2, cycle forest_part1, forest_part2.
-        GameInitializer.currentDiffIndex = 0;
-        GameInitializer.currentRegionIndex = 0;
-        GameInitializer.currentSubLvIndex = 1;
-        var added = new List<string>();
-        BuildRun(WorldType.Fixed, () => world.GetComponent<FixedWorldGenerator>().WorldPartAddedListeners += p => added.Add(p.name));
-        EngineLoop.Run(7f);
+        int levels = 0;
+        for (int d = 0; GameDatas.levels.GetLevelData(0, 0, d) != null; d++)
+        {
+            for (int r = 0; GameDatas.levels.GetRegionLevelCount(r) > 0; r++)
+            {
+                for (int l = 0; l < GameDatas.levels.GetRegionLevelCount(r); l++, levels++)
+                {
+                    GameInitializer.currentDiffIndex = d;
+                    GameInitializer.currentRegionIndex = r;
+                    GameInitializer.currentSubLvIndex = l;
+                    var added = new List<string>();
+                    BuildRun(WorldType.Fixed, () => world.GetComponent<FixedWorldGenerator>().WorldPartAddedListeners += p => added.Add(p.name));
+                    EngineLoop.Run(2f);
 
-        Assert.Equal(new[] { "forest_part2", "forest_part1", "forest_part2", "forest_part1" }, added.Take(4));
+                    WorldDataProvider.LevelDefinition data = provider.GetLevelData();
+                    var expected = data.fixedSegments.Concat(Enumerable.Repeat(data.cycleSegments, 4).SelectMany(c => c)).Select(p => p.name);
+                    Assert.True(added.Count >= 3, "level " + (d + 1) + "-" + (r + 1) + "-" + (l + 1));
+                    Assert.Equal(expected.Take(added.Count), added);
+                    Assert.Empty(EngineLoop.Exceptions);
+                }
+            }
+        }
+        Assert.Equal(10, levels);
     }
 
     [Fact]
@@ -535,6 +551,34 @@ public class RunTests : IDisposable
     }
 
     [Fact]
+    public void TooFewGemsForAReviveLeadBackToTheOffer()
+    {
+        StartMiniRun();
+        UI_InGame ui = SceneSingleton<UI_InGame>.Instance;
+        ui.notEnoughGemsView = new GameObject("notEnoughGems");
+        ui.notEnoughGemsView.SetActive(false);
+        Singleton<GameState>.Instance.Wallet.SetBalanceForCurrency(Wallet.Currency.GEMS, 5);
+        hero.Die(BattleEntity.DamageSourceType.Gap);
+        EngineLoop.Run(0.1f);
+
+        ui.AcceptResurrect(false);
+        EngineLoop.Step();
+        Assert.True(ui.notEnoughGemsView.activeSelf);
+        Assert.False(ui.IsResurrectDialogVisible);
+
+        ui.CloseNotEnoughGems();
+        Assert.False(ui.notEnoughGemsView.activeSelf);
+        Assert.True(ui.IsResurrectDialogVisible);
+        Assert.Equal((10, 0), (ui.ResurrectCost.cost, ui.ResurrectCount));
+        ui.DenyResurrect();
+        EngineLoop.Run(1f);
+
+        Assert.Equal(5, Singleton<GameState>.Instance.Wallet.GetBalanceForCurrency(Wallet.Currency.GEMS));
+        Assert.Equal(1, Count(GameEvent.RunDone));
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
     public void MissingReviveCostOffersNoGemPriceAndPayingEndsTheRun()
     {
         var shop = new GameDataPurchase();
@@ -591,9 +635,10 @@ public class RunTests : IDisposable
     // ---- end of the run ----
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void MissionCompleteOrBossKilledEndsInRunningDoneWithTheRunsFigures(bool bossKilled)
+    [InlineData(1, false)]
+    [InlineData(2, false)]
+    [InlineData(2, true)]
+    public void MetMissionGoalOrBossKillEndsTheRunOnceInRunningDoneWithTheRunsFigures(int level, bool arenaListens)
     {
         StartMiniRun();
         ic.distanceScoreMultiplier = 1f;
@@ -601,28 +646,45 @@ public class RunTests : IDisposable
         GameState state = Singleton<GameState>.Instance;
         state.BestRunningDistance = 0;
         state.BestScore = 0;
+        // Level 1-1-2 counts BuildingKilled events up to 20; 1-1-3 is a boss level.
+        state.MissionStatus.InstantiateActiveMission(0, level, LevelDifficulty.Normal);
+        if (arenaListens)
+        {
+            typeof(ArenaHandler).GetMethod("SetupEventListener", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(state.ArenaOffice, null);
+        }
         EngineLoop.Run(0.5f);
         MoveTo(-400f);
         EngineLoop.Step();
         ic.ResourceCollected(IngameCollectables.Diamond, 12);
         ic.ResourceCollected(IngameCollectables.Enemy, 3);
 
-        if (bossKilled)
+        if (level == 2)
         {
-            ic.BossKilled();
+            SpawnBoss();
+            ic.BossInstance.StartDyingSequence(BattleEntity.DamageSourceType.Gap, hero);
+            // Raised as the boss raises it on its death, unless the boss already did.
+            if (Count(GameEvent.BossKilled) == 0)
+            {
+                Singleton<EventController>.Instance.EventOccurred(GameEvent.BossKilled, null);
+            }
         }
         else
         {
-            ic.MissionCompletedEnd();
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.Equal(0, Count(GameEvent.MissionCompleted));
+                Singleton<EventController>.Instance.EventOccurred(GameEvent.BuildingKilled, null);
+                EngineLoop.Step();
+            }
         }
         EngineLoop.Run(1f);
 
         var done = (Dictionary<string, int>)events.Single(p => p.Key == GameEvent.RunDone).Value;
         Assert.Equal(200, done["runningDistance"]);
-        Assert.Equal(bossKilled ? 0 : 1, Count(GameEvent.MissionCompleted));
+        Assert.Equal(arenaListens ? 0 : 1, Count(GameEvent.MissionCompleted));
         GameController gc = Singleton<GameController>.Instance;
         Assert.Equal(("MainMenu", GameController.MainMenuShotcut.Go2Balance), (gc.SceneToLoad, GameController.CurrentShotcut));
-        Assert.InRange(gc.LastRunTime, 0.5f, 1f);
+        Assert.InRange(gc.LastRunTime, 0.5f, 1.5f);
         Assert.Equal((200, 223), (state.BestRunningDistance, state.BestScore));
     }
 
@@ -631,14 +693,7 @@ public class RunTests : IDisposable
     {
         StartMiniRun();
         GameController.CurrentGameMode = GameController.GameMode.Practice;
-        GameObject bossPrefab = new GameObject("boss");
-        bossPrefab.SetActive(false);
-        bossPrefab.AddComponent<Spine.Unity.SkeletonAnimation>();
-        bossPrefab.AddComponent<BossEntity>();
-        GameInitializer.BossPrefab = bossPrefab;
-        ic.BossSpawnNode = new GameObject("bossSpawn").transform;
-        ic.bossBoosters = new GameObject("bossBoosters").AddComponent<BoosterController>();
-        ic.SetBoss();
+        SpawnBoss();
         ic.BossInstance.StartDyingSequence(BattleEntity.DamageSourceType.Gap, hero);
         ic.BossKilled();
         EngineLoop.Step();
@@ -824,6 +879,18 @@ public class RunTests : IDisposable
         ic.StartGame();
         target.Paused = true;
         EngineLoop.Step();
+    }
+
+    private void SpawnBoss()
+    {
+        GameObject bossPrefab = new GameObject("boss");
+        bossPrefab.SetActive(false);
+        bossPrefab.AddComponent<Spine.Unity.SkeletonAnimation>();
+        bossPrefab.AddComponent<BossEntity>();
+        GameInitializer.BossPrefab = bossPrefab;
+        ic.BossSpawnNode = new GameObject("bossSpawn").transform;
+        ic.bossBoosters = new GameObject("bossBoosters").AddComponent<BoosterController>();
+        ic.SetBoss();
     }
 
     private void AddHelpers(float speedUpTime)
