@@ -584,6 +584,8 @@ public class BattleTests : IDisposable
         go.layer = LayerMask.NameToLayer("EnemyLayer");
         ActiveBattleEntity enemy = go.AddComponent<ActiveBattleEntity>();
         enemy.sidedWith = BattleEntity.Side.Enemy;
+        // A standing enemy: no ground here to hold up a falling body.
+        enemy.rb.isKinematic = true;
         return enemy;
     }
 

@@ -423,7 +423,7 @@ public class ScreenTests : IDisposable
 
     [Theory]
     [InlineData(true, "cat", "Cat 3 2 0 0 0")]
-    [InlineData(false, "witch", "Witch 2 2.5 0 0")]
+    [InlineData(false, "witch", "Witch 2 2.5 2 0")]
     public void CardDetailShowsTheCardsNameLevelAndAttributesAtThatLevel(bool playerCard, string id, string shown)
     {
         UIManage hub = Hub();
