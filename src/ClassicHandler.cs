@@ -1,3 +1,5 @@
+using System.Linq;
+
 /// <summary>
 /// The classic (endless) mode's rankings. The profile keeps one per player.
 /// </summary>
@@ -39,8 +41,8 @@ public class ClassicHandler
             }
             this.myRank = (int)json.GetNumber("myRank");
             this.userRankEntry = ReadEntry(json.GetObject("me"));
-            this.endlessRankTop = ReadEntries(json.GetArray("tops"), 3);
-            this.endlessRankList = ReadEntries(json.GetArray("tops"), int.MaxValue);
+            this.endlessRankList = ReadEntries(json.GetArray("tops"));
+            this.endlessRankTop = this.endlessRankList.Take(3).ToArray();
             callback();
         });
     }
@@ -59,9 +61,9 @@ public class ClassicHandler
     }
 
     /// <summary>
-    /// At most max entries, sorted by rank.
+    /// The entries, sorted by rank.
     /// </summary>
-    internal static RankingInfo[] ReadEntries(JSONArray entries, int max)
+    internal static RankingInfo[] ReadEntries(JSONArray entries)
     {
         System.Collections.Generic.List<RankingInfo> list = new System.Collections.Generic.List<RankingInfo>();
         if (entries != null)
@@ -72,10 +74,6 @@ public class ClassicHandler
             }
         }
         list.Sort();
-        if (list.Count > max)
-        {
-            list.RemoveRange(max, list.Count - max);
-        }
         return list.ToArray();
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+
 /// <summary>
 /// The matches' rankings. The profile keeps one per player.
 /// </summary>
@@ -35,8 +37,8 @@ public class MatchHandler
             {
                 this.myRank = (int)json.GetNumber("myRank");
                 this.userRankEntry = ClassicHandler.ReadEntry(json.GetObject("me"));
-                this.RankTopThree = ClassicHandler.ReadEntries(json.GetArray("tops"), 3);
-                this.RankList = ClassicHandler.ReadEntries(json.GetArray("tops"), int.MaxValue);
+                this.RankList = ClassicHandler.ReadEntries(json.GetArray("tops"));
+                this.RankTopThree = this.RankList.Take(3).ToArray();
             }
             callback(success);
         });
