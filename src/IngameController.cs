@@ -460,9 +460,10 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 
 	void UpdateSystems() {
 		// Update Missions
-		Singleton<GameState>.Instance.MissionStatus.Update ();
+		MissionManager missions = Singleton<GameState>.Instance.MissionStatus;
+		missions.Update ();
 		// A level's mission whose goal is met ends the run.
-		if (GameController.CurrentGameMode == GameController.GameMode.Mission && Singleton<GameState>.Instance.MissionStatus.CurrentActiveMission != null && Singleton<GameState>.Instance.MissionStatus.CurrentActiveMission.IsTotallyCompleted) {
+		if (GameController.CurrentGameMode == GameController.GameMode.Mission && missions.CurrentActiveMission != null && missions.CurrentActiveMission.IsTotallyCompleted) {
 			MissionCompletedEnd ();
 		}
 	}

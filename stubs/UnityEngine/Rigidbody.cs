@@ -59,7 +59,7 @@ namespace UnityEngine
         /// <summary>After the fixed step's scripts, the bodies of active objects move.</summary>
         internal static void MoveBodies(float deltaTime)
         {
-            foreach (Component c in EngineScene.engineComponents.ToArray())
+            foreach (Component c in EngineScene.engineComponents)
             {
                 if (c is Rigidbody body && !body.isKinematic && !c.isDestroyed && c.owner.activeInHierarchy)
                 {
