@@ -49,7 +49,7 @@ public class BattleTests : IDisposable
     // ---- contact combat ----
 
     [Fact]
-    public void EnemyTouchingPlayerTradesDamageBothWays()
+    public void EnemyStandingOnTheGroundTradesDamageBothWaysWithTheHeroRunningIntoIt()
     {
         StartScene();
         player.health = 3;
@@ -58,13 +58,14 @@ public class BattleTests : IDisposable
         player.OnDamageListeners += (e, dmg, from, type) => playerDamage += dmg;
         int died = 0;
         ic.ActiveBattleEntityDiedListeners += (e, reason, from) => died++;
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(50, 0, 0));
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-40, 0, 0));
         enemy.damage = 1;
         enemy.Respawn();
-        EngineLoop.Step();
 
-        enemy.transform.position = player.transform.position + new Vector3(0.5f, 0, 0);
-        EngineLoop.Step();
+        EngineLoop.Run(3.8f);
+        Assert.Equal(0f, enemy.transform.position.y, 2);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Alive, enemy.VitalityStatus);
+        EngineLoop.Run(0.4f);
 
         Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
         Assert.Equal(BattleEntity.EntityVitalityStatus.Alive, player.VitalityStatus);
@@ -137,15 +138,18 @@ public class BattleTests : IDisposable
     {
         StartScene();
         MakeCamera();
-        BossSledBattleEntity sled = MakeRocket<BossSledBattleEntity>(new Vector3(-100, 0, 0));
+        BossSledBattleEntity sled = MakeRocket<BossSledBattleEntity>(new Vector3(-100, 5, 0));
         AddChild<SkeletonAnimation>("skel", sled.transform);
         sled.dropAnimation = "drop";
         sled.dropDistance = 20f;
         sled.activationDistance = 1000f;
-        GameObject boomGo = new GameObject("boom");
-        boomGo.AddComponent<ActiveBattleEntity>();
-        boomGo.SetActive(false);
-        sled.boomPrototype = boomGo.GetComponent<ActiveBattleEntity>();
+        ActiveBattleEntity boomPrototype = MakeEnemy("boom", Vector3.zero);
+        boomPrototype.damage = 1;
+        boomPrototype.gameObject.SetActive(false);
+        sled.boomPrototype = boomPrototype;
+        player.health = 3;
+        int hits = 0;
+        player.OnDamageListeners += (e, dmg, from, type) => hits += dmg;
         sled.Respawn();
         float wokeX = sled.transform.position.x;
 
@@ -154,8 +158,15 @@ public class BattleTests : IDisposable
         ActiveBattleEntity boom = UnityEngine.Object.FindObjectsOfType<ActiveBattleEntity>()
             .SingleOrDefault(a => a.name.StartsWith("boom(") && a.gameObject.activeInHierarchy);
         Assert.NotNull(boom);
-        Assert.True(boom.transform.position.x >= wokeX + 20f, "bomb dropped at " + boom.transform.position.x);
-        Assert.True(boom.transform.position.y < sled.transform.position.y - 10f, "bomb fell to " + boom.transform.position.y);
+        float dropX = boom.transform.position.x;
+        Assert.True(dropX >= wokeX + 20f, "bomb dropped at " + dropX);
+        Assert.Equal(0f, boom.transform.position.y, 2);
+        while (player.transform.position.x > dropX - 2f)
+        {
+            EngineLoop.Step();
+        }
+        Assert.Equal(1, hits);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, boom.VitalityStatus);
     }
 
     [Fact]
@@ -179,13 +190,10 @@ public class BattleTests : IDisposable
     {
         StartScene();
         Camera cam = MakeCamera();
-        GameObject ground = new GameObject("ground");
-        ground.layer = LayerMask.NameToLayer("GroundLayer");
-        ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 10);
-        ground.transform.position = new Vector3(-100, -0.5f, 0);
         GameObject go = new GameObject("runner");
         go.transform.parent = new GameObject("part").transform;
         go.transform.position = new Vector3(-100, 1, 0);
+        go.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
         RunningBattleEntity runner = go.AddComponent<RunningBattleEntity>();
         runner.frontDelegateTrigger = AddChild<DelegateTriggerEvents>("front", go.transform);
         runner.underDelegateTrigger = AddChild<DelegateTriggerEvents>("under", go.transform);
@@ -199,7 +207,7 @@ public class BattleTests : IDisposable
         Assert.Equal(-120f, runner.transform.position.x, 1);
 
         float meetX = float.NaN;
-        for (int i = 0; i < 60 * 11; i++)
+        for (int i = 0; i < 60 * 14; i++)
         {
             Vector3 camPos = cam.transform.position;
             camPos.x = ic.playerTarget.transform.position.x;
@@ -213,6 +221,7 @@ public class BattleTests : IDisposable
 
         Assert.InRange(meetX, -101.5f, -98.5f);
         Assert.True(runner.GetComponent<my_characterController>().isGrounded, "runner off the ground at y " + runner.transform.position.y);
+        Assert.Equal(1f, runner.transform.position.y, 2);
     }
 
     // ---- the boss ----
@@ -386,7 +395,7 @@ public class BattleTests : IDisposable
         StartScene();
         ic.gapFillController.gapFiller = new GameObject("filler");
         ic.gapFillController.gapFiller.SetActive(false);
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-35, 4, 0));
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-35, 0, 0));
         enemy.Respawn();
 
         StartRun(null, "hornet", "cat");
@@ -404,7 +413,7 @@ public class BattleTests : IDisposable
         StartScene();
         CharacterChanger changer = AddChild<CharacterChanger>("changer", null);
         changer.enemyAnimalList.Add(AddChild<SkeletonAnimation>("sheep", null));
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-40, 4, 0));
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-40, 0, 0));
         SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
         enemy.Respawn();
 
@@ -437,16 +446,10 @@ public class BattleTests : IDisposable
     public void CatchAndThrowKillsTheEnemyAndFlingsItsCopyAsAPlayerWeapon()
     {
         StartScene();
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 4, 0));
+        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-30, 0, 0));
         enemy.health = 3;
         enemy.Respawn();
-        FlyingCompanion catcher = MakeCompanion("catcher");
-        SeekCatchAction act = catcher.gameObject.AddComponent<SeekCatchAction>();
-        act.attackRadius = 30f;
-        act.flySpeed = 20f;
-        act.flyDistance = 30f;
-        act.flyDir = new Vector3(-1, 0, 0);
-        act.attributes = new[] { 1f, 0f, 3f };
+        FlyingCompanion catcher = MakeCatcher(new Vector3(0, 5, 0), 30f);
         EngineLoop.Step();
 
         catcher.StartRunning();
@@ -463,6 +466,26 @@ public class BattleTests : IDisposable
         EngineLoop.Run(2f);
         Assert.False(weapon.IsSpawned);
         Assert.True(weapon.transform.position.x < -60f, "thrown copy at " + weapon.transform.position);
+    }
+
+    [Fact]
+    public void CatchAndThrowInABossRunFlingsTheCopyIntoTheBoss()
+    {
+        StartScene();
+        player.health = 10;
+        BossEntity boss = StartRun("anubis");
+        EngineLoop.Run(2.5f);
+        ActiveBattleEntity enemy = MakeEnemy("enemy", player.transform.position + new Vector3(-10, 0, 0));
+        enemy.health = 3;
+        enemy.Respawn();
+        FlyingCompanion catcher = MakeCatcher(player.transform.position + new Vector3(0, 5, 0), 60f);
+        EngineLoop.Step();
+
+        catcher.StartRunning();
+        EngineLoop.Run(4f);
+
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, boss.VitalityStatus);
     }
 
     [Fact]
@@ -500,12 +523,18 @@ public class BattleTests : IDisposable
     // ---- the scene ----
 
     /// <summary>
-    /// A clear scene with the run's controller, a target running toward -x at 10 per second and a
-    /// hero following it; score tracking on and game events recorded.
+    /// A scene with the shipped forest part's ground laid from x 60 to -255, the run's controller, a
+    /// target running toward -x at 10 per second and a hero following it; score tracking on and game
+    /// events recorded.
     /// </summary>
     private void StartScene()
     {
         EngineLoop.Reset();
+        WorldPart part = Resources.Load<WorldPart>("WorldParts/forest_part2");
+        for (float x = 45f; x > -260f; x -= 30f)
+        {
+            UnityEngine.Object.Instantiate(part).transform.position = new Vector3(x, 0, 0);
+        }
         AddChild<GameSoundManager>("sound", null);
         ic = AddChild<IngameController>("ingame", null);
         ic.playerSpawnNode = new GameObject("spawn").transform;
@@ -580,12 +609,14 @@ public class BattleTests : IDisposable
     {
         GameObject go = new GameObject(name);
         go.transform.position = position;
-        go.AddComponent<BoxCollider>().isTrigger = true;
+        // The body's box, standing on the ground, and a trigger box the same size that meets the hero.
+        go.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+        BoxCollider hitBox = go.AddComponent<BoxCollider>();
+        hitBox.center = new Vector3(0, 0.5f, 0);
+        hitBox.isTrigger = true;
         go.layer = LayerMask.NameToLayer("EnemyLayer");
         ActiveBattleEntity enemy = go.AddComponent<ActiveBattleEntity>();
         enemy.sidedWith = BattleEntity.Side.Enemy;
-        // A standing enemy: no ground here to hold up a falling body.
-        enemy.rb.isKinematic = true;
         return enemy;
     }
 
@@ -644,6 +675,20 @@ public class BattleTests : IDisposable
         T collectable = go.AddComponent<T>();
         collectable.Respawn();
         return collectable;
+    }
+
+    /// <summary>A flying companion at the given point that catches an enemy within 30 and throws its copy (toward -x outside a boss run).</summary>
+    private static FlyingCompanion MakeCatcher(Vector3 position, float flyDistance)
+    {
+        FlyingCompanion catcher = MakeCompanion("catcher");
+        catcher.transform.position = position;
+        SeekCatchAction act = catcher.gameObject.AddComponent<SeekCatchAction>();
+        act.attackRadius = 30f;
+        act.flySpeed = 20f;
+        act.flyDistance = flyDistance;
+        act.flyDir = new Vector3(-1, 0, 0);
+        act.attributes = new[] { 1f, 0f, 3f };
+        return catcher;
     }
 
     /// <summary>A player-side flying companion above the hero, with a skeleton.</summary>

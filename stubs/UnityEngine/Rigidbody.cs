@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine.Rigidbody), not rebuilt: a plain version that lets the game's scripts run on .NET.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -21,7 +22,8 @@ namespace UnityEngine
     /// <summary>
     /// A physics body's state. Forces change the velocities it keeps (an impulse at once, a force over
     /// one fixed step), MovePosition moves the object straight away, and each fixed step moves a
-    /// non-kinematic body by its velocity, with gravity where it uses gravity. Nothing else is simulated.
+    /// non-kinematic body by its velocity, with gravity where it uses gravity, and lets it come to rest
+    /// on solid colliders below it. Nothing else is simulated.
     /// </summary>
     public sealed class Rigidbody : Component
     {
@@ -56,9 +58,14 @@ namespace UnityEngine
 
         private static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
 
-        /// <summary>After the fixed step's scripts, the bodies of active objects move.</summary>
+        /// <summary>
+        /// After the fixed step's scripts, the bodies of active objects move. A body moving down whose
+        /// own solid collider would go into another object's solid collider comes to rest on top of it
+        /// and loses its downward speed; nothing else collides.
+        /// </summary>
         internal static void MoveBodies(float deltaTime)
         {
+            List<Collider> solids = null;
             foreach (Component c in EngineScene.engineComponents)
             {
                 if (c is Rigidbody body && !body.isKinematic && !c.isDestroyed && c.owner.activeInHierarchy)
@@ -67,9 +74,58 @@ namespace UnityEngine
                     {
                         body.velocity += Gravity * deltaTime;
                     }
-                    body.transform.position += body.velocity * deltaTime;
+                    Vector3 step = body.velocity * deltaTime;
+                    if (step.y < 0f)
+                    {
+                        solids = solids ?? Solids();
+                        float drop = body.Drop(step, solids);
+                        if (drop > step.y)
+                        {
+                            step.y = drop;
+                            body.velocity.y = 0f;
+                        }
+                    }
+                    body.transform.position += step;
                 }
             }
+        }
+
+        private static List<Collider> Solids()
+        {
+            List<Collider> solids = new List<Collider>();
+            foreach (Component c in EngineScene.engineComponents)
+            {
+                if (c is Collider collider && !collider.isTrigger && collider.IsLive)
+                {
+                    solids.Add(collider);
+                }
+            }
+            return solids;
+        }
+
+        /// <summary>How far down the step can take this body before one of its solid colliders rests on another's top.</summary>
+        private float Drop(Vector3 step, List<Collider> solids)
+        {
+            float drop = step.y;
+            foreach (Collider own in solids)
+            {
+                if (own.attachedRigidbody != this)
+                {
+                    continue;
+                }
+                Bounds moved = own.bounds;
+                moved.center += new Vector3(step.x, 0f, step.z);
+                foreach (Collider other in solids)
+                {
+                    Bounds b = other.bounds;
+                    bool above = moved.min.y >= b.max.y - 0.001f && moved.min.y + drop < b.max.y;
+                    if (above && other.attachedRigidbody != this && moved.min.x < b.max.x && moved.max.x > b.min.x && moved.min.z < b.max.z && moved.max.z > b.min.z)
+                    {
+                        drop = b.max.y - moved.min.y;
+                    }
+                }
+            }
+            return drop;
         }
     }
 }
