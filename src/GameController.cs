@@ -214,6 +214,24 @@ public class GameController : Singleton<GameController>
     }
 
     /// <summary>
+    /// The starting health of the boss the hero runs against: the arena opponent's boss at its level
+    /// in the bosses table, or the boss level's own. 0 for a run without a boss.
+    /// </summary>
+    public int OpponentBossHealth
+    {
+        get
+        {
+            if (!IsArenaRun())
+            {
+                LevelBossData boss = CurrentLevelBoss();
+                return boss != null ? boss.血量 : 0;
+            }
+            RankingPlayerInfo opponent = Singleton<GameState>.Instance.ArenaOffice.CurrentOpponent;
+            return opponent != null && !string.IsNullOrEmpty(opponent.bossId) ? GameDatas.bosses.GetBossStartHealth(opponent.bossId, opponent.bossLevel) : 0;
+        }
+    }
+
+    /// <summary>
     /// Starts the run chosen on the checkpoint screen: the selected level (pveHandler.SelectLevel:
     /// [0] difficulty, [1] map, [2] level) and the world of the current game mode. An arena match
     /// starts through the arena, which starts the run once the server accepts it.

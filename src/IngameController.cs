@@ -253,6 +253,7 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 		boss.transform.parent = this.transform;
 		boss.transform.position = BossSpawnNode.position;
 		this.BossInstance = boss.GetComponent<BossEntity> ();
+		this.BossInstance.health = Singleton<GameController>.Instance.OpponentBossHealth;
 
 		Dictionary<string, Booster> selectedBoosters = new Dictionary<string, Booster>();	
 		foreach (Pair<CardDefinition, int> card in Singleton<GameController>.Instance.OpponentBossCards) {

@@ -233,7 +233,7 @@ public class BattleTests : IDisposable
         player.health = 10;
         int hits = 0;
         player.OnDamageListeners += (e, dmg, from, type) => hits += dmg;
-        BossEntity boss = StartRun("anubis");
+        BossEntity boss = StartRun("1-1-3");
         EngineLoop.Run(2.5f);
         Assert.InRange(boss.transform.position.x - ic.playerTarget.transform.position.x, -20f, -17f);
 
@@ -254,8 +254,9 @@ public class BattleTests : IDisposable
     {
         StartScene();
         GameController.CurrentGameMode = GameController.GameMode.Practice;
+        Singleton<GameState>.Instance.ArenaOffice.ChooseOpponent(new RankingPlayerInfo { bossId = "anubis", bossLevel = 1 });
         Singleton<GameState>.Instance.ArenaOffice.LocalStart();
-        BossEntity boss = StartRun("anubis");
+        BossEntity boss = StartRun("1-1-1");
 
         boss.TakeDamage(boss.health, player, BattleEntity.DamageSourceType.Normal);
         EngineLoop.Run(2f);
@@ -266,6 +267,24 @@ public class BattleTests : IDisposable
     }
 
     // ---- carriers ----
+
+    [Theory]
+    [InlineData(GameController.GameMode.Boss, "1-1-3", 300)]
+    [InlineData(GameController.GameMode.Boss, "2-1-3", 600)]
+    [InlineData(GameController.GameMode.Practice, "1-1-1", 200)]
+    public void TheRunsBossStartsWithTheHealthOfItsFight(GameController.GameMode mode, string level, int health)
+    {
+        StartScene();
+        GameController.CurrentGameMode = mode;
+        // The arena opponent's anubis is at level 3.
+        Singleton<GameState>.Instance.ArenaOffice.ChooseOpponent(new RankingPlayerInfo { bossId = "anubis", bossLevel = 3 });
+        BossEntity boss = StartRun(level);
+
+        boss.TakeDamage(health - 1, player, BattleEntity.DamageSourceType.Normal);
+        Assert.Equal(BattleEntity.EntityVitalityStatus.Alive, boss.VitalityStatus);
+        boss.TakeDamage(1, player, BattleEntity.DamageSourceType.Normal);
+        Assert.NotEqual(BattleEntity.EntityVitalityStatus.Alive, boss.VitalityStatus);
+    }
 
     [Theory]
     [InlineData(false)]
@@ -398,7 +417,7 @@ public class BattleTests : IDisposable
         ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(-35, 0, 0));
         enemy.Respawn();
 
-        StartRun(null, "hornet", "cat");
+        StartRun("1-1-1", "hornet", "cat");
         EngineLoop.Run(5f);
 
         Assert.Equal(BattleEntity.EntityVitalityStatus.Dead, enemy.VitalityStatus);
@@ -417,7 +436,7 @@ public class BattleTests : IDisposable
         SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
         enemy.Respawn();
 
-        StartRun(null, "witch");
+        StartRun("1-1-1", "witch");
         int sheepFrames = 0;
         for (int i = 0; i < 60 * 9; i++)
         {
@@ -435,7 +454,7 @@ public class BattleTests : IDisposable
         StartScene();
         var (node, _, _) = MakeCarrier(false);
         ic.carrierController = ic.gameObject.AddComponent<CarrierController>();
-        StartRun(null, "gorilla");
+        StartRun("1-1-1", "gorilla");
 
         SceneSingleton<PowerupController>.Instance.SpawnPowerup(Powerup.powerType.dash);
 
@@ -473,7 +492,7 @@ public class BattleTests : IDisposable
     {
         StartScene();
         player.health = 10;
-        BossEntity boss = StartRun("anubis");
+        BossEntity boss = StartRun("1-1-3");
         EngineLoop.Run(2.5f);
         ActiveBattleEntity enemy = MakeEnemy("enemy", player.transform.position + new Vector3(-10, 0, 0));
         enemy.health = 3;
@@ -559,10 +578,12 @@ public class BattleTests : IDisposable
     }
 
     /// <summary>
-    /// The run started as GameInitializer starts it, with the boss of the given id (or none) 20
-    /// ahead of the hero and the given cards owned at level 1 and selected; returns the boss.
+    /// The run of the given level (difficulty-map-level) begun as the checkpoint screen begins it and
+    /// started as GameInitializer starts it: the boss the game chose (the level's, or in an arena
+    /// mode the opponent's; 1-1-3's is anubis, 1-1-1 has none) 20 ahead of the hero, and the given
+    /// cards owned at level 1 and selected; returns the boss.
     /// </summary>
-    private BossEntity StartRun(string boss, params string[] cards)
+    private BossEntity StartRun(string level, params string[] cards)
     {
         GameState state = Singleton<GameState>.Instance;
         foreach (string id in cards)
@@ -570,7 +591,10 @@ public class BattleTests : IDisposable
             state.cardManage.AddCard(id, 1, 0, false);
             state.SelectCard(id);
         }
-        GameInitializer.BossPrefab = boss == null ? null : GameDatas.bosses.GetBossEntity(boss).gameObject;
+        int[] savedLevel = state.pveHandler.SelectLevel;
+        state.pveHandler.SelectLevel = level.Split('-').Select(n => int.Parse(n) - 1).ToArray();
+        Singleton<GameController>.Instance.BeginGame();
+        state.pveHandler.SelectLevel = savedLevel;
         ic.boosters = AddChild<BoosterController>("boosters", null);
         ic.bossBoosters = AddChild<BoosterController>("bossBoosters", null);
         ic.comboController = AddChild<ComboController>("combo", null);
