@@ -266,8 +266,6 @@ public class BattleTests : IDisposable
         Assert.Equal("MainMenu", Singleton<GameController>.Instance.SceneToLoad);
     }
 
-    // ---- carriers ----
-
     [Theory]
     [InlineData(GameController.GameMode.Boss, "1-1-3", 300)]
     [InlineData(GameController.GameMode.Boss, "2-1-3", 600)]
@@ -285,6 +283,8 @@ public class BattleTests : IDisposable
         boss.TakeDamage(1, player, BattleEntity.DamageSourceType.Normal);
         Assert.NotEqual(BattleEntity.EntityVitalityStatus.Alive, boss.VitalityStatus);
     }
+
+    // ---- carriers ----
 
     [Theory]
     [InlineData(false)]

@@ -148,7 +148,8 @@ namespace UnityEngine
             return near >= 0f && near <= far;
         }
 
-        private static List<Collider> Live(int layerMask)
+        /// <summary>The enabled colliders of active objects on the mask's layers.</summary>
+        internal static List<Collider> Live(int layerMask)
         {
             List<Collider> live = new List<Collider>();
             foreach (Component c in EngineScene.engineComponents)

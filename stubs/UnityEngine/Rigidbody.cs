@@ -77,7 +77,7 @@ namespace UnityEngine
                     Vector3 step = body.velocity * deltaTime;
                     if (step.y < 0f)
                     {
-                        solids = solids ?? Solids();
+                        solids = solids ?? Physics.Live(~0).FindAll(collider => !collider.isTrigger);
                         float drop = body.Drop(step, solids);
                         if (drop > step.y)
                         {
@@ -88,19 +88,6 @@ namespace UnityEngine
                     body.transform.position += step;
                 }
             }
-        }
-
-        private static List<Collider> Solids()
-        {
-            List<Collider> solids = new List<Collider>();
-            foreach (Component c in EngineScene.engineComponents)
-            {
-                if (c is Collider collider && !collider.isTrigger && collider.IsLive)
-                {
-                    solids.Add(collider);
-                }
-            }
-            return solids;
         }
 
         /// <summary>How far down the step can take this body before one of its solid colliders rests on another's top.</summary>
