@@ -542,7 +542,7 @@ public class BattleTests : IDisposable
     // ---- the scene ----
 
     /// <summary>
-    /// A scene with the shipped forest part's ground laid from x 60 to -255, the run's controller, a
+    /// A scene with the shipped forest part's ground laid from x 60 to -270, the run's controller, a
     /// target running toward -x at 10 per second and a hero following it; score tracking on and game
     /// events recorded.
     /// </summary>
