@@ -346,8 +346,9 @@ public class WorldPart : MonoBehaviour
             return pos1x > pos2x ? -1 : 1;
         });
 
-        // Includes inactive children, sorted the same way for the persistent loops.
-        persistentObjects = GetComponentsInChildren<Respawnable>(true);
+        // Includes inactive children, but not the placeholders gathered above (the pooled instances
+        // replace them), sorted the same way for the persistent loops.
+        persistentObjects = Array.FindAll(GetComponentsInChildren<Respawnable>(true), r => !objectInstanceNeeded.ContainsKey(r.name));
         if (persistentObjects != null) {
             Array.Sort(persistentObjects, delegate (Respawnable obj1, Respawnable obj2) {
                 float pos1x = obj1.transform.position.x;

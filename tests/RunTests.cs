@@ -271,6 +271,30 @@ public class RunTests : IDisposable
     }
 
     [Fact]
+    public void PlaceholdersCarryingTheirPrefabsCollectableStayHiddenBesideThePooledInstances()
+    {
+        EngineLoop.Reset();
+        AddPrototype("gem");
+        WorldPart part = MakePart("part", 20f, new[] { 8f, -8f });
+        foreach (Transform child in part.transform)
+        {
+            if (child.name == "gem")
+            {
+                child.gameObject.AddComponent<Collectable>();
+            }
+        }
+        part.gameObject.SetActive(true);
+        part.CreateDistance = 20f;
+        part.DestroyDistance = 20f;
+        part.Target = new GameObject("target").transform;
+        part.Initialize();
+        part.Respawn();
+        EngineLoop.Run(0.2f);
+
+        Assert.Equal(2, ActiveGems(part));
+    }
+
+    [Fact]
     public void GemTrailIsLaidAlongNumberedNodesAndGatheredByItsPart()
     {
         EngineLoop.Reset();
