@@ -35,9 +35,11 @@ public class FaceTrajectoryScript : MonoBehaviour
 		}
 		else
 		{
-			// The cross product is zero when movement is exactly opposite, giving a degenerate
-			// axis at 180 degrees.
+			// The cross product is zero when movement is exactly opposite; the half turn is then
+			// made about an axis square to the reference (z for a reference in the x-y plane).
 			Vector3 axis = Vector3.Cross(referenceDirection, curDirection);
+			if (axis == Vector3.zero)
+				axis = Vector3.Cross(referenceDirection, Mathf.Abs(referenceDirection.y) < Mathf.Abs(referenceDirection.x) ? Vector3.up : Vector3.right);
 			transform.rotation = Quaternion.AngleAxis(angle, axis);
 		}
 

@@ -814,6 +814,19 @@ public class RunTests : IDisposable
         Assert.Equal(0f, time.getTimeScaleWithLayer(TimeLayer.Effects));
     }
 
+    [Fact]
+    public void ObjectMovingOppositeItsReferenceTurnsHalfAround()
+    {
+        EngineLoop.Reset();
+        GameObject go = new GameObject("arrow");
+        go.AddComponent<FaceTrajectoryScript>();
+        EngineLoop.Step();
+        go.transform.position = new Vector3(1, 0, 0);
+        EngineLoop.Step();
+
+        Assert.True(Vector3.Distance(go.transform.rotation * Vector3.left, Vector3.right) < 1e-4f);
+    }
+
     // ---- scenes ----
 
     /// <summary>
