@@ -13,6 +13,8 @@ public class GameSoundManager : SoundManager<GameSoundManager>
     #region CACHE VAIRBLE
 
     protected VCA inGame_sfxVCA;
+    // The running pitch-down slide, stopped by a pitch-up so it cannot pause the music afterwards.
+    Coroutine pitchDownCoroutine;
 
     #endregion
 
@@ -89,7 +91,7 @@ public class GameSoundManager : SoundManager<GameSoundManager>
 
     public void PitchBGMDown()
     {
-        StartCoroutine(PitchBGMDownIEnumerator());
+        pitchDownCoroutine = StartCoroutine(PitchBGMDownIEnumerator());
     }
 
     IEnumerator PitchBGMDownIEnumerator()
@@ -121,6 +123,10 @@ public class GameSoundManager : SoundManager<GameSoundManager>
     {
         CheckBGMType(ref bgm);
         currentAmbientAudio = bgm;
+        if (pitchDownCoroutine != null)
+        {
+            StopCoroutine(pitchDownCoroutine);
+        }
         StartCoroutine(PitchBGMUpIEnumerator());
     }
 

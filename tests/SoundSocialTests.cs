@@ -67,6 +67,27 @@ public class SoundSocialTests
         Assert.Equal(1, boss.StartCount);
     }
 
+    [Fact]
+    public void PitchingTheMusicUpDuringASlideDownKeepsItPlaying()
+    {
+        EngineLoop.Reset();
+        RuntimeManager.Reset();
+        GameSoundManager sound = AddSoundManager<GameSoundManager>();
+        sound.pitchChangeTime = 0.5f;
+        new GameObject("ingame").AddComponent<IngameController>();
+        sound.PlayBGM(BGMType.IngameRunning);
+        EventInstance music = RuntimeManager.Instances.Last();
+
+        sound.PitchBGMDown();
+        EngineLoop.Run(0.2f);
+        sound.PitchBGMUp(BGMType.IngameRunning);
+        EngineLoop.Run(1f);
+
+        bool paused;
+        music.getPaused(out paused);
+        Assert.False(paused);
+    }
+
     [Theory]
     [InlineData(true, 1f)]
     [InlineData(false, 0f)]
