@@ -236,8 +236,8 @@ public class MovingWorldPart : MonoBehaviour {
 					moveState += t / Duration;
 					transform.position += currentLinearVelocity * t;
 					transform.Rotate(Vector3.forward, currentAngularVelocity * t);
-					currentLinearVelocity += linearAcceleration * t;
-					currentAngularVelocity += angularAcceleration * t;
+					currentLinearVelocity += linearAcceleration * SceneSingletonRequireExisting<IngameController>.Instance.GetSpeedRate() * SceneSingletonRequireExisting<IngameController>.Instance.GetSpeedRate() * t;
+					currentAngularVelocity += angularAcceleration * SceneSingletonRequireExisting<IngameController>.Instance.GetSpeedRate() * SceneSingletonRequireExisting<IngameController>.Instance.GetSpeedRate() * t;
 				}
 			}
 		}
