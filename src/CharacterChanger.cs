@@ -39,9 +39,13 @@ public class CharacterChanger : MonoBehaviour {
 
 		entity.AnimationTarget.transform.parent = this.transform;
 		entity.AnimationTarget.gameObject.SetActive (false);
-		// Only the first original is stored; a second change before a restore overwrites it with
-		// the animal copy and the original is lost.
-		originDict [entity] = entity.AnimationTarget;
+		// Only the first original is stored; a second change before a restore drops the animal
+		// copy it replaces, so the restore still brings back the original.
+		if (originDict.ContainsKey (entity)) {
+			UnityEngine.Object.DestroyObject (entity.AnimationTarget.gameObject);
+		} else {
+			originDict [entity] = entity.AnimationTarget;
+		}
 		animation.transform.parent = entity.transform;
 		animation.gameObject.layer = entity.gameObject.layer;
 		entity.ResetAnimationTarget ();
