@@ -159,9 +159,14 @@ public class Carrier : MonoBehaviour {
 		}
 
 
-		// start flying; giving up here frees the reservation made above
+		// start flying; giving up here frees the reservation made above and stops the sound and attraction
 		if (cha.VitalityStatus != BattleEntity.EntityVitalityStatus.Active && !AllowPlayerBeingDead) {
 			cha.IsReservedForCarrying = false;
+			SoundManager<GameSoundManager>.instance.StopSound (carryingAudio);
+			IsBeingActive = false;
+			if (attracter != null) {
+				attracter.Attract = false;
+			}
 			yield break;
 		}
 

@@ -141,9 +141,12 @@ public class RunningCarrier : RunningCompanion {
 
 		visualsParent.SetActive(true);
 
-		// Giving up here frees the reservation made above.
+		// Giving up here frees the reservation made above and stops the sound and visuals.
 		if(cha.VitalityStatus != ActiveVitalityStatus.Alive && !AllowPlayerBeingDead) {
 			cha.IsReservedForCarrying = false;
+			SoundManager<GameSoundManager>.instance.StopSound(carryingAudio);
+			visualsParent.SetActive(false);
+			IsBeingActive = false;
 			yield break;
 		}
 

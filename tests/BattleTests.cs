@@ -332,6 +332,30 @@ public class BattleTests : IDisposable
         Assert.NotSame(node.transform, player.transform.parent);
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CarrierThatGivesUpOnADyingPlayerStopsItsSoundAndHidesItself(bool running)
+    {
+        StartScene();
+        var (node, activate, _) = MakeCarrier(running);
+        GameObject visuals = node.transform.parent.FindChild("visuals").gameObject;
+        visuals.SetActive(false);
+        EngineLoop.Step();
+        player.IsReservedForCarrying = true;
+        activate();
+        EngineLoop.Step();
+        player.StartDyingSequence(BattleEntity.DamageSourceType.Normal, null);
+        player.IsReservedForCarrying = false;
+
+        EngineLoop.Run(0.5f);
+
+        FMOD.Studio.PLAYBACK_STATE state;
+        FMODUnity.RuntimeManager.Instances.Last(i => i.Path == "event:/carry").getPlaybackState(out state);
+        Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, state);
+        Assert.False(visuals.activeSelf);
+    }
+
     // ---- gap saver ----
 
     [Fact]
@@ -701,6 +725,7 @@ public class BattleTests : IDisposable
             c.arrivalTime = 0.2f;
             c.departTime = 0.2f;
             c.sidedWith = BattleEntity.Side.Player;
+            c.carryingAudio = "event:/carry";
             return (node, () => c.Activate(), () => c.Deactivate());
         }
         Carrier carrier = go.AddComponent<Carrier>();
@@ -712,6 +737,7 @@ public class BattleTests : IDisposable
         carrier.flightAcceleration = 200f;
         carrier.arrivalTime = 0.2f;
         carrier.departTime = 0.2f;
+        carrier.carryingAudio = "event:/carry";
         return (node, () => carrier.Activate(), () => carrier.Deactivate());
     }
 
