@@ -135,12 +135,16 @@ public class Carrier : MonoBehaviour {
 			yield break;
 
 		// Waits for any other carrier to let go of the player; if every activation was cancelled
-		// meanwhile, the routine gives up.
+		// meanwhile, the routine gives up and stops attracting.
 		while (cha.IsCarringOrReservedForCarring) {
 			yield return null;
 		}
-		if (carrying <= 0)
+		if (carrying <= 0) {
+			if (attracter != null) {
+				attracter.Attract = false;
+			}
 			yield break;
+		}
 
 		//play sound
 		SoundManager<GameSoundManager>.instance.PlaySoundOnce (activeAudio);

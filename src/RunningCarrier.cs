@@ -107,9 +107,9 @@ public class RunningCarrier : RunningCompanion {
 		else {
 			// Never goes below zero, so extra Deactivate calls are harmless.
 			carrying = Mathf.Max(0, carrying - 1);
-			if(carrying <= 0 && attracter != null)
-				attracter.Attract = false;
 		}
+		if(carrying <= 0 && attracter != null)
+			attracter.Attract = false;
 	}
 
 	protected IEnumerator CarrierRoutine(PlayerCharacter cha) {
@@ -290,7 +290,7 @@ public class RunningCarrier : RunningCompanion {
 
     protected void DestroyObjectsOnLandArea(PlayerCharacter cha)
     {
-        UtilityFunctions.DestroyEnemiesAroundArea(cha, transform.position, landingAreaDamageRadius, false, true);
+        UtilityFunctions.DestroyEnemiesAroundArea(cha, transform.position + landingAreaDamageOffset, landingAreaDamageRadius, false, true);
     }
 
     private void OnDrawGizmos()

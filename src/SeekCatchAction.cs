@@ -108,7 +108,7 @@ public class SeekCatchAction : SeekAttackAction
         bulletObj.transform.position = attackTarget.transform.position + new Vector3(0, 1, 0);
         // The layer change turns the clone into a player weapon so it collides with enemies.
         bulletObj.gameObject.layer = LayerMask.NameToLayer("PlayerWeapon");
-        foreach (Transform trans in bulletObj.GetComponentInChildren<Transform>())
+        foreach (Transform trans in bulletObj.GetComponentsInChildren<Transform>(true))
         {
             trans.gameObject.layer = LayerMask.NameToLayer("PlayerWeapon");
         }
