@@ -135,12 +135,16 @@ public class Carrier : MonoBehaviour {
 			yield break;
 
 		// Waits for any other carrier to let go of the player; if every activation was cancelled
-		// meanwhile, the routine gives up.
+		// meanwhile, the routine gives up and stops attracting.
 		while (cha.IsCarringOrReservedForCarring) {
 			yield return null;
 		}
-		if (carrying <= 0)
+		if (carrying <= 0) {
+			if (attracter != null) {
+				attracter.Attract = false;
+			}
 			yield break;
+		}
 
 		//play sound
 		SoundManager<GameSoundManager>.instance.PlaySoundOnce (activeAudio);
@@ -159,9 +163,14 @@ public class Carrier : MonoBehaviour {
 		}
 
 
-		// start flying; giving up here frees the reservation made above
+		// start flying; giving up here frees the reservation made above and stops the sound and attraction
 		if (cha.VitalityStatus != BattleEntity.EntityVitalityStatus.Active && !AllowPlayerBeingDead) {
 			cha.IsReservedForCarrying = false;
+			SoundManager<GameSoundManager>.instance.StopSound (carryingAudio);
+			IsBeingActive = false;
+			if (attracter != null) {
+				attracter.Attract = false;
+			}
 			yield break;
 		}
 

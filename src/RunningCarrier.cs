@@ -107,9 +107,9 @@ public class RunningCarrier : RunningCompanion {
 		else {
 			// Never goes below zero, so extra Deactivate calls are harmless.
 			carrying = Mathf.Max(0, carrying - 1);
-			if(carrying <= 0 && attracter != null)
-				attracter.Attract = false;
 		}
+		if(carrying <= 0 && attracter != null)
+			attracter.Attract = false;
 	}
 
 	protected IEnumerator CarrierRoutine(PlayerCharacter cha) {
@@ -141,9 +141,12 @@ public class RunningCarrier : RunningCompanion {
 
 		visualsParent.SetActive(true);
 
-		// Giving up here frees the reservation made above.
+		// Giving up here frees the reservation made above and stops the sound and visuals.
 		if(cha.VitalityStatus != ActiveVitalityStatus.Alive && !AllowPlayerBeingDead) {
 			cha.IsReservedForCarrying = false;
+			SoundManager<GameSoundManager>.instance.StopSound(carryingAudio);
+			visualsParent.SetActive(false);
+			IsBeingActive = false;
 			yield break;
 		}
 
@@ -287,7 +290,7 @@ public class RunningCarrier : RunningCompanion {
 
     protected void DestroyObjectsOnLandArea(PlayerCharacter cha)
     {
-        UtilityFunctions.DestroyEnemiesAroundArea(cha, transform.position, landingAreaDamageRadius, false, true);
+        UtilityFunctions.DestroyEnemiesAroundArea(cha, transform.position + landingAreaDamageOffset, landingAreaDamageRadius, false, true);
     }
 
     private void OnDrawGizmos()
