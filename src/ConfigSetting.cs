@@ -117,15 +117,18 @@ public static class ConfigSetting
             int version = (int)newSettingJson.GetNumber("versionCode");
             _currentVersion = version > _currentVersion ? version : _currentVersion;//内存中保存新的版本号
         }
+        // No settings leave the saved file as it is.
+        if (UtilityFunctions.IsNull(newSettingJson))
+            return;
         FileInfo mFileInfo = new FileInfo(filePath);
-        StreamWriter dataWriter = mFileInfo.CreateText();
+        using (StreamWriter dataWriter = mFileInfo.CreateText())
+        {
+            string data = newSettingJson.ToString();
 
-        // newSettingJson is dereferenced here even when the null check above failed.
-        string data = newSettingJson.ToString();
+            dataWriter.Write(data);
 
-        dataWriter.Write(data);
-
-        dataWriter.Close();
-        dataWriter.Dispose();
+            dataWriter.Close();
+            dataWriter.Dispose();
+        }
     }
 }

@@ -111,7 +111,7 @@ public class GameDataPurchase
     /// <summary>
     /// Updates price and currency in place, which keeps contents loaded from the table. A name not
     /// in the catalogue adds a new non-IAP entry with no contents. Entries whose name or currency
-    /// does not parse are skipped.
+    /// does not parse, or that name an IAP item, are skipped.
     /// </summary>
     void LoadNonIap(JSONArray nonIapArray)
     {
@@ -131,9 +131,10 @@ public class GameDataPurchase
             NonIapPurchaseData nonIapPuchase;
             if (purchaseData.ContainsKey(purchaseType))
             {
-                // If the existing entry is an IAP item, the "as" cast yields null and the next
-                // line throws.
+                // An IAP item has no price of its own: it stays as it is.
                 nonIapPuchase = purchaseData[purchaseType] as NonIapPurchaseData;
+                if (nonIapPuchase == null)
+                    continue;
                 nonIapPuchase.currency = purchaseCurreny;
                 nonIapPuchase.cost = price;
                 purchaseData[purchaseType] = nonIapPuchase;
@@ -148,7 +149,7 @@ public class GameDataPurchase
 
     /// <summary>
     /// Only the name of existing IAP entries is updated. Store IDs and icons keep their table
-    /// values. Unknown names are only logged.
+    /// values. Unknown names, and names of non-IAP entries, are only logged.
     /// </summary>
     void LoadIap(JSONArray iapArray)
     {
@@ -160,9 +161,8 @@ public class GameDataPurchase
             PurchaseType purchaseType = UtilityFunctions.StringToEnum<PurchaseType>(name, out isSuccess, PurchaseType.gemSmall);
             if (!isSuccess)
                 continue;
-            if (purchaseData.ContainsKey(purchaseType))
+            if (purchaseData.ContainsKey(purchaseType) && purchaseData[purchaseType] is IapPurchaseData)
             {
-                // A type that is stored as non-IAP gives null here and throws on the next line.
                 IapPurchaseData iapPurchaseData = purchaseData[purchaseType] as IapPurchaseData;
                 iapPurchaseData.name = name;
                 purchaseData[purchaseType] = iapPurchaseData;
@@ -311,8 +311,8 @@ public class GameDataPurchase
     }
 
     /// <summary>
-    /// Builds the list once, in the fixed allItemShowInShop order. Items whose googleIapId is
-    /// "NotShown" are left out. The list is cached and returned by reference.
+    /// Builds the list once, in the fixed allItemShowInShop order. IAP items whose googleIapId is
+    /// "NotShown" are left out; non-IAP items are listed. The list is cached and returned by reference.
     /// </summary>
     public List<PurchaseType> GetGemShopPurchases()
     {
@@ -325,9 +325,7 @@ public class GameDataPurchase
                 {
                     if (purchaseData.ContainsKey(allItemShowInShop[i]))
                     {
-                        // This hard cast throws if a listed shop type is stored as a non-IAP
-                        // entry.
-                        if ("NotShown".Equals(((IapPurchaseData)purchaseData[allItemShowInShop[i]]).googleIapId))
+                        if ("NotShown".Equals((purchaseData[allItemShowInShop[i]] as IapPurchaseData)?.googleIapId))
                             continue;
                         gemShopPurchases.Add(allItemShowInShop[i]);
                     }

@@ -108,7 +108,7 @@ public static class Utility
 		var bytes = texture.EncodeToPNG();
 		// An empty file name writes nothing, though the texture is still encoded.
 		if (fileName.Length > 0) {
-			var file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+			var file = new FileStream(fileName, FileMode.Create, FileAccess.Write);
 			var binary = new BinaryWriter(file);
 			for (int i = 0; i < bytes.Length; ++i)
 				binary.Write(bytes[ i ]);

@@ -259,6 +259,37 @@ public class DataTablesTests
         Assert.Equal("GEMS::10", Contents(subscription.contents));
     }
 
+    [Theory]
+    [InlineData("'prices':[{'name':'gemSmall','currency':'GEMS','price':5}]")]
+    [InlineData("'iap':[{'name':'revivePack1'}]")]
+    public void PurchaseSettingNamingAnItemOfTheOtherKindLeavesItAndLoadsTheRest(string entry)
+    {
+        var shop = new GameDataPurchase();
+        shop.LoadNewJson(Json("{" + entry + ",'purchaseDefs':[{'name':'cardBundle','contents':[{'type':'CARDS','id':'cat','amount':2}]}]}"));
+
+        Assert.Equal("com.game.google.gemSmall", shop.GetIapPurchaseForType(PurchaseType.gemSmall).googleIapId);
+        Assert.Equal(10, shop.GetNonIapPurchaseForType(PurchaseType.revivePack1).cost);
+        Assert.Equal("CARDS:cat:2", Contents(shop.GetPurchaseDataForType(PurchaseType.cardBundle).contents));
+    }
+
+    [Fact]
+    public void GemShopListsAnOfferSoldForGemsBesideTheStoreItems()
+    {
+        string resources = Resources.RootFolder;
+        // A purchase table whose coin offer is priced in gems (a non-IAP row).
+        Resources.RootFolder = TestSetup.ServerFolder(("Configs/purchase", @"{'非IAP计费点':[{'商品ID':'coinOffer2','价格':50,'货币类型':'GEMS'}],
+            'IAP计费点':[{'商品ID':'gemSmall','googleIapId':'g'},{'商品ID':'gemBig','googleIapId':'NotShown'}],
+            '商品信息':[],'订阅类计费点':[],'订阅类商品信息':[]}".Replace('\'', '"')));
+        try
+        {
+            Assert.Equal(new[] { PurchaseType.gemSmall, PurchaseType.coinOffer2 }, new GameDataPurchase().GetGemShopPurchases());
+        }
+        finally
+        {
+            Resources.RootFolder = resources;
+        }
+    }
+
     // ---- tasks ----
 
     [Fact]
@@ -426,6 +457,17 @@ public class DataTablesTests
             Application.persistentDataPath = saved;
             ConfigSetting.GetSettingsJson();   // caches the test data folder's version again
         }
+    }
+
+    [Fact]
+    public void TextureSavedOverALargerFileLeavesOnlyTheNewPng()
+    {
+        string file = Path.Combine(TestSetup.NewFolder(), "shot.png");
+        File.WriteAllBytes(file, new byte[10000]);
+        Texture2D texture = new Texture2D(2, 2);
+
+        Utility.SaveTextureAsPNG(texture, file);
+        Assert.Equal(texture.EncodeToPNG(), File.ReadAllBytes(file));
     }
 
     [Fact]
