@@ -63,16 +63,15 @@ public class BasicCardInfo: MonoBehaviour
 
 
     /// <summary>
-    /// Replays the star animations for indexes below max(stars-1, count-1) and then waits only for
-    /// the last one it started. With no stars, or count at most 1, nothing plays.
+    /// Replays the star animations of the last count stars (all of them when count is larger) and
+    /// then waits only for the last one it started. With no stars, or count at most 0, nothing plays.
     /// </summary>
     public System.Collections.IEnumerator AnimateLastStars(int count)
     {
-        int endingInd = Mathf.Max(cardCountIndicators.Count-1, count-1);
+        int endingInd = cardCountIndicators.Count;
 
         Animation anim = null;
-        // If count is larger than the number of stars, indexing goes past the end of the list.
-        for (int k = 0; k < endingInd; k++)
+        for (int k = Mathf.Max(endingInd - count, 0); k < endingInd; k++)
         {
             anim = cardCountIndicators[k].GetComponentInChildren<Animation>();
             if (anim != null)
@@ -175,7 +174,7 @@ public class BasicCardInfo: MonoBehaviour
             if (show == true)
             {
                 Vector3 pos = orgPos;
-                pos.x = offsetX + indSize.x * 2 * i;
+                pos.x = orgPos.x + offsetX + indSize.x * 2 * i;
                 rune.transform.localPosition = pos;
                 rune.transform.localScale = cardCountIndicatorPrototype.transform.localScale;
             }

@@ -645,7 +645,8 @@ public class BagShowModelManage : MonoBehaviour
         rt.localScale = 40 * Vector3.one;
         // When a mount is shown, the mounted prefab replaces the standalone hero, so the hero
         // object is hidden.
-        this.hero.SetActive(false);
+        if (this.hero != null)
+            this.hero.SetActive(false);
         itemHandler_Mount = Utility.TryGetComponent_InObjAndChildren<CustomizationItemHandler>(mount);
         if (withEquip)
             this.CreateEquip();
@@ -691,7 +692,8 @@ public class BagShowModelManage : MonoBehaviour
 
         if (!string.IsNullOrEmpty(this.currentEquipId))
         {
-            itemHandler.SetCustomizationItem(this.currentEquipId, false);
+            if (this.itemHandler != null)
+                itemHandler.SetCustomizationItem(this.currentEquipId, false);
             if (this.itemHandler_Mount != null)
             {
                 this.itemHandler_Mount.SetCustomizationItem(this.currentEquipId, false);
@@ -705,7 +707,8 @@ public class BagShowModelManage : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(lastEquipId))
         {
-            itemHandler.RemoveCustomizationItem(lastEquipId);
+            if (this.itemHandler != null)
+                itemHandler.RemoveCustomizationItem(lastEquipId);
             if (this.itemHandler_Mount != null)
             {
                 itemHandler_Mount.RemoveCustomizationItem(lastEquipId);
@@ -751,15 +754,15 @@ public class BagShowModelManage : MonoBehaviour
                 mount.SetActive(false);
 
         }
-        else
+        else if (hero != null)
             hero.SetActive(false);
         if (lastpetName != petName)
             CreatePetModel();
     }
 
     /// <summary>
-    /// Shows another player's cards and rebuilds only the parts whose prefab name differs from the
-    /// last one built.
+    /// Shows another player's cards and rebuilds only the parts whose prefab name or equipment
+    /// differs from the last one built; ids with no card definition are skipped.
     /// </summary>
     public void CreateAllOthersModels(string[] ids)
     {
@@ -771,6 +774,8 @@ public class BagShowModelManage : MonoBehaviour
         for (int i = 0; i < ids.Length; ++i)
         {
             CardDefinition cardDef = CardDefinitions.GetDefinitionForCardId(ids[i]);
+            if (cardDef == null)
+                continue;
             if (cardDef.Slot == CardDefinition.CardSlot.Mount)
             {
                 mountName = cardDef.PrefabName;
@@ -790,6 +795,11 @@ public class BagShowModelManage : MonoBehaviour
             CreateHeroModel(true);
         if (lastmountName != mountName)
             CreateMountModel(true);
+        // With no mount, the bare hero is shown again.
+        if (string.IsNullOrEmpty(mountName) && hero != null)
+            hero.SetActive(true);
+        if (lastEquipId != currentEquipId)
+            CreateEquip();
         if (lastpetName != petName)
             CreatePetModel();
     }
@@ -824,6 +834,8 @@ public class BagShowModelManage : MonoBehaviour
     public void DestryCard(string modelId)
     {
         CardDefinition cardDef = CardDefinitions.GetDefinitionForCardId(modelId);
+        if (cardDef == null)
+            return;
         switch (cardDef.Slot)
         {
             case CardDefinition.CardSlot.Mount:

@@ -655,6 +655,24 @@ public class ScreenTests : IDisposable
         Assert.Equal(0f, Assert.Single(info.GetComponentsInChildren<BoundingBox>()).transform.localPosition.x);
     }
 
+    [Fact]
+    public void LevelUpReplaysOnlyTheLastStarsEvenWhenAskedForMore()
+    {
+        BasicCardInfo info = Add<BasicCardInfo>(null);
+        info.cardCountIndicatorPrototype = Add<BoundingBox>(info.transform);
+        Animation glow = Add<Animation>(info.cardCountIndicatorPrototype.transform);
+        (glow.clip, glow.playAutomatically) = (new AnimationClip(), false);
+        info.cardCountIndicatorPrototype.gameObject.SetActive(false);
+        info.SetData(CardDefinitions.GetDefinitionForCardId("cat"), 3);
+        Animation[] stars = info.GetComponentsInChildren<Animation>();
+
+        info.StartCoroutine(info.AnimateLastStars(1));
+        Assert.Equal(new[] { false, false, true }, stars.Select(a => a.isPlaying));
+        info.StartCoroutine(info.AnimateLastStars(5));
+        Assert.All(stars, a => Assert.True(a.isPlaying));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // ---- the back key ----
 
     [Fact]
@@ -716,6 +734,43 @@ public class ScreenTests : IDisposable
         handler.SetCustomizationItem("spider");
         handler.RemoveCustomizationItem("witch");
         Assert.Equal("spider", handler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment.Name);
+    }
+
+    [Fact]
+    public void MountShownBeforeAnyHeroCarriesTheWeapon()
+    {
+        BagShowModelManage show = ShowModels();
+        show.CreateModel("Item", "witch");
+        show.CreateModel("Mount", "gorilla");
+        Assert.Equal("witch", WeaponOn(show.mountModel));
+    }
+
+    [Fact]
+    public void OtherPlayersModelSkipsCardsWithNoDefinition()
+    {
+        BagShowModelManage show = ShowModels();
+        show.CreateAllOthersModels(new[] { "dragon", "gorilla" });
+        Assert.Equal("Gorilla(Clone)", show.mountModel.transform.GetChild(0).name);
+    }
+
+    [Fact]
+    public void OtherPlayerWithoutAMountShowsTheBareHero()
+    {
+        BagShowModelManage show = ShowModels();
+        show.CreateAllOthersModels(new[] { "gorilla" });
+        show.CreateAllOthersModels(new[] { "cat" });
+        EngineLoop.Step();
+        Assert.Equal(0, show.mountModel.transform.childCount);
+        Assert.True(show.heroModel.transform.GetChild(0).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void OtherPlayerWithAnotherWeaponOnlyGetsThatWeapon()
+    {
+        BagShowModelManage show = ShowModels();
+        show.CreateAllOthersModels(new[] { "gorilla", "witch" });
+        show.CreateAllOthersModels(new[] { "gorilla", "spider" });
+        Assert.Equal(("spider", "spider"), (WeaponOn(show.heroModel), WeaponOn(show.mountModel)));
     }
 
     // ---- building the screens ----
@@ -864,6 +919,23 @@ public class ScreenTests : IDisposable
     private static string WeaponOnModel(UI_CheckpointsReady ready)
     {
         Spine.Attachment weapon = ready.GetComponentInChildren<BagShowModelManage>().itemHandler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment;
+        return weapon == null ? "" : weapon.Name;
+    }
+
+    /// <summary>The showcase's holders for the hero, mount and pet, as on the ready screen.</summary>
+    private static BagShowModelManage ShowModels()
+    {
+        BagShowModelManage show = UI("showcase").AddComponent<BagShowModelManage>();
+        show.heroModel = UI("heroModel", show.transform);
+        show.mountModel = UI("mountModel", show.transform);
+        show.petModel = UI("petModel", show.transform);
+        return show;
+    }
+
+    /// <summary>The weapon the model under the holder shows ("" for none).</summary>
+    private static string WeaponOn(GameObject holder)
+    {
+        Spine.Attachment weapon = holder.GetComponentInChildren<CustomizationItemHandler>(true).skeletonRenderer.skeleton.FindSlot("weapon").Attachment;
         return weapon == null ? "" : weapon.Name;
     }
 
