@@ -48,8 +48,8 @@ public class BossManage
 
     public BossManage.Boss GetBossFromId(string id)
     {
-        // A null id throws in ContainsKey, so GetCurrentBoss throws before any boss is equipped.
-        return (!this.AllBoss.ContainsKey(id) ? null : this.AllBoss[id]);
+        // A null id, as before any boss is equipped, finds no boss.
+        return (id == null || !this.AllBoss.ContainsKey(id) ? null : this.AllBoss[id]);
     }
 
     public BossManage.Boss GetCurrentBoss()

@@ -60,9 +60,7 @@ public class Wallet
 
 	public void SetFrags(string bossId, int newFrags)
 	{
-		// Dictionary.Add throws if the boss id is already present, so this sets a count only once
-		// per id.
-		frags.Add(bossId, newFrags);
+		frags[bossId] = newFrags;
 	}
 
 	/// <summary>

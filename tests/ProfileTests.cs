@@ -175,6 +175,14 @@ public class ProfileTests : IDisposable
         Assert.Equal(new[] { (Wallet.Currency.COINS, 150), (Wallet.Currency.COINS, 0) }, reported);
     }
 
+    [Fact]
+    public void BossFragmentCountChangesWhenSetAgain()
+    {
+        Wallet wallet = new Wallet();
+        wallet.SetFrags("anubis", 9);
+        Assert.Equal(9, wallet.GetFragsForBossId("anubis"));
+    }
+
     [Theory]
     [InlineData(250, 3)]   // 100 coins a gem, rounded up
     [InlineData(200, 2)]
@@ -332,6 +340,12 @@ public class ProfileTests : IDisposable
         Assert.Same(bosses.GetBossFromId("anubis1"), bosses.GetCurrentBoss());
         Assert.Null(bosses.GetBossFromId("anubis2"));
         Assert.Equal(new[] { "anubis", "anubis1" }, bosses.GetAllBoss().Select(b => b.bossId).OrderBy(id => id));
+    }
+
+    [Fact]
+    public void NoBossIsCurrentBeforeOneIsEquipped()
+    {
+        Assert.Null(new GameState().bossManage.GetCurrentBoss());
     }
 
     [Fact]
