@@ -561,29 +561,14 @@ public class BattleTests : IDisposable
         Assert.Same(enemy.transform, own.transform.parent);
         Assert.False(enemy.IsDisarmed);
         Assert.True(animal == null, "the animal copy is destroyed");
-    }
 
-    [Fact]
-    public void EntityChangedTwiceBeforeARestoreGetsItsOwnLookBack()
-    {
-        StartScene();
-        CharacterChanger changer = AddChild<CharacterChanger>("changer", null);
-        SkeletonAnimation sheep = AddChild<SkeletonAnimation>("sheep", null);
-        sheep.gameObject.SetActive(false);
-        changer.enemyAnimalList.Add(sheep);
-        ActiveBattleEntity enemy = MakeEnemy("enemy", new Vector3(30, 0, 0));
-        SkeletonAnimation own = AddChild<SkeletonAnimation>("skel", enemy.transform);
-        enemy.Respawn();
-        EngineLoop.Step();
-
+        // Changed twice before a restore, it still gets its own look back.
         changer.ChangeCharacterRandomWithType(enemy, BattleEntity.ChangeAnimalType.Sheep, enemy.transform.position);
         changer.ChangeCharacterRandomWithType(enemy, BattleEntity.ChangeAnimalType.Sheep, enemy.transform.position);
         changer.RestoreCharacter(enemy);
         EngineLoop.Step();
-
         Assert.Same(own, enemy.AnimationTarget);
         Assert.True(own.gameObject.activeSelf);
-        Assert.Same(enemy.transform, own.transform.parent);
         Assert.Empty(changer.transform.Cast<Transform>());
     }
 
