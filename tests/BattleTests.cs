@@ -315,30 +315,10 @@ public class BattleTests : IDisposable
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void CarrierThatGivesUpOnADyingPlayerFreesHisReservation(bool running)
+    public void CarrierThatGivesUpOnADyingPlayerFreesHisReservationStopsItsSoundAndHidesItself(bool running)
     {
         StartScene();
         var (node, activate, deactivate) = MakeCarrier(running);
-        EngineLoop.Step();
-        player.IsReservedForCarrying = true;
-        activate();
-        EngineLoop.Step();
-        player.StartDyingSequence(BattleEntity.DamageSourceType.Normal, null);
-        player.IsReservedForCarrying = false;
-
-        EngineLoop.Run(0.5f);
-
-        Assert.False(player.IsReservedForCarrying);
-        Assert.NotSame(node.transform, player.transform.parent);
-    }
-
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void CarrierThatGivesUpOnADyingPlayerStopsItsSoundAndHidesItself(bool running)
-    {
-        StartScene();
-        var (node, activate, _) = MakeCarrier(running);
         GameObject visuals = node.transform.parent.FindChild("visuals").gameObject;
         visuals.SetActive(false);
         EngineLoop.Step();
@@ -350,6 +330,8 @@ public class BattleTests : IDisposable
 
         EngineLoop.Run(0.5f);
 
+        Assert.False(player.IsReservedForCarrying);
+        Assert.NotSame(node.transform, player.transform.parent);
         FMOD.Studio.PLAYBACK_STATE state;
         FMODUnity.RuntimeManager.Instances.Last(i => i.Path == "event:/carry").getPlaybackState(out state);
         Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, state);
