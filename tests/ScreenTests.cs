@@ -918,8 +918,7 @@ public class ScreenTests : IDisposable
     /// <summary>The weapon the hero model's skeleton shows ("" for none).</summary>
     private static string WeaponOnModel(UI_CheckpointsReady ready)
     {
-        Spine.Attachment weapon = ready.GetComponentInChildren<BagShowModelManage>().itemHandler.skeletonRenderer.skeleton.FindSlot("weapon").Attachment;
-        return weapon == null ? "" : weapon.Name;
+        return WeaponOn(ready.GetComponentInChildren<BagShowModelManage>().heroModel);
     }
 
     /// <summary>The showcase's holders for the hero, mount and pet, as on the ready screen.</summary>
