@@ -36,24 +36,24 @@ public class BossSledBattleEntity : RocketBattleEntity {
 		if (Mathf.Abs(targetSpeedWhenCalculatedInSeconds -targetCurrentSpeed)<=float.Epsilon || Mathf.Approximately(0f,targetCurrentSpeed))
 			return;
 		// reference: RocketBattleEntity.cs for calculation logic of speed for rocket boss.
-		Vector3 townPos = target.transform.position;
-		townPos = transform.parent.InverseTransformPoint (townPos);
-		Vector3 townDirection = SceneSingletonRequireExisting<IngameController>.Instance.playerTarget.direction;
-		float townSpeed = targetCurrentSpeed;
+		Vector3 playerPos = target.transform.position;
+		playerPos = transform.parent.InverseTransformPoint (playerPos);
+		Vector3 playerDirection = SceneSingletonRequireExisting<IngameController>.Instance.playerTarget.direction;
+		float playerSpeed = targetCurrentSpeed;
 
 		Vector3 bossPos = relativeStartingPosition + offset;
-		Vector3 townToBossSimulated = relativeStartingPosition- townPos;
-		townToBossSimulated = Vector3.Dot (townToBossSimulated, townDirection) * townDirection;
-		float townToBossSimulatedDistance= townToBossSimulated.magnitude;
+		Vector3 playerToBossSimulated = relativeStartingPosition- playerPos;
+		playerToBossSimulated = Vector3.Dot (playerToBossSimulated, playerDirection) * playerDirection;
+		float playerToBossSimulatedDistance= playerToBossSimulated.magnitude;
 
 		// Time for the target to cover the distance to the boss start, measured along its run
 		// direction, at its current speed.
-		float simulatedTimeInSeconds = townToBossSimulatedDistance/ townSpeed;
+		float simulatedTimeInSeconds = playerToBossSimulatedDistance/ playerSpeed;
 		Vector3 normalOffset = relativeStartingPosition - bossPos;
 		normalOffset = Vector3.Dot (normalOffset, direction) * direction;
-		townSpeed = (direction* simulatedTimeInSeconds).magnitude;
+		playerSpeed = (direction* simulatedTimeInSeconds).magnitude;
 		float normalOffsetDistance = normalOffset.magnitude;
-		speed = normalOffsetDistance / townSpeed;
+		speed = normalOffsetDistance / playerSpeed;
 		// The result is turned into a per-fixed-step amount, with a 2.5 factor applied.
 		speed *= Time.fixedDeltaTime * 2.5f;
 		targetSpeedWhenCalculatedInSeconds = targetCurrentSpeed;
