@@ -88,10 +88,10 @@ public class RunningBattleEntity : DestroyableBattleEntity
         float playerToMeetingDistance = meetPosition.x - target.transform.position.x;
         float playerTimeForFlight = (playerToMeetingDistance / targetCurrentSpeedInSeconds);
 
-        float humpBackToMeet = transform.position.x - meetPosition.x;
+        float offsetFromMeet = transform.position.x - meetPosition.x;
         // Example: player 60 units away at 30 per second takes 2 seconds; being 20 units behind
         // gives 10 per second.
-        moveSpeed = humpBackToMeet / playerTimeForFlight;
+        moveSpeed = offsetFromMeet / playerTimeForFlight;
         LastCacualteCharacterMoveSpeed = targetCurrentSpeedInSeconds;
     }
 

@@ -79,13 +79,13 @@ public class SeekCatchAction : SeekAttackAction
     {
         Vector3 oldPos = attackTarget.transform.position;
         ActiveBattleEntity bulletEntity = Instantiate(attackTarget) as ActiveBattleEntity;
-        string atkDyAnation = attackTarget.dyingAnimation;
+        string targetDyingAnimation = attackTarget.dyingAnimation;
         attackTarget.dyingAnimation = null;
         //生成むしプレイヤーアニメーション
 
         StartCoroutine(BaseAttack());
         DoDamage(attackTarget);
-        attackTarget.dyingAnimation = atkDyAnation;
+        attackTarget.dyingAnimation = targetDyingAnimation;
         GameObject bulletObj = bulletEntity.gameObject;
         // Only the battle-entity component is destroyed; the clone's GameObject becomes the
         // projectile.
