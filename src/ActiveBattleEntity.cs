@@ -168,8 +168,7 @@ public class ActiveBattleEntity : BattleEntity
             // so it stops after one hit.
             bool bWeaponStop = false;
 
-            WeaponHitPosition weaponHitPosition;
-            weaponHitPosition = new WeaponHitPosition(coll.ClosestPointOnBounds(transform.position));
+            WeaponHitPosition weaponHitPosition = new WeaponHitPosition(coll.ClosestPointOnBounds(transform.position));
 
             if (this is BossEntity)
             {

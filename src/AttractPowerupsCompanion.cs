@@ -8,7 +8,6 @@ public class AttractPowerupsCompanion : AttractCollectablesCompanion
 {
     protected override bool ShouldAttract(Collectable collectable)
     {
-        PowerupCollectable powerup = collectable as PowerupCollectable;
-        return powerup != null;
+        return collectable is PowerupCollectable;
     }
 }

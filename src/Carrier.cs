@@ -222,7 +222,7 @@ public class Carrier : MonoBehaviour {
 		SceneSingletonRequireExisting<IngameController>.Instance.gapFillController.DeactivateFillGaps ();
 		cha.IsReservedForCarrying = false;
 		if (cha.VitalityStatus == BattleEntity.EntityVitalityStatus.Zombie) {
-			cha.DoEndBoostSequence ((Vector3)cha.endBoostFromCarrier);
+			cha.DoEndBoostSequence (cha.endBoostFromCarrier);
 		}
 
 		visualsParent.SetActive (false);
