@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Added to the hero by IngameController.PreInitialize; the first commit calls nothing on it.
+/// Added to the hero by IngameController.PreInitialize; nothing calls anything on it.
 /// </summary>
 public class CustomSkills : MonoBehaviour
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 7: enemies, bosses, carriers and companions, each built in code on a small run scene (the
+/// Enemies, bosses, carriers and companions, each built in code on a small run scene (the
 /// IngameController with its player target, gap filler and a hero that follows the target) and
 /// driven by stepping the engine loop.
 /// </summary>
