@@ -12,7 +12,7 @@ using Xunit;
 using Network = SocialUserInformation.SocialNetworkIdentifier;
 
 /// <summary>
-/// Issue 9: background music per game state and the mutes of the sound managers, analytics events,
+/// Background music per game state and the mutes of the sound managers, analytics events,
 /// the social networks registered by GameController's start-up, the picture cache and the WeChat
 /// bind. Social tests build their own GameController (after the shared one exists), so the shared
 /// one keeps its providers; what they set on the shared one is restored.
@@ -337,7 +337,7 @@ public class SoundSocialTests
         Assert.Null(social.GetWeldarixIDByUserInformation(User(Network.GOOGLEPLAY, "gp-ann")));
     }
 
-    /// <summary>The mended GetMe: a WeChat user is "me" while the platforms are signed out; Google Play still wins.</summary>
+    /// <summary>GetMe: a WeChat user is "me" while the platforms are signed out; Google Play still wins.</summary>
     [Fact]
     public void GetMeFindsTheWeChatUserWhenNoPlatformIsSignedIn()
     {
