@@ -48,9 +48,9 @@ class MonsuAnalytics : SceneSingleton<MonsuAnalytics> {
 
     public void CommonEvent(string eventId, bool isTutorial = false)
     {
-        CommonEvent loadingStartedEvent = new CommonEvent(UserId, eventId, isTutorial);
+        CommonEvent commonEvent = new CommonEvent(UserId, eventId, isTutorial);
 
-        analyticsController.LogEvent(loadingStartedEvent);
+        analyticsController.LogEvent(commonEvent);
     }
 
     public void PVEEvent(PVELevelEvent PVEEvent)
@@ -80,9 +80,9 @@ class MonsuAnalytics : SceneSingleton<MonsuAnalytics> {
             isFree = true;
         }
 
-        LotteryCardEvent EndlessEvent = new LotteryCardEvent(cardsId, UserId, dealType.ToString(), isFree);
+        LotteryCardEvent lotteryEvent = new LotteryCardEvent(cardsId, UserId, dealType.ToString(), isFree);
 
-        analyticsController.LogEvent(EndlessEvent);
+        analyticsController.LogEvent(lotteryEvent);
     }
 
     public void TaskEvent(string eventId, string taskType, string taskId, bool isTutorial = false)
