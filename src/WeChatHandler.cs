@@ -154,8 +154,8 @@ public class WeChatHandler : SceneSingleton<WeChatHandler>, ISocialProvider
 
 	public class WeChatEntry : ISocialEntry {
 		private SocialUserInformation information;
-		public WeChatEntry(string code) {
-			information = new SocialUserInformation(SocialUserInformation.SocialNetworkIdentifier.WECHAT, code);
+		public WeChatEntry(string openId) {
+			information = new SocialUserInformation(SocialUserInformation.SocialNetworkIdentifier.WECHAT, openId);
 		}
 
 		public string Name {
