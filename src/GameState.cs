@@ -573,14 +573,14 @@ public class GameState : Singleton<GameState>
             ArenaOffice.CurrentRefreshCount = (int)gameData.GetNumber("pvpRefreshs");
         }
         if (gameData.ContainsKey("pvpLastRefresh")) {
-            string lastRefree = gameData.GetString("pvpLastRefresh");
-            DateTime lastRepreeTime;
-            if (DateTime.TryParse(lastRefree, out lastRepreeTime)) {
+            string lastRefreshString = gameData.GetString("pvpLastRefresh");
+            DateTime lastRefreshTime;
+            if (DateTime.TryParse(lastRefreshString, out lastRefreshTime)) {
                 DateTime currentTime = TimeManager.Instance.GetCurrentTime();
                 // The count resets to 0 when the last refresh was before midnight of the current
                 // day. This check runs after "pvpRefreshs", so it overrides that value.
                 if ((new DateTime(currentTime.Year, currentTime.Month, currentTime.Day, 0, 0, 0)
-                    .Subtract(lastRepreeTime)).TotalSeconds > 0) {
+                    .Subtract(lastRefreshTime)).TotalSeconds > 0) {
                     ArenaOffice.CurrentRefreshCount = 0;
                 }
             }
@@ -619,13 +619,13 @@ public class GameState : Singleton<GameState>
 
         pveHandler.chestStatus.Clear();
         foreach ( var pair in chestStatus) {
-            JSONArray boxes = chestStatus.GetArray(pair.Key as string);
+            JSONArray boxes = chestStatus.GetArray(pair.Key);
             bool[] boxStatus = new bool[boxes.Length];
             for (int i = 0; i < boxes.Length; i++ ) {
                 boxStatus[i] = boxes[i].Boolean;
             }
             // Keys must be integer strings, or Int32.Parse throws.
-            pveHandler.chestStatus.Add(Int32.Parse(pair.Key as string), boxStatus);
+            pveHandler.chestStatus.Add(Int32.Parse(pair.Key), boxStatus);
         }
     }
 
