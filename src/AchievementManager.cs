@@ -215,9 +215,9 @@ public class AchievementManager : AchievementManagerBase
     /// </summary>
     public void GetAchievements(Action<bool> callback)
     {
-        GenericRequest gameStateRequest = new GenericRequest("task/getachievement");
+        GenericRequest request = new GenericRequest("task/getachievement");
         Singleton<GameController>.Instance.ServerHandler.DoRequest(
-            gameStateRequest,
+            request,
             (json) =>
             {
                 if (NetworkRequestHandler.CheckResponse(json))
@@ -245,8 +245,8 @@ public class AchievementManager : AchievementManagerBase
 
         foreach (var item in achArray)
         {
-            JSONObject object1 = item.Obj;
-            string id = object1.GetString("taskId");
+            JSONObject achievementObj = item.Obj;
+            string id = achievementObj.GetString("taskId");
             // 数据对应
             Achievement a = GetAchievement(id);
 
@@ -256,8 +256,8 @@ public class AchievementManager : AchievementManagerBase
                 continue;
             }
 
-            int currentProgress = (int)object1.GetNumber("progress");
-            bool isClaimed = object1.GetBoolean("claimed");
+            int currentProgress = (int)achievementObj.GetNumber("progress");
+            bool isClaimed = achievementObj.GetBoolean("claimed");
             a.SetProgressData(currentProgress, isClaimed);
         }
 
@@ -273,9 +273,9 @@ public class AchievementManager : AchievementManagerBase
 
     public void ClaimAchievement(string achievementId, Action<string, List<ResourceContent>> callback)
     {
-        GenericRequest gameStateRequest = new GenericRequest("task/claimachievement", "achievementId", achievementId);
+        GenericRequest request = new GenericRequest("task/claimachievement", "achievementId", achievementId);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(
-            gameStateRequest,
+            request,
             (json) =>
             {
                 // The game state is loaded as part of this check, before the achievement list and
