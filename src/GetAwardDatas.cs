@@ -20,15 +20,15 @@ public class GetAwardDatas
         // "type" goes straight to the getters.
         foreach (var json in jsonArray)
         {
-            ResourceContent freemiumLootData = new ResourceContent();
+            ResourceContent resourceContent = new ResourceContent();
             if (json.Obj.ContainsKey("id"))
             {
-                freemiumLootData.id = json.Obj.GetString("id");
+                resourceContent.id = json.Obj.GetString("id");
             }
-            freemiumLootData.amount = (int)json.Obj.GetNumber("amount");
-            freemiumLootData.type = json.Obj.GetString("type").StringToEnum<ResourceType>();
+            resourceContent.amount = (int)json.Obj.GetNumber("amount");
+            resourceContent.type = json.Obj.GetString("type").StringToEnum<ResourceType>();
 
-            getResourceDatas.Add(freemiumLootData);
+            getResourceDatas.Add(resourceContent);
         }
 
         return getResourceDatas;
