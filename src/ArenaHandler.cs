@@ -344,11 +344,11 @@ public class ArenaHandler
     {
         GenericRequest genericRequest = new GenericRequest("pvp/match", null);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
-            bool flag = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
+            bool success = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
             // Unlike the other requests, this loads the response even on failure, which parses
             // only keys that are present.
             this.LoadPvPinfo(json);
-            callback(flag);
+            callback(success);
         }, false);
     }
 
@@ -356,12 +356,12 @@ public class ArenaHandler
     {
         GenericRequest genericRequest = new GenericRequest("pvp", null);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
-            bool flag = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
-            if (flag)
+            bool success = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
+            if (success)
             {
                 this.LoadPvPinfo(json);
             }
-            callback(flag);
+            callback(success);
         }, true);
     }
 
@@ -369,8 +369,8 @@ public class ArenaHandler
     {
         GenericRequest genericRequest = new GenericRequest("pvp/top", null);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
-            bool flag = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
-            if (flag && json.ContainsKey("tops"))
+            bool success = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
+            if (success && json.ContainsKey("tops"))
             {
                 this.TopPlayers.Clear();
                 JSONArray array = json.GetArray("tops");
@@ -389,7 +389,7 @@ public class ArenaHandler
                 }
                 this.TopPlayers.Sort();
             }
-            callback(flag);
+            callback(success);
         }, false);
     }
 
@@ -403,11 +403,11 @@ public class ArenaHandler
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
             // Only checks the response and never reloads game state, because a profile lookup
             // changes nothing for the player.
-            bool flag = NetworkRequestHandler.CheckResponse(json, true);
+            bool success = NetworkRequestHandler.CheckResponse(json, true);
             // On failure the callback still receives a player built from the ranking entry alone,
             // with no boss or cards.
             RankingPlayerInfo rankingPlayerInfo = new RankingPlayerInfo(info);
-            if (flag)
+            if (success)
             {
                 string bossData = json.GetString("boss");
                 if (!string.IsNullOrEmpty(bossData))
@@ -438,7 +438,7 @@ public class ArenaHandler
                     }
                 }
             }
-            callback(flag, rankingPlayerInfo);
+            callback(success, rankingPlayerInfo);
         }, true);
     }
 
@@ -447,8 +447,8 @@ public class ArenaHandler
         GenericRequest genericRequest = new GenericRequest("pvp/log", null);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
             JSONArray array;
-            bool flag = NetworkRequestHandler.CheckResponse(json, true);
-            if (flag)
+            bool success = NetworkRequestHandler.CheckResponse(json, true);
+            if (success)
             {
                 // A new list is made rather than cleared, so callers holding the old list keep its
                 // contents.
@@ -461,7 +461,7 @@ public class ArenaHandler
                     this.PvPRecords.Add(record);
                 }
             }
-            callback(flag);
+            callback(success);
         }, true);
     }
 
@@ -492,8 +492,8 @@ public class ArenaHandler
         }
         GenericRequest genericRequest = new GenericRequest("pvp/level/start", pairs);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
-            bool flag = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
-            if (flag)
+            bool success = NetworkRequestHandler.CheckResponseThenLoadGameState(json, true);
+            if (success)
             {
                 this.LoadPvPinfo(json);
                 if (json.ContainsKey("timeStamp"))
