@@ -251,12 +251,12 @@ public class ArenaHandler
         // sent.
         Singleton<EventController>.Instance.EventListeners -= new EventController.ReceivedEvent(this.BossKilledEvent);
         List<Pair<string, JSONValue>> pairs = new List<Pair<string, JSONValue>>();
-        pairs.Add(Pair.Of<string, JSONValue>("distance", new JSONValue((double)distance)));
-        pairs.Add(Pair.Of<string, JSONValue>("destruction", new JSONValue((double)destruction)));
-        pairs.Add(Pair.Of<string, JSONValue>("baseDiamonds", new JSONValue((double)diamonds)));
-        pairs.Add(Pair.Of<string, JSONValue>("lolipops", new JSONValue((double)lolipops)));
-        pairs.Add(Pair.Of<string, JSONValue>("scoreExtra", new JSONValue((double)scoreExtra)));
-        pairs.Add(Pair.Of<string, JSONValue>("coinExtra", new JSONValue((double)coinExtra)));
+        pairs.Add(Pair.Of<string, JSONValue>("distance", new JSONValue(distance)));
+        pairs.Add(Pair.Of<string, JSONValue>("destruction", new JSONValue(destruction)));
+        pairs.Add(Pair.Of<string, JSONValue>("baseDiamonds", new JSONValue(diamonds)));
+        pairs.Add(Pair.Of<string, JSONValue>("lolipops", new JSONValue(lolipops)));
+        pairs.Add(Pair.Of<string, JSONValue>("scoreExtra", new JSONValue(scoreExtra)));
+        pairs.Add(Pair.Of<string, JSONValue>("coinExtra", new JSONValue(coinExtra)));
         // Result codes: -1 for quitting, 1 for a boss kill inside the time limit, otherwise 0 as a
         // loss.
         int result = 0;
@@ -265,19 +265,19 @@ public class ArenaHandler
         {
             result = -1;
         }
-        else if (this.PvPBossKilled && (double)lastRunTime < this.MaxPVPTime.TotalSeconds)
+        else if (this.PvPBossKilled && lastRunTime < this.MaxPVPTime.TotalSeconds)
         {
             result = 1;
         }
-        pairs.Add(Pair.Of<string, JSONValue>("result", new JSONValue((double)result)));
-        pairs.Add(Pair.Of<string, JSONValue>("srcRank", new JSONValue((double)this.CurrentPlayerRank.rank)));
+        pairs.Add(Pair.Of<string, JSONValue>("result", new JSONValue(result)));
+        pairs.Add(Pair.Of<string, JSONValue>("srcRank", new JSONValue(this.CurrentPlayerRank.rank)));
         // Needs an opponent chosen or loaded earlier; a null opponent throws here.
-        pairs.Add(Pair.Of<string, JSONValue>("dstRank", new JSONValue((double)this.CurrentOpponent.rankInfo.rank)));
-        pairs.Add(Pair.Of<string, JSONValue>("opponentId", new JSONValue((double)this.CurrentOpponent.rankInfo.userID)));
+        pairs.Add(Pair.Of<string, JSONValue>("dstRank", new JSONValue(this.CurrentOpponent.rankInfo.rank)));
+        pairs.Add(Pair.Of<string, JSONValue>("opponentId", new JSONValue(this.CurrentOpponent.rankInfo.userID)));
         pairs.Add(Pair.Of<string, JSONValue>("timeStamp", new JSONValue(this.CurrentTimeStamp)));
         if (SceneSingleton<FeverController>.DoesInstanceExist)
         {
-            pairs.Add(Pair.Of<string, JSONValue>("fever", new JSONValue((double)SceneSingleton<FeverController>.Instance.IntoFeverCount)));
+            pairs.Add(Pair.Of<string, JSONValue>("fever", new JSONValue(SceneSingleton<FeverController>.Instance.IntoFeverCount)));
         }
         EventCollectorInGame eventCollectorInGame = Singleton<EventCollectorInGame>.Instance;
         if (eventCollectorInGame.GetCardCount() > 0)
@@ -285,7 +285,7 @@ public class ArenaHandler
             JSONObject cardEffects = new JSONObject();
             foreach (KeyValuePair<string, int> cardActived in eventCollectorInGame.GetCardActived())
             {
-                cardEffects.Add(cardActived.Key, (double)cardActived.Value);
+                cardEffects.Add(cardActived.Key, cardActived.Value);
             }
             pairs.Add(Pair.Of<string, JSONValue>("cardEffect", new JSONValue(cardEffects)));
         }
@@ -294,13 +294,13 @@ public class ArenaHandler
             JSONObject buffs = new JSONObject();
             foreach (KeyValuePair<GameEvent, int> collectedBuff in eventCollectorInGame.GetCollectedBuff())
             {
-                buffs.Add(collectedBuff.Key.ToString(), (double)collectedBuff.Value);
+                buffs.Add(collectedBuff.Key.ToString(), collectedBuff.Value);
             }
             pairs.Add(Pair.Of<string, JSONValue>("buff", new JSONValue(buffs)));
         }
-        pairs.Add(Pair.Of<string, JSONValue>("stompableKilled", new JSONValue((double)eventCollectorInGame.GetStompableKilledCount())));
-        pairs.Add(Pair.Of<string, JSONValue>("diamonds", new JSONValue((double)eventCollectorInGame.GetDiamondsCollectCount())));
-        pairs.Add(Pair.Of<string, JSONValue>("buildingBroken", new JSONValue((double)eventCollectorInGame.GetBuildingDestroyedCount())));
+        pairs.Add(Pair.Of<string, JSONValue>("stompableKilled", new JSONValue(eventCollectorInGame.GetStompableKilledCount())));
+        pairs.Add(Pair.Of<string, JSONValue>("diamonds", new JSONValue(eventCollectorInGame.GetDiamondsCollectCount())));
+        pairs.Add(Pair.Of<string, JSONValue>("buildingBroken", new JSONValue(eventCollectorInGame.GetBuildingDestroyedCount())));
         GenericRequest genericRequest = new GenericRequest("pvp/level/end", pairs);
         // The analytics event exists only after a successful RequestStart; a LocalStart match ends
         // through LocalEnd instead.
@@ -331,7 +331,7 @@ public class ArenaHandler
                 this.LastPVPResult.win = result == 1;
                 this.LastPVPResult.opponentName = this.CurrentOpponent.rankInfo.name;
                 this.LastPVPResult.opponentAvatar = this.CurrentOpponent.rankInfo.avatar;
-                this.LastPVPResult.usedTime = TimeSpan.FromSeconds((double)lastRunTime);
+                this.LastPVPResult.usedTime = TimeSpan.FromSeconds(lastRunTime);
                 this.LoadPvPinfo(json);
             }
             // The loading screen is released even when the request fails, so the game is not stuck
@@ -397,7 +397,7 @@ public class ArenaHandler
     {
         List<Pair<string, JSONValue>> pairs = new List<Pair<string, JSONValue>>()
         {
-            Pair.Of<string, JSONValue>("userId", new JSONValue((double)info.userID))
+            Pair.Of<string, JSONValue>("userId", new JSONValue(info.userID))
         };
         GenericRequest genericRequest = new GenericRequest("pvp/detail", pairs);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(genericRequest, (JSONObject json) => {
@@ -474,9 +474,9 @@ public class ArenaHandler
             return;
         }
         List<Pair<string, JSONValue>> pairs = new List<Pair<string, JSONValue>>();
-        pairs.Add(Pair.Of<string, JSONValue>("srcRank", new JSONValue((double)this.CurrentPlayerRank.rank)));
-        pairs.Add(Pair.Of<string, JSONValue>("dstRank", new JSONValue((double)this.CurrentOpponent.rankInfo.rank)));
-        pairs.Add(Pair.Of<string, JSONValue>("opponentId", new JSONValue((double)this.CurrentOpponent.rankInfo.userID)));
+        pairs.Add(Pair.Of<string, JSONValue>("srcRank", new JSONValue(this.CurrentPlayerRank.rank)));
+        pairs.Add(Pair.Of<string, JSONValue>("dstRank", new JSONValue(this.CurrentOpponent.rankInfo.rank)));
+        pairs.Add(Pair.Of<string, JSONValue>("opponentId", new JSONValue(this.CurrentOpponent.rankInfo.userID)));
         if (Singleton<GameController>.Instance.ConsumableManager.GetActiveConsumablesAmount() > 0)
         {
             JSONArray usedConsumables = new JSONArray();

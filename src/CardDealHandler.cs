@@ -59,7 +59,7 @@ public class CardDealHandler
     {
         List<Pair<string, JSONValue>> pairs = new List<Pair<string, JSONValue>>()
         {
-            Pair.Of<string, JSONValue>("page", new JSONValue((double)page))
+            Pair.Of<string, JSONValue>("page", new JSONValue(page))
         };
         GenericRequest request = new GenericRequest("card/read", pairs);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(request, (JSONObject json) =>

@@ -17,8 +17,8 @@ public class CardUpLvHandle
         List<Pair<string, JSONValue>> pairs = new List<Pair<string, JSONValue>>()
         {
             Pair.Of<string, JSONValue>("bossId", new JSONValue(bossId)),
-            Pair.Of<string, JSONValue>("coins", new JSONValue((double)coinCost)),
-            Pair.Of<string, JSONValue>("gems", new JSONValue((double)gemCost))
+            Pair.Of<string, JSONValue>("coins", new JSONValue(coinCost)),
+            Pair.Of<string, JSONValue>("gems", new JSONValue(gemCost))
         };
         GenericRequest request = new GenericRequest("boss/upgrade", pairs);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(request, (JSONObject json) =>

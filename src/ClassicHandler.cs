@@ -31,7 +31,7 @@ public class ClassicHandler
     {
         GenericRequest request = new GenericRequest("classic/tops", new System.Collections.Generic.List<Pair<string, JSONValue>>()
         {
-            Pair.Of<string, JSONValue>("map", new JSONValue((double)map))
+            Pair.Of<string, JSONValue>("map", new JSONValue(map))
         });
         Singleton<GameController>.Instance.ServerHandler.DoRequest(request, (JSONObject json) =>
         {

@@ -103,7 +103,7 @@ public class Reward
             output.Add(RewardIdsKey, jArray);
         }
         if (Amount > 0)
-            output.Add(RewardAmountKey, (double) Amount);
+            output.Add(RewardAmountKey, Amount);
 
         return output;
     }

@@ -41,7 +41,7 @@ public class ShoppingHandler
         List<Pair<string, JSONValue>> pairs = new List<Pair<string, JSONValue>>()
         {
             Pair.Of<string, JSONValue>("type", new JSONValue(purchaseType.ToString())),
-            Pair.Of<string, JSONValue>("cost", new JSONValue((double)cost))
+            Pair.Of<string, JSONValue>("cost", new JSONValue(cost))
         };
         GenericRequest request = new GenericRequest("shop/revive", pairs);
         Singleton<GameController>.Instance.ServerHandler.DoRequest(request, (JSONObject json) =>
