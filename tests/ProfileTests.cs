@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 5: the player's profile (GameState and its parts), the wallet, hearts, loadouts, bosses,
+/// The player's profile (GameState and its parts), the wallet, hearts, loadouts, bosses,
 /// avatars, achievements, the arena and the server requests behind them. A test works on a fresh
 /// GameState; where the game reaches the shared one (answers loaded through NetworkRequestHandler,
 /// the arena's heart check) a fresh one stands in for Singleton&lt;GameState&gt;.Instance during the
