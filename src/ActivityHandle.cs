@@ -189,7 +189,7 @@ public class ActivityHandle
         /// <summary>
         /// A goal can be claimed once its progress reaches the target, and only once.
         /// </summary>
-        public bool CanCalim()
+        public bool CanClaim()
         {
             return !this.claimed && this.progress >= this.goal;
         }

@@ -29,7 +29,7 @@ public class BossManage
     /// <summary>
     /// Throws for an id that was never added.
     /// </summary>
-    public void BossUpgroud(string id, int lv, int frags)
+    public void BossUpgrade(string id, int lv, int frags)
     {
         this.AllBoss[id].bossLv = lv;
         this.AllBoss[id].frags = frags;

@@ -103,7 +103,7 @@ public class GameDataTasks
         if (!mainTasksDict.ContainsKey(id))
             return;
 
-        mainTasksDict[id].SetPorgress(progress, claimed);
+        mainTasksDict[id].SetProgress(progress, claimed);
     }
 
     public Task GetMainTask(string id)

@@ -62,7 +62,7 @@ public class PVEHandler
     /// The levels of one scene, indexed by level from 0, or null when none of them has been
     /// played.
     /// </summary>
-    public List<PVEHandler.Level> GetSceneLeves(int scene, int difficulty)
+    public List<PVEHandler.Level> GetSceneLevels(int scene, int difficulty)
     {
         Dictionary<int, List<PVEHandler.Level>> scenes;
         List<PVEHandler.Level> levels;
@@ -129,7 +129,7 @@ public class PVEHandler
 
     private PVEHandler.Level GetLevel(int difficulty, int scene, int level)
     {
-        List<PVEHandler.Level> levels = this.GetSceneLeves(scene, difficulty);
+        List<PVEHandler.Level> levels = this.GetSceneLevels(scene, difficulty);
         if (levels == null || level < 0 || level >= levels.Count)
         {
             return null;

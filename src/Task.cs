@@ -22,7 +22,7 @@ public class Task
     public int progress;
     public bool claimed;
 
-    public void SetPorgress(int progress, bool claimed)
+    public void SetProgress(int progress, bool claimed)
     {
         this.progress = progress;
         this.claimed = claimed;

@@ -157,7 +157,7 @@ public class UI_ActivityContent : MonoBehaviour
         else
         {
             this.claimButton.gameObject.SetActive(true);
-            if (content.CanCalim())
+            if (content.CanClaim())
                 this.claimText.SetTranslate("UI.ActivityPanel.Claim");
             else
                 this.claimText.SetTranslate("UI.ActivityPanel.CanNotClaim");
@@ -235,7 +235,7 @@ public class UI_ActivityContent : MonoBehaviour
     {
         // When the goal is not reached, the button acts as a shortcut: recharge goals open the gem
         // shop, gem spending goals open the lottery, and other types only log the event.
-        if(currentActivity.CanCalim())
+        if(currentActivity.CanClaim())
         {
             GameState.Instance.ActivityHandle.ClaimActivity(currentActivity.id, this.ClaimCallback);
             SceneSingleton<MonsuAnalytics>.Instance.CommonEvent("activity_claim_" + currentActivity.id);

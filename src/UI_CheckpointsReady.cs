@@ -196,7 +196,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
         this.gameObject.SetActive(true);
         LevelData data = GameDatas.levels.GetLevelData(nowMap, nowChooseLevel, nowDifficult);
         string txLevelType = Utility.GetLevelLocalizationId(data.类型,data.事件);
-        var curLevels = Singleton<GameState>.Instance.pveHandler.GetSceneLeves(nowMap, nowDifficult);
+        var curLevels = Singleton<GameState>.Instance.pveHandler.GetSceneLevels(nowMap, nowDifficult);
         // Stars already earned on this level. It falls back to 0 when the scene has no level list
         // yet, or when the chosen index is past the end of that list, for example a level that has
         // never been played.

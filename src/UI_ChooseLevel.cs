@@ -35,7 +35,7 @@ public class UI_ChooseLevel : MonoBehaviour
         {
             Destroy(old.gameObject);
         }
-        var levels = Singleton<GameState>.Instance.pveHandler.GetSceneLeves(map, difficulty);
+        var levels = Singleton<GameState>.Instance.pveHandler.GetSceneLevels(map, difficulty);
         int count = GameDatas.levels.GetRegionLevelCount(map);
         int starsBefore = 0;
         for (int i = 0; i < count; i++)

@@ -65,7 +65,7 @@ public class ProfileTests : IDisposable
         Assert.Empty(state.CurrentBossCards);
         Assert.Equal(0, state.Consumables.GetConsumableCount(ConsumableType.dashBoostConsumable));
         Assert.Empty(state.mailHandle.GetMails());
-        Assert.Null(state.pveHandler.GetSceneLeves(0, 0));
+        Assert.Null(state.pveHandler.GetSceneLevels(0, 0));
         Assert.False(state.isChildrensDayEventActive);
         Assert.False(state.ShowUnclaimMail || state.ShowUnclaimMainTask || state.ShowUnclaimAchievement);
     }
@@ -121,10 +121,10 @@ public class ProfileTests : IDisposable
         Mail mail = Assert.Single(state.mailHandle.GetMails());
         Assert.Equal(new[] { "a", "b" }, mail.text);
         Assert.Equal(5, Assert.Single(mail.attachment).amount);
-        Assert.Equal(new[] { 0, 3 }, state.pveHandler.GetSceneLeves(0, 0).Select(l => l.stars));
+        Assert.Equal(new[] { 0, 3 }, state.pveHandler.GetSceneLevels(0, 0).Select(l => l.stars));
         Assert.Equal(2, state.pveHandler.GetLevelCurrentDailyTimes(0, 0, 1));
         Assert.Equal(2, state.pveHandler.GetFirstRewarded(0, 0, 1));
-        Assert.Null(state.pveHandler.GetSceneLeves(0, 1));                   // no stars: not kept
+        Assert.Null(state.pveHandler.GetSceneLevels(0, 1));                   // no stars: not kept
         Assert.Equal(new[] { true, false, false }, state.pveHandler.chestStatus[0]);
         Assert.Equal(new[] { "m1" }, state.UnclaimMainTaskIds);
         Assert.Equal(new[] { "A001" }, state.UnclaimAchievementIds);
@@ -333,7 +333,7 @@ public class ProfileTests : IDisposable
         bosses.AddBoss("anubis", 4, 9);   // already owned: kept as it was
         bosses.AddBoss("anubis1", 2, 0);
         Assert.Equal((1, 3), (bosses.GetBossFromId("anubis").bossLv, bosses.GetBossFromId("anubis").frags));
-        bosses.BossUpgroud("anubis", 2, 1);
+        bosses.BossUpgrade("anubis", 2, 1);
         bosses.EquipBoss("anubis1");
 
         Assert.Equal((2, 1), (bosses.GetBossFromId("anubis").bossLv, bosses.GetBossFromId("anubis").frags));
