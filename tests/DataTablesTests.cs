@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4: the data tables as GameDatas builds them from Resources, the server settings of
+/// The data tables as GameDatas builds them from Resources, the server settings of
 /// setting.json on top of them, reward JSON and outfit pieces on a skeleton. Settings are applied
 /// to fresh table objects (matches, whose loader is internal, through GameDatas.UpdateNewSetting
 /// and restored), so the shared GameDatas stays as the assets made it.
