@@ -32,15 +32,15 @@ public class GameDataBoss
 		for ( int i=0; i<def.BOSS升级消耗.Count; ++i)
 		{
 			var data = def.BOSS升级消耗[i];
-			List<BossUpCost> költségek;
+			List<BossUpCost> costs;
 
-			if ( !upCosts.TryGetValue(data.bossID, out költségek) )
+			if ( !upCosts.TryGetValue(data.bossID, out costs) )
 			{
-				költségek = new List<BossUpCost>();
-				upCosts.Add(data.bossID, költségek);
+				costs = new List<BossUpCost>();
+				upCosts.Add(data.bossID, costs);
 			}
 
-			költségek.Add( new BossUpCost()
+			costs.Add( new BossUpCost()
                 {
 					level = data.boss等级,
 					fragAmount = data.Boss碎片,
@@ -64,16 +64,16 @@ public class GameDataBoss
     /// Overrides match costs by position in lvCosts, not by level, and only edit existing entries;
     /// extra server entries throw an index error and unknown bosses are logged and skipped.
     /// </summary>
-    public void LoadNewSettings(Monsu.JSON.JSONArray upCoseArray)
+    public void LoadNewSettings(Monsu.JSON.JSONArray upCostArray)
     {
-		if ( upCoseArray == null )
+		if ( upCostArray == null )
 		{
 			return;
 		}
 
-		for ( int idx=0; idx<upCoseArray.Length; ++idx )
+		for ( int idx=0; idx<upCostArray.Length; ++idx )
 		{
-			var bossUpCost = upCoseArray[idx].Obj;
+			var bossUpCost = upCostArray[idx].Obj;
 
 			string bossId = bossUpCost.GetString("id");
 			
@@ -105,7 +105,7 @@ public class GameDataBoss
 
     }
 
-    public string[] GatAllBossID()
+    public string[] GetAllBossID()
     {
         string[] allId = new string[defs.Count];
         int i = 0;

@@ -67,7 +67,7 @@ public class SelectBoss : MonoBehaviour {
 		for (int i = 0; i < cards.Length; i++) {
 			Destroy (cards [i].gameObject);
 		}
-		string[] bosses = GameDatas.bosses.GatAllBossID ();
+		string[] bosses = GameDatas.bosses.GetAllBossID ();
 		List<BossManage.Boss> boss = Singleton<GameState>.Instance.bossManage.GetAllBoss ();
 		// Below 4 bosses the strip is a fixed 1000 wide and does not scroll. From 4 bosses it is
 		// 330 per card plus 10, so 5 bosses give 1660.

@@ -27,7 +27,7 @@ public class DataTablesTests
         Assert.Equal(new[] { "cat", "hornet" }, GameDatas.configs.InitialCards);
         Assert.Equal(100f, GameDatas.configs.coinsPerGem);
         Assert.Equal(20, GameDatas.configs.GetCharacterLevelCap(2));
-        Assert.Equal(new[] { "anubis", "anubis1", "anubis2" }, GameDatas.bosses.GatAllBossID());
+        Assert.Equal(new[] { "anubis", "anubis1", "anubis2" }, GameDatas.bosses.GetAllBossID());
         Assert.NotNull(GameDatas.purchases.GetIapPurchaseForType(PurchaseType.gemSmall));
         Assert.Equal(3, GameDatas.tasks.GetAllMainTasks().Count());
         Assert.NotNull(GameDatas.dailyGifts.GetADsRewards("ad1"));
