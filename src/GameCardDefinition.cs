@@ -370,9 +370,9 @@ public class GameCardDefinition : ScriptableObject {
 
         foreach (var costs in card升级消耗)
         {
-            var type = Pair.Of<CardDefinition.CardType, int>(costs.类型, costs.等级);
+            var typeAndLevel = Pair.Of<CardDefinition.CardType, int>(costs.类型, costs.等级);
             // A later row with the same type and level overwrites an earlier one.
-            CardUpCostDict[type] = new List<int> {
+            CardUpCostDict[typeAndLevel] = new List<int> {
                 costs.碎片, costs.金币, costs.钻石
             };
         }
@@ -400,13 +400,13 @@ public class GameCardDefinition : ScriptableObject {
     /// Only cardUpCosts is applied. It overwrites entries from the asset and leaves every other
     /// entry in place.
     /// </summary>
-    public void LodNewSetting(JSONObject settingJson){
+    public void LoadNewSetting(JSONObject settingJson){
         if(settingJson.ContainsKey("cardUpCosts")){
-            LodNewCardUpCostsSetting (settingJson.GetArray ("cardUpCosts"));
+            LoadNewCardUpCostsSetting (settingJson.GetArray ("cardUpCosts"));
         }
     }
 
-    void LodNewCardUpCostsSetting (JSONArray cardUpCosts) {
+    void LoadNewCardUpCostsSetting (JSONArray cardUpCosts) {
         for (int i = 0; i < cardUpCosts.Length; i++) {     
             var cardCostOb = cardUpCosts [i].Obj;
             string type = cardCostOb.GetString ("type");

@@ -33,7 +33,7 @@ public static class GameDatas
     {
         levels = new GameDataLevel();
         // Cards and consumables come straight from assets and need Initialize before
-        // UpdateNewSetting calls cards.LodNewSetting.
+        // UpdateNewSetting calls cards.LoadNewSetting.
         cards = ConfigurationLoader.Load<GameCardDefinition>("cards");
         cards.Initialize();
         consumables = ConfigurationLoader.Load <GameConsumableDefinition>("consumables");
@@ -99,7 +99,7 @@ public static class GameDatas
         }
 
         purchases.LoadNewJson(settingsJson);
-        cards.LodNewSetting(settingsJson);
+        cards.LoadNewSetting(settingsJson);
 
         if (settingsJson.ContainsKey("tasks"))
         {

@@ -192,7 +192,7 @@ public class DataTablesTests
     {
         GameCardDefinition cards = UnityEngine.Object.Instantiate(ConfigurationLoader.Load<GameCardDefinition>("cards"));
         cards.Initialize();
-        cards.LodNewSetting(Json(@"{'cardUpCosts':[{'type':'rare','lvCosts':[{'frags':1,'other':{'type':'GEMS','amount':2}},
+        cards.LoadNewSetting(Json(@"{'cardUpCosts':[{'type':'rare','lvCosts':[{'frags':1,'other':{'type':'GEMS','amount':2}},
             {'frags':3,'other':{'type':'HEARTS','amount':4}}]},{'type':'legend','lvCosts':[]}]}"));
 
         Assert.Equal(new[] { 1, 0, 2 }, cards.GetCardUpgradeCost(CardDefinition.CardType.Rare, 1));
