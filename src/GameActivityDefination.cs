@@ -15,7 +15,7 @@ public class GameActivityDefination : ScriptableObject
     public GameActivityRewardTable 运营活动奖励;
 
 	[Table(typeof(GameActivityDescDef))]
-	public GameAcivityDescTable 描述KEY;
+	public GameActivityDescTable 描述KEY;
 
 	[Serializable]
 	public class GameActivityContentDef
@@ -62,6 +62,6 @@ public class GameActivityDefination : ScriptableObject
 
 
 	[Serializable]
-	public class GameAcivityDescTable :DataTable<GameActivityDescDef>{
+	public class GameActivityDescTable :DataTable<GameActivityDescDef>{
 	}
 }

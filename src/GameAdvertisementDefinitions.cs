@@ -12,7 +12,7 @@ public class GameAdvertisementDefinitions : ScriptableObject
     public GameAdLimitTable 广告列表;
 
     [Table(typeof(GameAdReward))]
-	public GmaeAdRewardTable 奖励列表;
+	public GameAdRewardTable 奖励列表;
 
 
 	[Serializable]
@@ -43,7 +43,7 @@ public class GameAdvertisementDefinitions : ScriptableObject
     }
 
     [Serializable]
-	public class GmaeAdRewardTable:DataTable<GameAdReward>
+	public class GameAdRewardTable:DataTable<GameAdReward>
     {
     }
 }
