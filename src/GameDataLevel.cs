@@ -27,7 +27,7 @@ public class GameDataLevel
 
         // Running offset into the flat normal and hard lists; regions are laid out back to back in
         // list order.
-        int regionIndex = 0;
+        int levelOffset = 0;
         for (int i = 0; i < levelDefinitions.regions.Count; ++i)
         {
             var data = levelDefinitions.regions[i];
@@ -39,11 +39,11 @@ public class GameDataLevel
                 string hardKey = String.Format(keyFormat, 2, i + 1, j + 1);
                 // Example: region sizes 5 and 4 give region 2, level 1 the key "1-2-1", taken from
                 // normal[5].
-                levelDictionary[key] = levelDefinitions.normal[j + regionIndex];
-                levelDictionary[hardKey] = levelDefinitions.hard[j + regionIndex];
+                levelDictionary[key] = levelDefinitions.normal[j + levelOffset];
+                levelDictionary[hardKey] = levelDefinitions.hard[j + levelOffset];
             }
 
-            regionIndex += data.关卡数;
+            levelOffset += data.关卡数;
         }
 
         // Several rows may share a key; they are grouped in asset order.
@@ -73,9 +73,9 @@ public class GameDataLevel
             }
         }
 
-        foreach (var dic in levelDefinitions.levelFirstGeneralReward)
+        foreach (var firstReward in levelDefinitions.levelFirstGeneralReward)
         {
-            levelFirstGeneralRewardDictionary[dic.关卡ID] = dic;
+            levelFirstGeneralRewardDictionary[firstReward.关卡ID] = firstReward;
         }
 
     }
@@ -163,8 +163,8 @@ public class GameDataLevel
                 int regionIndex = 0;
                 int levelIndex = 0;
                 int diff = 0;
-                if (idArray.Length != 3 || !int.TryParse(idArray[0], out regionIndex) ||
-                    !int.TryParse(idArray[1], out levelIndex) || !int.TryParse(idArray[2], out diff))
+                if (idArray.Length != 3 || !int.TryParse(idArray[0], out diff) ||
+                    !int.TryParse(idArray[1], out regionIndex) || !int.TryParse(idArray[2], out levelIndex))
                 {
                     continue;
                 }
@@ -308,15 +308,15 @@ public class GameDataLevel
         return this.starRewardsDictionary.ContainsKey(key) ? this.starRewardsDictionary[key] : null;
     }
 
-    public LevelFirstGeneralReward GetLevelFirstlReward(int region, int sub, int difficulty)
+    public LevelFirstGeneralReward GetLevelFirstReward(int region, int sub, int difficulty)
     {
         string key = String.Format(keyFormat, difficulty + 1, region + 1, sub + 1);
         return levelFirstGeneralRewardDictionary.ContainsKey(key) ? levelFirstGeneralRewardDictionary[key] : null;
     }
 
-    public List<LevelLoot> GetLevelLoot(int difficutly, int regionIndex, int subIndex)
+    public List<LevelLoot> GetLevelLoot(int difficulty, int regionIndex, int subIndex)
     {
-        string key = String.Format(keyFormat, difficutly + 1, regionIndex + 1, subIndex + 1);
+        string key = String.Format(keyFormat, difficulty + 1, regionIndex + 1, subIndex + 1);
         return levelLootDictionary.ContainsKey(key) ? levelLootDictionary[key] : null;
     }
 

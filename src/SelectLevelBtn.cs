@@ -86,7 +86,7 @@ public class SelectLevelBtn : MonoBehaviour {
 		}
 
 		allowGetFirstReward = false;
-		LevelFirstGeneralReward rewardInfo= GameDatas.levels.GetLevelFirstlReward (sceneId, levelId,dif);
+		LevelFirstGeneralReward rewardInfo= GameDatas.levels.GetLevelFirstReward (sceneId, levelId,dif);
 		showFirstReward = rewardInfo != null;
 		if (showFirstReward) {
 			//检查是否领取过了(没领取过的标记仍是0，领取过t了）

@@ -78,7 +78,7 @@ public class DataTablesTests
         Assert.Null(levels.GetLevelData(0, 3, 0));          // region 1 has 3 levels
 
         Assert.Equal("CARDS:gorilla:1,GEMS::10", Contents(levels.GetStarReward(0, 0, 9).Select(s => new ResourceContent(s.类型, s.id, s.数量))));
-        Assert.Equal("hornet", levels.GetLevelFirstlReward(0, 0, 0).奖励ID);
+        Assert.Equal("hornet", levels.GetLevelFirstReward(0, 0, 0).奖励ID);
         Assert.Equal(600, levels.GetBossData(1, 0, 2).血量);
         Assert.Equal(new[] { "", "cat" }, levels.GetLevelLoot(0, 0, 0).Select(l => l.id));
     }
@@ -100,7 +100,7 @@ public class DataTablesTests
         Assert.Equal(3, stage.体力消耗);
         Assert.Equal(4, stage.每日次数);
         Assert.Equal(ResourceType.GEMS, Assert.Single(levels.GetLevelLoot(1, 0, 1)).类型);
-        Assert.Equal("cat", levels.GetLevelFirstlReward(0, 1, 1).奖励ID);
+        Assert.Equal("cat", levels.GetLevelFirstReward(0, 1, 1).奖励ID);
         Assert.Equal(1, levels.GetLevelData(0, 0, 0).体力消耗);   // unknown goal type: asset kept
     }
 
