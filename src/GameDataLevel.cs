@@ -233,8 +233,6 @@ public class GameDataLevel
                         resourceId = jsonObj.GetString("id");
                     }
 
-                    // lootMatrixs is built but never read.
-                    var lootMatrixs = new List<AmountAndWeight[]>();
                     LevelLoot param = new LevelLoot()
                     {
                         key = id,
