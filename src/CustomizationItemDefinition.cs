@@ -33,11 +33,11 @@ public static class CustomizationItemDefinitions
             customizationItemDefinitions.Add(customizationItem);
 
         }
-		customizationCategotyToSlotPaht = new Dictionary<CustomizationPart, string> ();
+		customizationPartToSlotPath = new Dictionary<CustomizationPart, string> ();
 		// Dictionary.Add throws on a duplicate part, so each CustomizationPart may appear only
 		// once in the asset.
 		foreach (CategotyToSlotPathDefinition definition in customizationItems.customizationCategotyToSlotPaht) {
-			customizationCategotyToSlotPaht.Add (definition.part,definition.path);
+			customizationPartToSlotPath.Add (definition.part,definition.path);
 		}
     }
 
@@ -45,17 +45,17 @@ public static class CustomizationItemDefinitions
     {
         get; private set;
     }
-    private static Dictionary< CustomizationPart , string > customizationCategotyToSlotPaht;
+    private static Dictionary< CustomizationPart , string > customizationPartToSlotPath;
 
     /// <summary>
     /// Returns null and logs an error when the part has no configured slot path.
     /// </summary>
     public static string GetCustomizationSlotPath( CustomizationPart part)
     {
-		if (!customizationCategotyToSlotPaht.ContainsKey (part)) {
+		if (!customizationPartToSlotPath.ContainsKey (part)) {
 			Logger.Error ("no customization slot Path for category:" + part);
 			return null;
 		}
-		return customizationCategotyToSlotPaht [part];
+		return customizationPartToSlotPath [part];
     }
 }
