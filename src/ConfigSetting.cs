@@ -98,12 +98,12 @@ public static class ConfigSetting
         StreamReader mStreamReader = null;
         //依然的使用这种方法确保代码的稳健性
         mStreamReader = File.OpenText(filePath);
-        string dAta = mStreamReader.ReadToEnd();
+        string data = mStreamReader.ReadToEnd();
 
         mStreamReader.Close();
         mStreamReader.Dispose();
 
-        return dAta;
+        return data;
     }
 
     /// <summary>
