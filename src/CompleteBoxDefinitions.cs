@@ -12,7 +12,7 @@ public static class CompleteBoxDefinitions
         list = ConfigurationLoader.Load<CompleteBoxDefinitionList>("completeBox_definitions");
     }
 
-    public static CompleteBoxDefinition[] CompleteBoxDefintionList
+    public static CompleteBoxDefinition[] CompleteBoxDefinitionsList
     {
         get
         {
