@@ -84,7 +84,7 @@ public class GameDataEndlessRankRewards
         }
     }
 
-    public System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<ResourceContent>> GetData(EndlessRankType type)
+    public Dictionary<int, List<ResourceContent>> GetData(EndlessRankType type)
     {
         return Def.ContainsKey(type) ? Def[type].rewards : null;
     }
