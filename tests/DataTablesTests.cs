@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4: the data tables as GameDatas builds them from Resources, the server settings of
+/// The data tables as GameDatas builds them from Resources, the server settings of
 /// setting.json on top of them, reward JSON and outfit pieces on a skeleton. Settings are applied
 /// to fresh table objects (matches, whose loader is internal, through GameDatas.UpdateNewSetting
 /// and restored), so the shared GameDatas stays as the assets made it.
@@ -27,7 +27,7 @@ public class DataTablesTests
         Assert.Equal(new[] { "cat", "hornet" }, GameDatas.configs.InitialCards);
         Assert.Equal(100f, GameDatas.configs.coinsPerGem);
         Assert.Equal(20, GameDatas.configs.GetCharacterLevelCap(2));
-        Assert.Equal(new[] { "anubis", "anubis1", "anubis2" }, GameDatas.bosses.GatAllBossID());
+        Assert.Equal(new[] { "anubis", "anubis1", "anubis2" }, GameDatas.bosses.GetAllBossID());
         Assert.NotNull(GameDatas.purchases.GetIapPurchaseForType(PurchaseType.gemSmall));
         Assert.Equal(3, GameDatas.tasks.GetAllMainTasks().Count());
         Assert.NotNull(GameDatas.dailyGifts.GetADsRewards("ad1"));
@@ -78,7 +78,7 @@ public class DataTablesTests
         Assert.Null(levels.GetLevelData(0, 3, 0));          // region 1 has 3 levels
 
         Assert.Equal("CARDS:gorilla:1,GEMS::10", Contents(levels.GetStarReward(0, 0, 9).Select(s => new ResourceContent(s.类型, s.id, s.数量))));
-        Assert.Equal("hornet", levels.GetLevelFirstlReward(0, 0, 0).奖励ID);
+        Assert.Equal("hornet", levels.GetLevelFirstReward(0, 0, 0).奖励ID);
         Assert.Equal(600, levels.GetBossData(1, 0, 2).血量);
         Assert.Equal(new[] { "", "cat" }, levels.GetLevelLoot(0, 0, 0).Select(l => l.id));
     }
@@ -100,7 +100,7 @@ public class DataTablesTests
         Assert.Equal(3, stage.体力消耗);
         Assert.Equal(4, stage.每日次数);
         Assert.Equal(ResourceType.GEMS, Assert.Single(levels.GetLevelLoot(1, 0, 1)).类型);
-        Assert.Equal("cat", levels.GetLevelFirstlReward(0, 1, 1).奖励ID);
+        Assert.Equal("cat", levels.GetLevelFirstReward(0, 1, 1).奖励ID);
         Assert.Equal(1, levels.GetLevelData(0, 0, 0).体力消耗);   // unknown goal type: asset kept
     }
 
@@ -192,7 +192,7 @@ public class DataTablesTests
     {
         GameCardDefinition cards = UnityEngine.Object.Instantiate(ConfigurationLoader.Load<GameCardDefinition>("cards"));
         cards.Initialize();
-        cards.LodNewSetting(Json(@"{'cardUpCosts':[{'type':'rare','lvCosts':[{'frags':1,'other':{'type':'GEMS','amount':2}},
+        cards.LoadNewSetting(Json(@"{'cardUpCosts':[{'type':'rare','lvCosts':[{'frags':1,'other':{'type':'GEMS','amount':2}},
             {'frags':3,'other':{'type':'HEARTS','amount':4}}]},{'type':'legend','lvCosts':[]}]}"));
 
         Assert.Equal(new[] { 1, 0, 2 }, cards.GetCardUpgradeCost(CardDefinition.CardType.Rare, 1));
