@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The run's main camera controller, referenced by IngameController; the first commit calls nothing
-/// on it.
+/// The run's main camera controller, held by IngameController, which calls nothing on it.
 /// </summary>
 public class IngameCameraController : MonoBehaviour
 {

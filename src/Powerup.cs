@@ -1,5 +1,5 @@
 /// <summary>
-/// Only the power-up kinds are named by the files here.
+/// The power-ups a run gives, by kind.
 /// </summary>
 public class Powerup
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Marks a spot of a world part that varies between plays. WorldPart collects them (sorted by x
-/// like its other children); the first commit calls nothing on them.
+/// like its other children); nothing else uses them.
 /// </summary>
 public class Randomizer : MonoBehaviour
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: the run. Each test builds the few scene objects a rule needs in code (a whole run
+/// The run. Each test builds the few scene objects a rule needs in code (a whole run
 /// through GameInitializer where the rule is the run's own joining, else the IngameController with
 /// its player target and a hero) and steps the engine loop.
 /// </summary>
