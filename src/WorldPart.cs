@@ -196,8 +196,8 @@ public class WorldPart : MonoBehaviour
             RespawnsInfo objTransform = respawnsInfoList[idx];
             // Stored positions are relative to the part, so the part must be placed before Respawn
             // is called.
-            Vector3 spawnTransForm = objTransform.position + partPos;
-            float posXToSpawn = spawnTransForm.x + CreateDistance;
+            Vector3 spawnPosition = objTransform.position + partPos;
+            float posXToSpawn = spawnPosition.x + CreateDistance;
 
             // Spawns once the target is within CreateDistance of the spawn point, i.e. target X no
             // more than spawn X + CreateDistance.
@@ -207,7 +207,7 @@ public class WorldPart : MonoBehaviour
 
             Respawnable instance = ObjectPool.Get<Respawnable>(objTransform.name);
             instance.transform.parent = objTransform.parent;
-            UtilityFunctions.CopyTransformWorldInRespawnsInfoList(spawnTransForm, objTransform.quaternion, instance.transform);
+            UtilityFunctions.CopyTransformWorldInRespawnsInfoList(spawnPosition, objTransform.quaternion, instance.transform);
             instance.Respawn();
 
             spawnedObjects.Add(instance);
@@ -400,8 +400,8 @@ public class WorldPart : MonoBehaviour
             childTransform.gameObject.SetActive(false);
             needObjects[gameObjectName] += 1;
 
-            var children = new RespawnsInfo(gameObjectName, childTransform.position - partPosition, childTransform.rotation, childTransform.parent);
-            instantiateTransform.Add(children);
+            var info = new RespawnsInfo(gameObjectName, childTransform.position - partPosition, childTransform.rotation, childTransform.parent);
+            instantiateTransform.Add(info);
 
             if (deleteTransform) {
                 if (childToDelete == null) childToDelete = new List<Transform>();
@@ -443,13 +443,13 @@ public class WorldPart : MonoBehaviour
         foreach (var childTransform in childrensTransform)
         {
             string gameObjectName = childTransform.name;
-            int lastIndex = gameObjectName.IndexOf (' ');
-            if (lastIndex < 0)
+            int spaceIndex = gameObjectName.IndexOf (' ');
+            if (spaceIndex < 0)
             {
                 continue;
             }
 
-            string objectName = gameObjectName.Substring (0, lastIndex);
+            string objectName = gameObjectName.Substring (0, spaceIndex);
             prototype = so.GetPrototype (objectName);
             if (prototype != null)
             {
