@@ -334,8 +334,6 @@ public class WorldPart : MonoBehaviour
 
     public void CollectComponents (bool deleteTransform)
     {
-        Dictionary<string, int> neededObjects = new Dictionary<string, int>();
-
         respawnsInfoList = new List<RespawnsInfo>();
         objectInstanceNeeded = new Dictionary<string, int>();
         GatherObjectsToInstantiate(respawnsInfoList, objectInstanceNeeded, deleteTransform);
@@ -379,7 +377,6 @@ public class WorldPart : MonoBehaviour
         SpawnObjectList so = SceneSingleton<SpawnObjectList>.Instance;
         UnityEngine.GameObject prototype;
 
-        var deletedChildren = new Dictionary<string, int>();
         List<Transform> childToDelete = null;
 
         foreach (var childTransform in childrensTransform)
