@@ -264,10 +264,10 @@ public abstract class WorldGenerator : MonoBehaviour {
 
     public Vector3 GetCurrentWorldEndPosition() {
 		// Y and Z come from the generator's world position while X is a local value.
-		Vector3 localTargetPos = transform.position;
-        localTargetPos.x = GetCurrentWorldEndX();
+		Vector3 endPosition = transform.position;
+        endPosition.x = GetCurrentWorldEndX();
 
-		return localTargetPos;
+		return endPosition;
 	}
 
     protected virtual void UseNextSection(bool needSpeedUp) {}
