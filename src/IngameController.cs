@@ -333,9 +333,9 @@ public class IngameController : SceneSingletonRequireExisting<IngameController> 
 
 		proto = SceneSingleton<SpawnNode>.Instance.GetPrototype("hit_spine_particle");
 		if (proto != null) {
-			SkeletonAnimation dwp = proto.GetComponent<SkeletonAnimation>();
-			if (dwp != null) {
-				ObjectPool.Pregenerate (dwp, 16);
+			SkeletonAnimation skeleton = proto.GetComponent<SkeletonAnimation>();
+			if (skeleton != null) {
+				ObjectPool.Pregenerate (skeleton, 16);
 			}
 		}
 	}
