@@ -71,7 +71,7 @@ public class EndlessWorldGenerator : WorldGenerator {
 			if(themeInstances.ContainsKey(section.theme.name)){
 			    section.theme= themeInstances[section.theme.name];
 			}else{
-				var theme = (Theme)UnityEngine.Object.Instantiate(section.theme);
+				var theme = UnityEngine.Object.Instantiate(section.theme);
 				theme.gameObject.SetActive(false);
 				themeInstances.Add(section.theme.name,theme);
 				section.theme=theme;
@@ -91,7 +91,7 @@ public class EndlessWorldGenerator : WorldGenerator {
 	}
 	
 	protected void  PregeneratePartSet(WorldDataProvider.FeverDefinitionPart feverData, HashSet<string> alreadyGenerated, Dictionary<string, int> neededObjects) {
-		feverData.theme = (Theme)UnityEngine.Object.Instantiate(feverData.theme);
+		feverData.theme = UnityEngine.Object.Instantiate(feverData.theme);
 		// The fever theme stays active only in PVE; here it is always false.
 		feverData.theme.gameObject.SetActive(isPVE);
 		foreach (var part in feverData.feverParts) {

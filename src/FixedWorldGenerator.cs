@@ -19,7 +19,7 @@ public class FixedWorldGenerator : WorldGenerator {
 		
 		WorldDataProvider.LevelDefinition levelData = dataProvider.GetLevelData();
 		
-		levelData.theme = (Theme)UnityEngine.Object.Instantiate(levelData.theme);
+		levelData.theme = UnityEngine.Object.Instantiate(levelData.theme);
 		// Theme copies start inactive; TransitionToTheme is expected to enable them.
 		levelData.theme.gameObject.SetActive(false);
 		
@@ -27,7 +27,7 @@ public class FixedWorldGenerator : WorldGenerator {
 		PregeneratePartSet(levelData.cycleSegments, alreadyGenerated, neededObjects);
 		
 		WorldDataProvider.FeverDefinitionPart feverData = dataProvider.GetFeverData(isPVE);
-		feverData.theme = (Theme)UnityEngine.Object.Instantiate(feverData.theme);
+		feverData.theme = UnityEngine.Object.Instantiate(feverData.theme);
 		feverData.theme.gameObject.SetActive(false);
 		
 		PregeneratePartSet(feverData.feverParts, alreadyGenerated, neededObjects);
