@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The combo display, referenced by IngameController; the first commit calls nothing on it.
+/// The combo display, referenced by IngameController, which calls nothing on it.
 /// </summary>
 public class ComboUIManage : MonoBehaviour
 {

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 8: the menu screens. Scenes are not written, so each test builds in code the components
+/// The menu screens. Scenes are not written, so each test builds in code the components
 /// its rule needs and drives the screen's own code. Every test starts on an empty scene
 /// (EngineLoop.Reset in the constructor) with a fresh GameState in place of the shared one; the
 /// shared one, the game mode and the server folder are put back afterwards.
