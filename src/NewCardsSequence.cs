@@ -163,12 +163,12 @@ public class NewCardsSequence : BasicInputReceiver
             // past its end.
             if (cardsCount != 2)
             {
-                cardStone = Instantiate(unopenedCardPrototype, cardPositionOneOrThreeCards[i].position, cardPositionOneOrThreeCards[i].rotation) as UnopenedCard;
+                cardStone = Instantiate(unopenedCardPrototype, cardPositionOneOrThreeCards[i].position, cardPositionOneOrThreeCards[i].rotation);
                 cardStone.transform.parent = cardPositionOneOrThreeCards[i];
             }
             else
             {
-                cardStone = Instantiate(unopenedCardPrototype, cardPositionTwoCards[i].position, cardPositionTwoCards[i].rotation) as UnopenedCard;
+                cardStone = Instantiate(unopenedCardPrototype, cardPositionTwoCards[i].position, cardPositionTwoCards[i].rotation);
                 cardStone.transform.parent = cardPositionTwoCards[i];
             }
 

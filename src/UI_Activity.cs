@@ -174,8 +174,7 @@ public class UI_ActivityContent : MonoBehaviour
 
     private string getDescString(ResourceContent content)
     {
-        // The amount is cast to int before being split into the unit text below.
-        var amountText = GetAmountText((int)content.amount);
+        var amountText = GetAmountText(content.amount);
         if (content.type == ResourceType.GEMS)
             return string.Format("<quad name=Gem size=24 width=1 offsetX=0 offsetY=-2 />x{0}", amountText);
         else if (content.type == ResourceType.COINS)
