@@ -728,20 +728,20 @@ public class BagShowModelManage : MonoBehaviour
         petName = string.Empty;
         currentEquipId = string.Empty;
         List<CardDefinition> currentCards = GameController.Instance.SelectedCards;
-        foreach (var temp in currentCards)
+        foreach (var card in currentCards)
         {
-            if (temp.Slot == CardDefinition.CardSlot.Mount)
+            if (card.Slot == CardDefinition.CardSlot.Mount)
             {
-                mountName = temp.PrefabName;
+                mountName = card.PrefabName;
             }
-            else if (temp.Slot == CardDefinition.CardSlot.Pet)
+            else if (card.Slot == CardDefinition.CardSlot.Pet)
             {
-                petName = temp.PrefabName;
+                petName = card.PrefabName;
             }
             // The weapon slot is Item, as in CreateModel and the card bag.
-            else if (temp.Slot == CardDefinition.CardSlot.Item)
+            else if (card.Slot == CardDefinition.CardSlot.Item)
             {
-                currentEquipId = temp.ID;
+                currentEquipId = card.ID;
             }
         }
         CreateHeroModel(true);
