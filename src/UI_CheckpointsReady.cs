@@ -455,9 +455,9 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
 
     List<List<string>> allCards = new List<List<string>>();//所有卡牌的集合
     [Header("bag")]
-    List<string> cards_A = new List<string>();
-    List<string> cards_B = new List<string>();
-    List<string> cards_C = new List<string>();
+    List<string> petCards = new List<string>();
+    List<string> itemCards = new List<string>();
+    List<string> mountCards = new List<string>();
     Dictionary<string, CardUI> allCardDict = new Dictionary<string, CardUI>();
     private bool[] showHasNewCardSign;
 
@@ -499,9 +499,9 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
         // early on an equal page.
         nowPage = -1;
         readedCardListId = -1;
-        cards_A.Clear();
-        cards_B.Clear();
-        cards_C.Clear();
+        petCards.Clear();
+        itemCards.Clear();
+        mountCards.Clear();
         allCards.Clear();
         allCardDict.Clear();
 
@@ -516,19 +516,19 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
             switch (carddef.Slot)
             {//草原：宠物，大地：武器，森林：坐骑
                 case CardDefinition.CardSlot.Pet:
-                    cards_A.Add(refID);
+                    petCards.Add(refID);
                     break;
                 case CardDefinition.CardSlot.Item:
-                    cards_B.Add(refID);
+                    itemCards.Add(refID);
                     break;
                 case CardDefinition.CardSlot.Mount:
-                    cards_C.Add(refID);
+                    mountCards.Add(refID);
                     break;
             }
         }
-        allCards.Add(cards_A);
-        allCards.Add(cards_B);
-        allCards.Add(cards_C);
+        allCards.Add(petCards);
+        allCards.Add(itemCards);
+        allCards.Add(mountCards);
 
 
         showHasNewCardSign = new bool[3];
