@@ -367,13 +367,13 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
     {
         canvasScall = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
         RectTransform rectTransform = bagScrollrect.GetComponent<RectTransform>();
-        // weight is the world-space width the orthographic camera shows, which is its height (2 *
+        // viewWidth is the world-space width the orthographic camera shows, which is its height (2 *
         // orthographicSize) times the screen's aspect ratio.
-        weight = Screen.width * Camera.main.orthographicSize * 2 / Screen.height;
+        viewWidth = Screen.width * Camera.main.orthographicSize * 2 / Screen.height;
         // Converts the scroll view's right edge from canvas units to world x. An edge at half the
-        // canvas width maps to weight / 2, the right edge of the screen.
-        cardScrollRightPosition = ((rectTransform.localPosition.x + rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * weight) / 2;
-        cardScrollLeftPosition = ((rectTransform.localPosition.x - rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * weight) / 2;
+        // canvas width maps to viewWidth / 2, the right edge of the screen.
+        cardScrollRightPosition = ((rectTransform.localPosition.x + rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
+        cardScrollLeftPosition = ((rectTransform.localPosition.x - rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
     }
     //初始化消耗品
     void InitConsumables()
@@ -466,7 +466,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
     private float cardScrollLeftPosition;
     private float cardScrollRightPosition;
     private CanvasScaler canvasScall;
-    private float weight;
+    private float viewWidth;
 
     private ViewType viewType;
 
@@ -796,7 +796,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
         float cardWidth = bagScrollrect.content.GetComponent<GridLayoutGroup>().cellSize.x;
         // The cell width is converted to world units the same way as the scroll edges, then halved
         // once more, giving half a card's world width as the margin from each edge.
-        cardWidth = (cardWidth / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * weight) / 2 / 2;
+        cardWidth = (cardWidth / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2 / 2;
 
         // The content only moves when the card centre is closer than half a card to either scroll
         // edge. It moves toward whichever edge is nearer.
