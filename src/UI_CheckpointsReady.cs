@@ -271,7 +271,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
                 break;
         }
 
-        // The scroll edges and canvasScall are set here before the bag is built. TryMoveCard
+        // The scroll edges and canvasScaler are set here before the bag is built. TryMoveCard
         // depends on them.
         InitScrollPosition();
         InitBtnView();
@@ -330,12 +330,12 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
 
         // The old page slides out and is only deactivated after its tween, so it stays visible
         // during the transition.
-        StartCoroutine(HindOldPage(oldPageId, leftOrRight));
+        StartCoroutine(HideOldPage(oldPageId, leftOrRight));
 
 
     }
 
-    private IEnumerator HindOldPage(int oldPageId, bool leftOrRight)
+    private IEnumerator HideOldPage(int oldPageId, bool leftOrRight)
     {
         float time = leftOrRight ? 1f : 0.3f;
         float bagScrollrectWidth = bagScrollrect.GetComponent<RectTransform>().sizeDelta.x;
@@ -365,15 +365,15 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
     //镜头卡牌列表范围计算
     void InitScrollPosition()
     {
-        canvasScall = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
+        canvasScaler = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
         RectTransform rectTransform = bagScrollrect.GetComponent<RectTransform>();
         // viewWidth is the world-space width the orthographic camera shows, which is its height (2 *
         // orthographicSize) times the screen's aspect ratio.
         viewWidth = Screen.width * Camera.main.orthographicSize * 2 / Screen.height;
         // Converts the scroll view's right edge from canvas units to world x. An edge at half the
         // canvas width maps to viewWidth / 2, the right edge of the screen.
-        cardScrollRightPosition = ((rectTransform.localPosition.x + rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
-        cardScrollLeftPosition = ((rectTransform.localPosition.x - rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
+        cardScrollRightPosition = ((rectTransform.localPosition.x + rectTransform.sizeDelta.x / 2) / (canvasScaler.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
+        cardScrollLeftPosition = ((rectTransform.localPosition.x - rectTransform.sizeDelta.x / 2) / (canvasScaler.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
     }
     //初始化消耗品
     void InitConsumables()
@@ -465,7 +465,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
     private int readedCardListId = -1;
     private float cardScrollLeftPosition;
     private float cardScrollRightPosition;
-    private CanvasScaler canvasScall;
+    private CanvasScaler canvasScaler;
     private float viewWidth;
 
     private ViewType viewType;
@@ -796,7 +796,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
         float cardWidth = bagScrollrect.content.GetComponent<GridLayoutGroup>().cellSize.x;
         // The cell width is converted to world units the same way as the scroll edges, then halved
         // once more, giving half a card's world width as the margin from each edge.
-        cardWidth = (cardWidth / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2 / 2;
+        cardWidth = (cardWidth / (canvasScaler.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2 / 2;
 
         // The content only moves when the card centre is closer than half a card to either scroll
         // edge. It moves toward whichever edge is nearer.
