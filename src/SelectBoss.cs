@@ -209,9 +209,9 @@ public class SelectBoss : MonoBehaviour {
 		// The fragment check comes before the wallet, so nothing is charged when fragments are
 		// short.
 		if (hasCount < needFrag) {
-		    var textTitile = Translatable.GetTranslation("UI.SelectBoss.UpgradeFailed");
+		    var textTitle = Translatable.GetTranslation("UI.SelectBoss.UpgradeFailed");
              var text = Translatable.GetTranslation("UI.SelectBoss.NeedFrags");
-            SceneSingleton<UIManage>.Instance.promptBoxScript.OrdinaryMsgHint(textTitile, text);
+            SceneSingleton<UIManage>.Instance.promptBoxScript.OrdinaryMsgHint(textTitle, text);
 			
           
 			return;
