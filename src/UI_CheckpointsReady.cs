@@ -271,7 +271,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
                 break;
         }
 
-        // The scroll edges and canvasScall are set here before the bag is built. TryMoveCard
+        // The scroll edges and canvasScaler are set here before the bag is built. TryMoveCard
         // depends on them.
         InitScrollPosition();
         InitBtnView();
@@ -330,12 +330,12 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
 
         // The old page slides out and is only deactivated after its tween, so it stays visible
         // during the transition.
-        StartCoroutine(HindOldPage(oldPageId, leftOrRight));
+        StartCoroutine(HideOldPage(oldPageId, leftOrRight));
 
 
     }
 
-    private IEnumerator HindOldPage(int oldPageId, bool leftOrRight)
+    private IEnumerator HideOldPage(int oldPageId, bool leftOrRight)
     {
         float time = leftOrRight ? 1f : 0.3f;
         float bagScrollrectWidth = bagScrollrect.GetComponent<RectTransform>().sizeDelta.x;
@@ -365,15 +365,15 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
     //镜头卡牌列表范围计算
     void InitScrollPosition()
     {
-        canvasScall = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
+        canvasScaler = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
         RectTransform rectTransform = bagScrollrect.GetComponent<RectTransform>();
-        // weight is the world-space width the orthographic camera shows, which is its height (2 *
+        // viewWidth is the world-space width the orthographic camera shows, which is its height (2 *
         // orthographicSize) times the screen's aspect ratio.
-        weight = Screen.width * Camera.main.orthographicSize * 2 / Screen.height;
+        viewWidth = Screen.width * Camera.main.orthographicSize * 2 / Screen.height;
         // Converts the scroll view's right edge from canvas units to world x. An edge at half the
-        // canvas width maps to weight / 2, the right edge of the screen.
-        cardScrollRightPosition = ((rectTransform.localPosition.x + rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * weight) / 2;
-        cardScrollLeftPosition = ((rectTransform.localPosition.x - rectTransform.sizeDelta.x / 2) / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * weight) / 2;
+        // canvas width maps to viewWidth / 2, the right edge of the screen.
+        cardScrollRightPosition = ((rectTransform.localPosition.x + rectTransform.sizeDelta.x / 2) / (canvasScaler.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
+        cardScrollLeftPosition = ((rectTransform.localPosition.x - rectTransform.sizeDelta.x / 2) / (canvasScaler.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2;
     }
     //初始化消耗品
     void InitConsumables()
@@ -455,9 +455,9 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
 
     List<List<string>> allCards = new List<List<string>>();//所有卡牌的集合
     [Header("bag")]
-    List<string> cards_A = new List<string>();
-    List<string> cards_B = new List<string>();
-    List<string> cards_C = new List<string>();
+    List<string> petCards = new List<string>();
+    List<string> itemCards = new List<string>();
+    List<string> mountCards = new List<string>();
     Dictionary<string, CardUI> allCardDict = new Dictionary<string, CardUI>();
     private bool[] showHasNewCardSign;
 
@@ -465,8 +465,8 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
     private int readedCardListId = -1;
     private float cardScrollLeftPosition;
     private float cardScrollRightPosition;
-    private CanvasScaler canvasScall;
-    private float weight;
+    private CanvasScaler canvasScaler;
+    private float viewWidth;
 
     private ViewType viewType;
 
@@ -499,9 +499,9 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
         // early on an equal page.
         nowPage = -1;
         readedCardListId = -1;
-        cards_A.Clear();
-        cards_B.Clear();
-        cards_C.Clear();
+        petCards.Clear();
+        itemCards.Clear();
+        mountCards.Clear();
         allCards.Clear();
         allCardDict.Clear();
 
@@ -516,19 +516,19 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
             switch (carddef.Slot)
             {//草原：宠物，大地：武器，森林：坐骑
                 case CardDefinition.CardSlot.Pet:
-                    cards_A.Add(refID);
+                    petCards.Add(refID);
                     break;
                 case CardDefinition.CardSlot.Item:
-                    cards_B.Add(refID);
+                    itemCards.Add(refID);
                     break;
                 case CardDefinition.CardSlot.Mount:
-                    cards_C.Add(refID);
+                    mountCards.Add(refID);
                     break;
             }
         }
-        allCards.Add(cards_A);
-        allCards.Add(cards_B);
-        allCards.Add(cards_C);
+        allCards.Add(petCards);
+        allCards.Add(itemCards);
+        allCards.Add(mountCards);
 
 
         showHasNewCardSign = new bool[3];
@@ -796,7 +796,7 @@ public class UI_CheckpointsReady : SceneSingletonRequireExisting<UI_CheckpointsR
         float cardWidth = bagScrollrect.content.GetComponent<GridLayoutGroup>().cellSize.x;
         // The cell width is converted to world units the same way as the scroll edges, then halved
         // once more, giving half a card's world width as the margin from each edge.
-        cardWidth = (cardWidth / (canvasScall.GetComponent<RectTransform>().sizeDelta.x / 2) * weight) / 2 / 2;
+        cardWidth = (cardWidth / (canvasScaler.GetComponent<RectTransform>().sizeDelta.x / 2) * viewWidth) / 2 / 2;
 
         // The content only moves when the card centre is closer than half a card to either scroll
         // edge. It moves toward whichever edge is nearer.
