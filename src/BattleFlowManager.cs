@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Only the id-and-level pair the level tables use is named by the files here.
+/// Holds the id-and-level pair that the level tables use for a boss level's skills and cards.
 /// </summary>
 public class BattleFlowManager
 {
